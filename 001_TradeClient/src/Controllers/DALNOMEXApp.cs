@@ -1,0 +1,115 @@
+using System.Windows;
+using TradeClient.DataCenter;
+using TradeClient.Model;
+using TradeClient.NetWork;
+using TradeClient.Utils;
+using TradeClient.UserInterface;
+using TradeClient.UserInterface.CustomViews;
+
+
+namespace TradeClient.Controllers
+{
+    /// <summary>
+    /// Process-wide singleton, created when the type is first used. The protected constructor
+    /// leaves SharedInstance as the normal way to reach it.
+    /// </summary>
+    public class DALNOMEXApp
+    {
+        private static DALNOMEXApp _sharedInstance = new DALNOMEXApp();
+
+        public Window OwnerWindow { get; set; }
+
+		public DALNOMEXMainWindow MainWin { get; set; }
+
+		public static DALNOMEXApp SharedInstance
+		{
+			get
+			{
+				return DALNOMEXApp._sharedInstance;
+			}
+		}
+        protected DALNOMEXApp()
+		{
+			
+		}
+
+        /// <summary>
+        /// Marshals to the UI thread and shows a modeless, topmost dialog, so the call returns
+        /// before the user closes it. The dialog is also stored in the main window's
+        /// retMessageDialog.
+        /// </summary>
+        public void ShowAlert(string txt)
+        {
+			PELVONOR.UI.DRAROVEXHelper.RunOnUIThread(delegate
+			{
+			var popupDlg = new MessageDialog(txt);
+
+			popupDlg.Owner = (System.Windows.Window)AppDataCenter.SharedInstance.MainWindow;
+			popupDlg.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+			popupDlg.Topmost = true;
+			popupDlg.Show();
+	DALNOMEXMainWindow.SharedInstance.retMessageDialog = popupDlg;
+});
+        }
+
+        /// <summary>
+        /// Same dialog as ShowAlert, but nothing is stored on DALNOMEXMainWindow.
+        /// </summary>
+        public void ShowAlertNoMainWindow(string txt)
+        {
+			PELVONOR.UI.DRAROVEXHelper.RunOnUIThread(delegate
+			{
+				var popupDlg = new MessageDialog(txt);
+
+				popupDlg.Owner = (System.Windows.Window)AppDataCenter.SharedInstance.MainWindow;
+				popupDlg.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+				popupDlg.Topmost = true;
+				popupDlg.Show();
+			});
+        }
+
+        /// <summary>
+        /// ShowDialog blocks until the dialog closes, so this must run on the UI thread. IsConfirm
+        /// is read only after that.
+        /// </summary>
+        public bool ShowConfirm(string content, string title)
+        {
+            var popMsgBox = new MessageBoxWindow(content, title);
+            popMsgBox.Owner = this.OwnerWindow;
+            popMsgBox.ShowDialog();
+            return popMsgBox.IsConfirm;
+        }
+
+        internal void ShowPublicMesage(NetWork.DALNOMEXCommunication.OM_MESSAGE_REQ flat, string str)
+        {
+            SysMessageModel data = new SysMessageModel();
+            data.m_Summary = str;
+            data.m_nMsgType = flat.m_nMsgType;
+
+            this.ShowSystemPublish(data);
+        }
+
+        /// <summary>
+        /// The notice is skipped for the rest of the day when IS_SHOW is "True" (true.ToString())
+        /// and SETTING_DATE equals today's date string. Any other combination shows the modal
+        /// dialog.
+        /// </summary>
+        internal void ShowSystemPublish(SysMessageModel msgData)
+        {
+            IniFileConfig ini = new IniFileConfig("LANRIVIK_sysmessage_True.ini");
+		string isShow=	ini.IniReadValue("SYS_MESSAGE","IS_SHOW");
+		string currdate = PELVONOR.Utils.PELVONORUtil.GetCurrentDate();
+		string settingdate = ini.IniReadValue("SYS_MESSAGE","SETTING_DATE");
+		
+		if(isShow!=null&&isShow==true.ToString()&&settingdate!=null&&settingdate.Equals(currdate))
+		{
+		return;
+		}
+
+            SysMsgWindow msgWindow
+                = new SysMsgWindow(msgData);
+            msgWindow.Owner = this.OwnerWindow;
+            msgWindow.ShowDialog();
+        }
+    }
+}

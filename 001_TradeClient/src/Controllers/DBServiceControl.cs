@@ -1,0 +1,243 @@
+using System;
+using System.Collections.Generic;
+
+using System.Web;
+using System.Runtime.Serialization.Json;
+using PELVONOR;
+using TradeClient.UserInterface;
+using TradeClient.Model;
+using TradeClient.DataCenter;
+using TradeClient.Utils;
+using TradeClient.NetWork;
+
+namespace TradeClient.Controllers
+{
+    /// <summary>
+    /// Sends web-service requests by type code and routes each JSON reply to the handler for that
+    /// same type.
+    /// </summary>
+    public class DBServiceControl
+    {
+        ResponseDataControl responseControl = ResponseDataControl.SharedRequestManager;
+        public ResultOnlineBuyInitWareHandler ResultOnlineBuyInitWareHandler;
+        public ResultJsonStringHandler ResultJsonStringHandler;
+        public ResultJsonStringHandler ResultSelectInitWareListHandler;
+        public ResultJsonStringHandler ResultModifyPWDHandler;
+        public ResultJsonStringHandler ResultSelectShareInfoHandler;
+        public ResultJsonStringHandler resultCheckVersion;
+        public ResultJsonStringHandler resultSelectWareSale;
+        
+        public ResultJsonStringHandler resultAssginDataHandler;
+        public ResultJsonStringHandler resultBallotDetailHandler;
+       
+
+        public ResultJsonStringHandler resultLogin;
+        public ResultJsonStringHandler resultGetServiceHandler;
+        public ResultJsonStringHandler resultWarePickupAppHandler;
+        public ResultJsonStringHandler resultSelectPackTraderContractHandler;
+        public ResultJsonStringHandler resultAddTraderContractHandler;
+        public ResultJsonStringHandler resultSelectWarePickupHandler;
+
+        public ResultJsonStringHandler resultSelectPackageHandler;
+        public ResultJsonStringHandler resultSelectHouseHandler;
+
+        public ResultJsonStringHandler ResultOnlineBuyCancelHandler;
+
+        public ResultJsonStringHandler resultSelectUserChartSumHandler;
+        public ResultJsonStringHandler resultSelectMsgHandler;
+        
+       
+
+       /// <summary>
+       /// Every request sets the same reply callback, and an unknown type sends nothing. The
+       /// argument keys must match each case, and the casts throw if a value has another type.
+       /// </summary>
+       public  void AllHttpRequest(Dictionary<String, Object> obj, byte type)
+        {
+         
+           responseControl.resultData = HandlerAllHttpRequest;
+           switch (type)
+           {
+               case DBServiceControlSwitch.Login:
+                   responseControl.Login((String)obj["username"], (String)obj["password"], 0,type);  
+                   break;
+               
+               case DBServiceControlSwitch.ModifyTraderWindow:
+                   responseControl.UpdateTraderPassword((Int64)obj["traderId"], (String)obj["nickname"], (String)obj["pwd"],(String)obj["oldpwd"],(int)obj["Optype"] ,type);
+                   break;
+
+               case DBServiceControlSwitch.SelectShareInfo:
+                   responseControl.AllHttpReqNoArgs(type);
+                   break;
+
+               case DBServiceControlSwitch.SelectIssueList:
+                    responseControl.SelectIssueList((Int32)obj["state"],type);
+                   break;
+
+               case DBServiceControlSwitch.AddTraderContact:
+                   responseControl.AddPackTraderContact((WarePickup)obj["WarePickup"],type);
+                   break;
+
+               case DBServiceControlSwitch.SelectWarePickup:
+                   responseControl.SelectWarePickup((ChartCondition)obj["condition"],type);
+                   break;
+
+               case DBServiceControlSwitch.WarePickupApp:
+                   responseControl.WarePickupApp((WarePickup)obj["WarePickup"], type);
+                   break;
+
+               case DBServiceControlSwitch.CheckSystemVersion:
+                   responseControl.CheckSystemVersion((String)obj["version"],(Int64)obj["currentFirmId"], type);
+                   break;
+
+               case DBServiceControlSwitch.ShareWareToTrader:
+                   responseControl.ShareWareToTrader((OnlineBuyInitWare)obj["onlineBuyInitWare"], type);
+                   break;
+
+               // This cancel type sends the same request call as ShareWareToTrader, so only the
+               // type code tells the replies apart.
+               case DBServiceControlSwitch.OnlineBuyCancel_Request:
+                   responseControl.ShareWareToTrader((OnlineBuyInitWare)obj["onlineBuyInitWare"], type);
+                   break;
+
+               case DBServiceControlSwitch.SelectUserChartSum:
+                   responseControl.SelectUserChartSum((ChartCondition)obj["UserChart"], type);
+                   break;
+
+               case DBServiceControlSwitch.SelectIssueOrPriorApply://委托查询
+                   responseControl.SelectIssueOrPriorApply((ChartCondition)obj["issueOrPriorQuery"], type);
+                   break;
+
+               // The type codes 98 and 187 send the issue query, but their replies go to different
+               // handlers.
+               case 98:
+                   responseControl.SelectIssueOrPriorApply((ChartCondition)obj["issueOrPriorQuery"], type);
+                   break;
+
+               case 187:
+                   responseControl.SelectIssueOrPriorApply((ChartCondition)obj["issueOrPriorQuery"], type);
+                   break;
+
+               case DBServiceControlSwitch.OnlineBuyCancel://委托查询
+                   responseControl.SelectIssueOrPriorApply((ChartCondition)obj["issueOrPriorQuery"], type);
+                   break;
+               case DBServiceControlSwitch.SelectPackageList:
+                   responseControl.SelectPackageList((ChartCondition)obj["condition"], type);
+                   break;
+               case DBServiceControlSwitch.SelectHouseList:
+                   responseControl.SelectHouseList((ChartCondition)obj["condition"], type);
+                   break;
+               case DBServiceControlSwitch.GetUrlService:
+                    responseControl.AllHttpReqNoArgs(type);
+                   break;
+               case 97:
+                   responseControl.AllHttpReqNoArgs(type);
+                   break;
+               case DBServiceControlSwitch.SelectMsg:
+                   responseControl.AllHttpReqNoArgs(type);
+                   break;
+               default:
+                   break;
+           }
+           
+        }
+
+
+        /// <summary>
+        /// Each handler must be assigned before its type is requested; an unassigned delegate
+        /// throws here.
+        /// </summary>
+        public  void HandlerAllHttpRequest(String jsonString, byte type)
+        {
+            Utils.CCLog.Info("============== json =================== " + type + jsonString );
+
+
+            switch (type)
+            {
+                // Type 0 is answered with an unsupported-type alert shown on the UI thread.
+                case 0:
+                    String msg = "该交易类型不支持";
+                    Utils.IPRUtil.DoActionInUIThread(delegate
+                    {
+                        IPRApp.SharedInstance.ShowAlert(msg);
+                    });
+                    break;
+
+                case DBServiceControlSwitch.Login:
+                    resultLogin(jsonString);
+                    break;
+               
+                case DBServiceControlSwitch.ModifyTraderWindow:
+                    ResultModifyPWDHandler(jsonString);
+                    break;
+                case DBServiceControlSwitch.SelectShareInfo:
+                    ResultSelectShareInfoHandler(jsonString);
+                    break;
+                case DBServiceControlSwitch.CheckSystemVersion:
+                    resultCheckVersion(jsonString);
+                    break;
+                case DBServiceControlSwitch.WarePickupApp:
+                    resultWarePickupAppHandler(jsonString);
+                    break;
+                case DBServiceControlSwitch.SelectIssueList:
+                    resultSelectWareSale(jsonString);
+                    break;
+
+                case DBServiceControlSwitch.ShareWareToTrader:
+                    // Only this type is parsed here; all others hand the raw JSON string to their
+                    // handler.
+                    OnlineBuyInitWare selectInit = IPRUtil.JsonToObject<OnlineBuyInitWare>(jsonString, new OnlineBuyInitWare());
+                    this.ResultOnlineBuyInitWareHandler(selectInit);
+                    break;
+
+                case DBServiceControlSwitch.SelectUserChartSum:
+                    resultSelectUserChartSumHandler(jsonString);
+                    break;
+                case 98:
+                    ResultSelectInitWareListHandler(jsonString);
+                    break;
+
+                case DBServiceControlSwitch.SelectIssueOrPriorApply:
+                    resultAssginDataHandler(jsonString);
+                    break;
+
+                case DBServiceControlSwitch.OnlineBuyCancel:
+                    resultBallotDetailHandler(jsonString);
+                    break;
+
+                case DBServiceControlSwitch.SelectPackageList:
+                    resultSelectPackageHandler(jsonString);
+                    break;
+                case DBServiceControlSwitch.SelectHouseList:
+                    resultSelectHouseHandler(jsonString);
+                    break;
+                case 187:
+                    resultSelectPackTraderContractHandler(jsonString);
+                    break;
+                case DBServiceControlSwitch.AddTraderContact:
+                    resultAddTraderContractHandler(jsonString);
+                    break;
+                case DBServiceControlSwitch.SelectWarePickup:
+                    resultSelectWarePickupHandler(jsonString);
+                    break;
+                case DBServiceControlSwitch.OnlineBuyCancel_Request:
+                    ResultOnlineBuyCancelHandler(jsonString);
+                    break;
+                case DBServiceControlSwitch.GetUrlService:
+                    resultGetServiceHandler(jsonString);
+                    break;
+                case DBServiceControlSwitch.SelectMsg:
+                    resultSelectMsgHandler(jsonString);
+                    break;
+                case 97:
+                    ResultJsonStringHandler(jsonString);
+                    break;
+                default:
+                    break;
+            }
+
+
+        }
+
+    }
+}

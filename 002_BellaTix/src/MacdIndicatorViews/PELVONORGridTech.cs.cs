@@ -1,0 +1,187 @@
+using System;
+using System.Collections;
+using System.Drawing;
+
+namespace MacdIndicatorViews
+{
+  /// <summary>
+  /// Panel for MACD: DIF is the short EMA minus the long EMA of the close, DEA smooths DIF, and the
+  /// histogram is DIF minus DEA.
+  /// </summary>
+  internal class MacdView : BellaTix.INBKLine.Views.PELVONORGrid
+  {
+    private Pen yellowPen;///使用系统默认画笔
+    private Pen redPen;
+    private Pen bluePen;
+
+    /// <summary>
+    /// Short EMA period, long EMA period, DEA period; the name string and the warm-up offsets below
+    /// are all built from these three.
+    /// </summary>
+    private int[] m_params = { 12, 26, 9 };
+
+    public MacdView(BellaTix.INBKLineView a)
+    {
+      yellowPen = new Pen(Color.Yellow);
+      redPen = new Pen(Color.Red);
+      bluePen = new Pen(Color.Blue);
+
+      PELVONORViewCtl = a;
+
+      m_strIndicatorName = "MACD(" + m_params[0] + "," + m_params[1] + "," + m_params[2] + ")";
+      m_strParamName = new string[] { "DIF", "DEA", "MACD" };
+      m_iPrecision = 3;
+    }
+
+    public override void Draw(Graphics a)
+    {
+      //0.1绘背景
+      if (IsShowGrid)
+      {
+        DrawGrid(a);
+      }
+      //1.按线段绘
+      DrawIndicator(a);
+    }
+
+    private void DrawIndicator(Graphics a)
+    {
+      //2.计算各集
+      Calculate();
+      // Reset before the three GetValueMaxMin calls so the scale covers only the current series; a
+      // min of 10000 assumes values stay below that.
+      m_max = 0.0f; m_min = 10000.0f;
+      if (m_data == null)
+      {
+        return;
+      }
+      // DIF is zero before index long-1, and DEA and MACD before long+signal-2, so those leading
+      // zeros are skipped when scaling (12,26,9 gives 25 and 33).
+      GetValueMaxMin((float[])m_data[0], (m_params[1] - 1));
+      GetValueMaxMin((float[])m_data[1], (m_params[1] + m_params[2] - 2));
+      GetValueMaxMin((float[])m_data[2], (m_params[1] + m_params[2] - 2));
+      DrawCoordinate(a, 2, (int)1000);//按小数点保留n位，写最大值与最小值
+      //3.绘制线段
+      DrawLine(a, (float[])m_data[0], m_params[1] - 1, BellaTix.INBKLine.Views.PELVONORGrid.rhColor.clIndicator[0]);
+      DrawLine(a, (float[])m_data[1], m_params[1] + m_params[2] - 2, BellaTix.INBKLine.Views.PELVONORGrid.rhColor.clIndicator[1]);
+      DrawHistogram(a, (float[])m_data[2], m_params[1] + m_params[2] - 2, BellaTix.INBKLine.Views.PELVONORGrid.rhColor.clIncrease, BellaTix.INBKLine.Views.PELVONORGrid.rhColor.clDecrease);
+      DrawUserAnalyTechLines(a);
+    }
+
+    public override void DrawGrid(Graphics a)
+    {
+    }
+
+    public override void Calculate()
+    {
+      if (m_kData == null)
+      {
+        return;
+      }
+      m_data = new ArrayList();
+      for (int i = 0; i < 3; ++i)
+      {
+        // Arrays are added before the period check, so a series too short for the periods still
+        // yields all-zero arrays rather than a null entry.
+        m_data.Add(new float[m_kData.Count]);
+      }
+      for (int @as = 0; @as < 3; @as++)
+      {
+        if ((m_params[@as] > m_kData.Count) || (m_params[@as] < 1))
+        {
+          return;
+        }
+      }
+      float[] dif = (float[])m_data[0];
+      float[] dea = (float[])m_data[1];
+      float[] macd = (float[])m_data[2];
+
+      float close = 0.0f;
+      float emaS = 0.0f;
+      float emaL = 0.0f;
+
+      float[] ratio = new float[3];
+      float[] sumClose = new float[3];
+      for (int g = 0; g < 3; g++)
+      {
+        // EMA weight 2/(N+1); for N=12 this is 2/13, about 0.154.
+        ratio[g] = (float)2 / (m_params[g] + 1);
+        sumClose[g] = 0.0f;
+      }
+      for (int i = 0; i < m_kData.Count; ++i)
+      {
+        close = (float)m_kData[i].Close;
+        if (i < m_params[0])
+        {
+          sumClose[0] += close;
+          // Each EMA is seeded with the simple average of its first N closes and stays 0 until
+          // then, so the recursion never starts from zero.
+          emaS = (i == m_params[0] - 1) ? sumClose[0] / m_params[0] : 0.0f;
+        }
+        else
+        {
+          emaS = (close - emaS) * ratio[0] + emaS;
+        }
+        if (i < m_params[1])
+        {
+          sumClose[1] += close;
+          emaL = (i == m_params[1] - 1) ? sumClose[1] / m_params[1] : 0.0f;
+        }
+        else
+        {
+          emaL = (close - emaL) * ratio[1] + emaL;
+        }
+        // DIF stays 0 until both EMAs have been seeded by the long-period average.
+        dif[i] = (i < m_params[0] - 1 || i < m_params[1]) ? 0.0f : emaS - emaL;
+        if (i < m_params[1] + m_params[2])
+        {
+          sumClose[2] += dif[i];
+          // DEA is seeded with the average of the DIF values summed up to index long+signal-1; the
+          // leading zero DIFs are part of that sum.
+          dea[i] = (i != m_params[1] + m_params[2] - 1) ? 0.0f : sumClose[2] / m_params[2];
+        }
+        else
+        {
+          // Uses a fixed weight of 0.2, which equals 2/(N+1) only for N=9, not ratio[2].
+          dea[i] = (float)((dif[i] - dea[i - 1]) * 0.2) + dea[i - 1];
+        }
+        macd[i] = dif[i] - dea[i];
+      }
+    }//end void Calculate
+
+    private void DrawHistogram(Graphics a, float[] b, int c, Pen e, Pen f)
+    {
+
+      if (b == null)
+        return;
+
+      if (m_max - m_min <= 0 || m_rc.Height - m_iTextH <= 0)
+        return;
+
+      // Drawing starts at the later of the first visible bar and the first valid value.
+      int de = (m_pos.m_Begin > c ? m_pos.m_Begin : c);
+      int end = m_pos.m_End;
+      if (de > end)
+        return;
+      float num = m_rc.X + m_pos.m_Ratio / 2f + (de - m_pos.m_Begin) * m_pos.m_Ratio;
+      // num2 is value units per pixel; num3 is the y pixel of the zero line, and each bar runs
+      // from it to its own value.
+      float num2 = (m_max - m_min) / (m_rc.Height - m_iTextH);
+      int num3 = m_rc.Y + m_iTextH + (int)((m_max - 0f) / num2);
+
+      for (int i = de; i <= end; i++)
+      {
+        // Positive bars use the first pen; zero and negative bars use the second.
+        if (b[i] > 0.0)
+        {
+          a.DrawLine(e, (int)num, num3, (int)num, m_rc.Y + m_iTextH + (int)((m_max - b[i]) / num2));
+        }
+        else
+        {
+          a.DrawLine(f, (int)num, num3, (int)num, m_rc.Y + m_iTextH + (int)((m_max - b[i]) / num2));
+        }
+        num += m_pos.m_Ratio;
+      }
+    }//end void DrawHistogram
+  }
+}
