@@ -1,0 +1,3 @@
+using System.Windows.Markup;
+
+[assembly: XmlnsDefinition("http://PELVONOR/controls", "DRAROVEX.CustomControl")]
