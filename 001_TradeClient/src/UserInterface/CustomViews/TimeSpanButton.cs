@@ -40,7 +40,7 @@ namespace TradeClient.UserInterface.CustomViews
 
         public static readonly DependencyProperty IsSelectedProperty =
             DependencyProperty.Register("IsSelected", typeof(bool), typeof(TimeSpanButton),
-                new PropertyMetadata(null));
+                new PropertyMetadata(false));
 
         public bool IsMouseEnter
         {
@@ -50,7 +50,7 @@ namespace TradeClient.UserInterface.CustomViews
 
         public static readonly DependencyProperty IsMouseEnterProperty =
             DependencyProperty.Register("IsMouseEnter", typeof(bool), typeof(TimeSpanButton),
-                new PropertyMetadata(null));
+                new PropertyMetadata(false));
 
 
 
