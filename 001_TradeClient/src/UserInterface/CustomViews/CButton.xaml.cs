@@ -181,9 +181,12 @@ namespace TradeClient.UserInterface.CustomViews
             }
         }
 
+        /// <summary>
+        /// XAML sets the property without the CLR setter, so the caption reaches the inner button here.
+        /// </summary>
         private static void TitleChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-
+            ((CButton)sender).contentButton.Content = e.NewValue;
         }
 
         #endregion
