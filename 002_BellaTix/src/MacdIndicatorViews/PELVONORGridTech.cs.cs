@@ -132,13 +132,13 @@ namespace MacdIndicatorViews
           emaL = (close - emaL) * ratio[1] + emaL;
         }
         // DIF stays 0 until both EMAs have been seeded by the long-period average.
-        dif[i] = (i < m_params[0] - 1 || i < m_params[1]) ? 0.0f : emaS - emaL;
-        if (i < m_params[1] + m_params[2])
+        dif[i] = (i < m_params[0] - 1 || i < m_params[1] - 1) ? 0.0f : emaS - emaL;
+        if (i < m_params[1] + m_params[2] - 1)
         {
           sumClose[2] += dif[i];
-          // DEA is seeded with the average of the DIF values summed up to index long+signal-1; the
-          // leading zero DIFs are part of that sum.
-          dea[i] = (i != m_params[1] + m_params[2] - 1) ? 0.0f : sumClose[2] / m_params[2];
+          // DEA is seeded at index long+signal-2 with the average of the first signal DIF values;
+          // the leading zero DIFs add nothing to that sum.
+          dea[i] = (i != m_params[1] + m_params[2] - 2) ? 0.0f : sumClose[2] / m_params[2];
         }
         else
         {
