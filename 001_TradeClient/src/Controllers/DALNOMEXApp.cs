@@ -80,7 +80,7 @@ namespace TradeClient.Controllers
             return popMsgBox.IsConfirm;
         }
 
-        internal void ShowPublicMesage(NetWork.DALNOMEXCommunication.OM_MESSAGE_REQ flat, string str)
+        internal void ShowPublicMesage(NetWork.IPRCommunication.OM_MESSAGE_REQ flat, string str)
         {
             SysMessageModel data = new SysMessageModel();
             data.m_Summary = str;

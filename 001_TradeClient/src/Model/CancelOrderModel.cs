@@ -1,5 +1,6 @@
 using TradeClient.DataCenter;
 using TradeClient.NetWork;
+using IPRCommunication = TradeClient.NetWork.IPRCommunication;
 using TradeClient.Utils;
 
 namespace TradeClient.Model

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using TradeClient.Utils;
-using TradeClient.NetWork.IPRCommunication.QC_WARE_QUOT_ANSW;
-using TradeClient.NetWork.IPRCommunication.QC_WARE_TICK_ANSW;
+using static TradeClient.NetWork.IPRCommunication.QC_WARE_QUOT_ANSW;
+using static TradeClient.NetWork.IPRCommunication.QC_WARE_TICK_ANSW;
 
 namespace TradeClient.Model
 {

@@ -14,7 +14,7 @@ using TradeClient.DataCenter;
 using TradeClient.Model;
 using TradeClient.UserInterface.SelectFunction;
 using TradeClient.Utils;
-using static IPRCommunication;
+using TradeClient.NetWork.IPRCommunication;
 namespace TradeClient.NetWork
 {
     public class IPRRequstManager

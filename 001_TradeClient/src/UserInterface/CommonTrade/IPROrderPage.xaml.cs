@@ -10,6 +10,7 @@ using TradeClient.Controllers;
 using TradeClient.DataCenter;
 using TradeClient.Model;
 using TradeClient.NetWork;
+using IPRCommunication = TradeClient.NetWork.IPRCommunication;
 using TradeClient.UserInterface.CustomViews;
 using TradeClient.Utils;
 using System.Xml;
