@@ -18,6 +18,12 @@ namespace TradeClient.Controllers
     /// </summary>
     public class DBServiceControl
     {
+        /// <summary>Request types under the names the information windows use.</summary>
+        public enum WebMsg
+        {
+            MSG_MAS_SHAREINFO = DBServiceControlSwitch.SelectShareInfo
+        }
+
         ResponseDataControl responseControl = ResponseDataControl.SharedRequestManager;
         public ResultOnlineBuyInitWareHandler ResultOnlineBuyInitWareHandler;
         public ResultJsonStringHandler ResultJsonStringHandler;

@@ -88,7 +88,7 @@ namespace TradeClient.UserInterface.CommonTrade
             Dictionary<string, object> parms = new Dictionary<string, object>();
             parms.Add("username", _account);
             parms.Add("password", _password);
-            dbRequest.AllHttpRequest(parms, (uint)SERVERCONFIGTYPE.LOGIN_SERVER);
+            dbRequest.AllHttpRequest(parms, (byte)SERVERCONFIGTYPE.LOGIN_SERVER);
         }
         private void ServerLogConfimSuccess(String jsonString)
         {
