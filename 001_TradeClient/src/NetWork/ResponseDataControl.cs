@@ -169,11 +169,7 @@ namespace TradeClient.NetWork
             httpManager.OnFailed -= OnRequestFailed;
             httpManager.OnFailedWithSender -= OnFailedWithSender;
 
-            StringBuilder strbuilder = new StringBuilder("body=");
-            String newbody = strbuilder.Append(Convert.ToBase64String(bodyContent)).ToString();
-            // Only '+' is escaped because a form-encoded body would read it as a space; '/' and
-            // '=' from Base64 are sent as they are.
-            newbody = newbody.Contains("+") ? newbody.Replace("+", "%2B") : newbody;
+            String newbody = IPRUtil.HttpFormBody(bodyContent);
             httpManager.startHttpRequest(IPRConfig.HTTP_SERVER_URL, newbody);
 
             httpManager.OnSuccess += OnRequestSuccess;

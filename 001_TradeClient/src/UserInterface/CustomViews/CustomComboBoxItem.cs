@@ -1,6 +1,7 @@
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using TradeClient.Utils;
+using DALNOMEXUtil = TradeClient.Utils.IPRUtil;
 
 namespace TradeClient.UserInterface.CustomViews
 {

@@ -6,6 +6,8 @@ using TradeClient.DataCenter;
 using TradeClient.Model;
 using TradeClient.NetWork;
 using TradeClient.Utils;
+using DALNOMEXUtil = TradeClient.Utils.IPRUtil;
+using DALNOMEXHttpStruct = TradeClient.NetWork.IPRHttpStruct;
 using TradeClient.UserInterface.CustomViews;
 using System.ComponentModel;
 using System.Windows.Controls;

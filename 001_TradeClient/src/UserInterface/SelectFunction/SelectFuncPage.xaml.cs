@@ -13,6 +13,7 @@ using TradeClient.Controllers;
 using TradeClient.UserInterface.CustomViews;
 using TradeClient.DataCenter;
 using TradeClient.Utils;
+using DALNOMEXUtil = TradeClient.Utils.IPRUtil;
 using LitJson;
 using PELVONOR.Utils;
 using PELVONOR.NetWork;
