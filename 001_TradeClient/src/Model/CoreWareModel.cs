@@ -10,7 +10,7 @@ namespace TradeClient.Model
 {
     // 品种信息为什么要定制化？
     // 因为测试需要两个客户端推送统一品种，为了使品种对象能正确添加到各自对应的Page，必须新增一个类用于区分客户端
-    public class CoreWareModel : NotifyProperty
+    public partial class CoreWareModel : NotifyProperty
     {
         private string wareName = "";
         private WareQuotModel _wareQuot;
@@ -1729,7 +1729,7 @@ namespace TradeClient.Model
                 // The flat count is whatever part of m_nTotalStock1 is neither rising nor falling,
                 // and it is clamped at zero so a total smaller than rise plus fall never shows a
                 // negative count. For example 100 - 60 - 50 gives -10, which is shown as 0.
-                M_nFaltCount = Math.Max(0,_wareQuot.m_nTotalStock1 - _wareQuot.m_nFallCount - _wareQuot.m_nRiseCount).ToString();
+                M_nFaltCount = FlatCount(_wareQuot.m_nTotalStock1, _wareQuot.m_nFallCount, _wareQuot.m_nRiseCount).ToString();
                 
              
             }
