@@ -10,13 +10,12 @@ using TradeClient.UserInterface.ModifyInfo;
 using TradeClient.DataCenter;
 using System.Net.Sockets;
 using LitJson;
-using PELVONOR.NetWork;
+using PELVONORHttpManager = TradeClient.NetWork.HttpManager;
 using TradeClient.UserInterface.CommonTrade;
 
 using PELVONOR.UI;
 
 
-using TradeClient.ExceptionHandling;
 
 
 namespace TradeClient.Controllers

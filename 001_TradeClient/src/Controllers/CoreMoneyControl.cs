@@ -9,7 +9,7 @@ using System.Net.Sockets;
 using TradeClient.Model;
 using TradeClient.DataCenter;
 using LitJson;
-using PELVONOR.NetWork;
+using PELVONORHttpManager = TradeClient.NetWork.HttpManager;
 
 namespace TradeClient.Controllers
 {

@@ -10,7 +10,6 @@ using TradeClient.UserInterface.SelectFunction;
 using TradeClient.Model ;
 using TradeClient.DataCenter;
 using TradeClient.UserInterface;
-using TradeClient.UserInterface.TraderWindow ;
 using TradeClient.Utils;
 using TradeClient.UserInterface.InOutManager;
 

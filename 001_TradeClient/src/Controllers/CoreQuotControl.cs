@@ -4,7 +4,6 @@ using System.Linq;
 
 using System.Text;
 using TradeClient.DataCenter;
-using TradeClient.UserInterface.TraderWindow;
 using TradeClient.NetWork;
 using TradeClient.Model;
 using PELVONOR;

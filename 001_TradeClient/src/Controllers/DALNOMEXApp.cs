@@ -13,22 +13,22 @@ namespace TradeClient.Controllers
     /// Process-wide singleton, created when the type is first used. The protected constructor
     /// leaves SharedInstance as the normal way to reach it.
     /// </summary>
-    public class DALNOMEXApp
+    public class IPRApp
     {
-        private static DALNOMEXApp _sharedInstance = new DALNOMEXApp();
+        private static IPRApp _sharedInstance = new IPRApp();
 
         public Window OwnerWindow { get; set; }
 
-		public DALNOMEXMainWindow MainWin { get; set; }
+		public IPRMainWindow MainWin { get; set; }
 
-		public static DALNOMEXApp SharedInstance
+		public static IPRApp SharedInstance
 		{
 			get
 			{
-				return DALNOMEXApp._sharedInstance;
+				return IPRApp._sharedInstance;
 			}
 		}
-        protected DALNOMEXApp()
+        protected IPRApp()
 		{
 			
 		}
@@ -48,12 +48,12 @@ namespace TradeClient.Controllers
 			popupDlg.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 			popupDlg.Topmost = true;
 			popupDlg.Show();
-	DALNOMEXMainWindow.SharedInstance.retMessageDialog = popupDlg;
+	IPRMainWindow.SharedInstance.retMessageDialog = popupDlg;
 });
         }
 
         /// <summary>
-        /// Same dialog as ShowAlert, but nothing is stored on DALNOMEXMainWindow.
+        /// Same dialog as ShowAlert, but nothing is stored on IPRMainWindow.
         /// </summary>
         public void ShowAlertNoMainWindow(string txt)
         {

@@ -10,9 +10,7 @@ using TradeClient.Utils;
 using System.IO.Compression;
 using System.Security.Cryptography;
 using System.Windows.Threading;
-using INBAPI.app;
 using PELVONOR;
-using INBAPI.network;
 
 namespace TradeClient.NetWork
 {

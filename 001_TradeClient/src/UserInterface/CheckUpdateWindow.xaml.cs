@@ -14,8 +14,6 @@ using System.Security.Principal;
 
 using TradeClient.NetWork;
 using TradeClient.DataCenter;
-using TradeClient.DataCenter.Models;
-using TradeClient.Common;
 
 
 using LitJson;

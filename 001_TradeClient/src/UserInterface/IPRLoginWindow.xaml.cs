@@ -13,7 +13,6 @@ using PELVONOR.Utils;
 using TradeClient.UserInterface.TopMenu.Settingz;
 using TradeClient.DataCenter;
 using System.Diagnostics;
-using TradeClient.Net;
 using TradeClient.NetWork;
 using BellaTix.DataSource;
 using LitJson;

@@ -17,7 +17,7 @@ using TradeClient.UserInterface.InOutManager;
 using TradeClient.UserInterface.CommonTrade;
 using System.ComponentModel;
 using TradeClient.UserInterface.TopMenu.Price;
-using TradeClient.UserInterface.Login;
+using IPRInOutMoneyPage = TradeClient.UserInterface.InOutManager.DALNOMEXInOutMoneyPage;
 using TradeClient.NetWork;
 using TradeClient.Controllers;
 using TradeClient.UserInterface.TopMenu.Settingz;
@@ -32,7 +32,7 @@ using System.Windows.Markup;
 using System.Diagnostics;
 using PELVONOR;
 using PELVONOR.Utils;
-using PELVONOR.NetWork;
+using PELVONORHttpManager = TradeClient.NetWork.HttpManager;
 using TradeClient.UserInterface.TopMenu.SysMsg;
 
 namespace TradeClient.UserInterface

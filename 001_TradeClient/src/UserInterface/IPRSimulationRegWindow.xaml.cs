@@ -7,7 +7,7 @@ using TradeClient.Controllers;
 using TradeClient.Utils;
 using LitJson;
 using System.Text;
-using PELVONOR.NetWork;
+using PELVONORHttpManager = TradeClient.NetWork.HttpManager;
 using PELVONOR.Utils;
 using TradeClient.UserInterface.CustomViews;
 

@@ -7,7 +7,6 @@ using TradeClient.Utils;
 using TradeClient.Controllers;
 using TradeClient.Model;
 using TradeClient.DataCenter;
-using TradeClient.TSNetwork;
 using TradeClient.UserInterface.SelectFunction;
 
 

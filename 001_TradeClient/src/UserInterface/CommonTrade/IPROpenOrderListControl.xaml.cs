@@ -2,18 +2,16 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using TradeClient.Lang;
 using TradeClient.DataCenter;
 using TradeClient.Model;
 using TradeClient.Controllers;
 using TradeClient.Utils;
-using TradeClient.TSNetwork;
 using System.Windows.Threading;
 using LitJson;
 using TradeClient.UserInterface.CommonTrade;
 using TradeClient.UserInterface.SelectFunction;
 using System.Diagnostics.Contracts;
-using CoreFramework.TradingEngineStructDefine;
+using WareKeyValue = TradeClient.Model.CoreWareModel;
 
 
 

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using TradeClient.DataCenter;
 using TradeClient.Model;
-using TradeClient.Resource;
 using TradeClient.UserInterface.CustomViews;
 using TradeClient.Utils;
 

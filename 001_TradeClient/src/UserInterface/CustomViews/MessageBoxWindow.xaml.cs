@@ -3,9 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using TradeClient.Utils;
-using PELVONORLib.Utils;
 using PELVONOR;
-using PELVONORLib;
 using TradeClient.DataCenter;
 using System.Security.Policy;
 namespace TradeClient.UserInterface.CustomViews

@@ -13,7 +13,10 @@ using System.Windows;
 using System.Windows.Input;
 using System.Text;
 using LitJson;
-using PELVONOR.NetWork;
+using PELVONORHttpManager = TradeClient.NetWork.HttpManager;
+using DALNOMEXApp = TradeClient.Controllers.IPRApp;
+using DALNOMEXMainWindow = TradeClient.UserInterface.IPRMainWindow;
+using DALNOMEXConfig = TradeClient.IPRConfig;
 using System.Windows.Threading;
 using System.Text.RegularExpressions;
 

@@ -12,7 +12,6 @@ using BellaTix;
 using BellaTix.DataSource;
 using System.ComponentModel;
 using TradeClient.NetWork;
-using TradeClient.Common;
 using BellaTix.Constant;
 
 namespace TradeClient.UserInterface.KLine

@@ -8,14 +8,15 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media.Animation;
 using TradeClient.Model;
-using PELVONOR.Message;
+using DALNOMEXApp = TradeClient.Controllers.IPRApp;
+using DALNOMEXConfig = TradeClient.IPRConfig;
 using TradeClient.Controllers;
 using TradeClient.UserInterface.CustomViews;
 using TradeClient.DataCenter;
 using TradeClient.Utils;
 using LitJson;
 using PELVONOR.Utils;
-using PELVONOR.NetWork;
+using PELVONORHttpManager = TradeClient.NetWork.HttpManager;
 
 namespace TradeClient.UserInterface.SelectFunction
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using DRAROVEX.CustomControl;
 using System.Net.Sockets;
 using TradeClient.Utils;
-using INBTCPModule;
 using TradeClient.Model;
 using System.Windows.Input;
 using TradeClient.UserInterface.CustomViews;
