@@ -20,6 +20,7 @@ using System.IO.Packaging;
 using System.Windows.Xps.Serialization;
 using System.Windows.Resources;
 using NPOI.SS.Util;
+using Table = System.Windows.Documents.Table;
 
 namespace WPFSqliteDemo.PrintExport
 {
@@ -283,14 +284,14 @@ namespace WPFSqliteDemo.PrintExport
                             HSSFFont dataFont = (HSSFFont)workbook.CreateFont();
                             dataFont.FontHeightInPoints = 10;
                             dataFont.Boldweight = 700;
-                            dataFont.Color = HSSFColor.RED.index;
+                            dataFont.Color = HSSFColor.Red.Index;
                             cellTitleStyle.SetFont(dataFont);
 
                             cellTitleStyle.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
                             cellTitleStyle.VerticalAlignment = NPOI.SS.UserModel.VerticalAlignment.Center;
-                            cellTitleStyle.FillPattern = NPOI.SS.UserModel.FillPatternType.SOLID_FOREGROUND;
+                            cellTitleStyle.FillPattern = NPOI.SS.UserModel.FillPattern.SolidForeground;
                             // 设置单元格的背景颜色为浅灰色
-                            cellTitleStyle.FillForegroundColor = cellTitleStyle.FillBackgroundColor = HSSFColor.GREY_25_PERCENT.index;
+                            cellTitleStyle.FillForegroundColor = cellTitleStyle.FillBackgroundColor = HSSFColor.Grey25Percent.Index;
 
                             for (int i = 0; i < tRow.Cells.Count; i++)
                             {
@@ -299,7 +300,7 @@ namespace WPFSqliteDemo.PrintExport
                                 rowTitle.GetCell(i).CellStyle = cellTitleStyle;
 
                                 //设置column的宽
-                                int width = Math.Max((cellMaxLenth[i] + 1) * 256, sheet.GetColumnWidth(i));
+                                int width = (int)Math.Max((cellMaxLenth[i] + 1) * 256, sheet.GetColumnWidth(i));
                                 sheet.SetColumnWidth(i, width);
                             }
                             firstOutTitleTime = 1;//重置为1,下载中页不会生成重复的title表头列
@@ -323,7 +324,6 @@ namespace WPFSqliteDemo.PrintExport
                 workbook.Write(ms);
                 ms.Flush();
                 ms.Position = 0;
-                sheet.Dispose();
                 return ms;
             }
         }
