@@ -9,14 +9,16 @@ namespace TradeClient
         #region 全局变量
 
         public const SERVERTYPE SERVER_TEST_OR_TRUE_TYPE = SERVERTYPE.TRUETYPE;
-        internal static string WEBSOCKET_SERVER_URL = "ws://api.tradeserver.example:30001";
-        internal static string HTTP_SERVER_IP = "203.0.113.10";
-        internal static string PORT_HTTP = "9000";
+        // The servers come from ValmeRen.exe.config (Properties/Settings); the trade and quote
+        // addresses hold until the HTTP server's list (message 223) is applied.
+        internal static string WEBSOCKET_SERVER_URL = Properties.Settings.Default.WebSocketServerUrl;
+        internal static string HTTP_SERVER_IP = Properties.Settings.Default.HttpServerIp;
+        internal static string PORT_HTTP = Properties.Settings.Default.HttpPort;
 
-        internal static string SOCKET_SERVER_TRADE_URL = "203.0.113.10";
-        internal static string SOCKET_SERVER_QUOT_URL = "203.0.113.10";
-        internal static int SOCKET_PORT_TRADE = 9988;
-        internal static int SOCKET_PORT_QUOT = 8888;
+        internal static string SOCKET_SERVER_TRADE_URL = Properties.Settings.Default.TradeServerIp;
+        internal static string SOCKET_SERVER_QUOT_URL = Properties.Settings.Default.QuotServerIp;
+        internal static int SOCKET_PORT_TRADE = Properties.Settings.Default.TradeServerPort;
+        internal static int SOCKET_PORT_QUOT = Properties.Settings.Default.QuotServerPort;
 
         public static char[] WARE_SEP = new char[]{'|'};
         private static string APP_DATA_FLODER = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
