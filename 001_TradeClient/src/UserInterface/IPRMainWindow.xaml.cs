@@ -274,7 +274,8 @@ namespace TradeClient.UserInterface
             rightGrid.Children.Clear();
             Frame f = new Frame();
             f.NavigationUIVisibility = NavigationUIVisibility.Hidden;
-            f.Navigate(new OnlineBuyWarePage());
+            this.LeftMenuWindow = new OnlineBuyWarePage();
+            f.Navigate(this.LeftMenuWindow);
             rightGrid.Children.Add(f);
         }
 
