@@ -441,6 +441,8 @@ namespace TradeClient.UserInterface
                 ft.NavigationUIVisibility = NavigationUIVisibility.Hidden;
                 ft.Navigate(new IPRLockSystemPage(false));
                 tradeGrid.Children.Add(ft);
+                // The lock page shows in the trade row, which stays closed (height 0) until opened.
+                tradeRowDefinition.Height = new GridLength(IPRConfig.TRADER_GRID_HEIGHT);
             };
 
             ChartBtn.Click += (A_1, A_2) =>//账户图

@@ -131,26 +131,11 @@ namespace TradeClient.UserInterface.CommonTrade
             if (errorType == 0)
             { // 判断是否登陆成功
                 // 登陆成功
-                ColumnDefinition keyColumn = new ColumnDefinition();
-                keyColumn.Width = new GridLength(120);
-                ColumnDefinition gSplitter = new ColumnDefinition();
-                gSplitter.Width = new GridLength(1);
-                ColumnDefinition rowItemColumns = new ColumnDefinition();
-                ColumnDefinition lockColumn = new ColumnDefinition();
-                lockColumn.Width = new GridLength(60);
-                // Columns are appended without clearing earlier ones, so each successful unlock
-                // adds four more columns to tradeGrid.
-                AppDataCenter.SharedInstance.MainWindow.tradeGrid.ColumnDefinitions.Add(keyColumn);
-                AppDataCenter.SharedInstance.MainWindow.tradeGrid.ColumnDefinitions.Add(gSplitter);
-                AppDataCenter.SharedInstance.MainWindow.tradeGrid.ColumnDefinitions.Add(rowItemColumns);
-                AppDataCenter.SharedInstance.MainWindow.tradeGrid.ColumnDefinitions.Add(lockColumn);
-
-                //添加左右界面
+                // The menu, the order panel and the top bar stay where the main window lays them
+                // out (they already have their parents there); the lock page leaves the trade row,
+                // which closes again.
                 AppDataCenter.SharedInstance.MainWindow.tradeGrid.Children.Clear();
-                AppDataCenter.SharedInstance.MainWindow.tradeGrid.Children.Add(AppDataCenter.SharedInstance.MainWindow.leftTree);
-                AppDataCenter.SharedInstance.MainWindow.tradeGrid.Children.Add(AppDataCenter.SharedInstance.MainWindow.lineL);
-                AppDataCenter.SharedInstance.MainWindow.tradeGrid.Children.Add(AppDataCenter.SharedInstance.MainWindow.rightG);
-                AppDataCenter.SharedInstance.MainWindow.tradeGrid.Children.Add(AppDataCenter.SharedInstance.MainWindow.LockGrid);
+                AppDataCenter.SharedInstance.MainWindow.tradeRowDefinition.Height = new GridLength(0);
 
                 //显示用户登录成功
                 AppDataCenter.SharedInstance.MainWindow.Login_user_label.Content = " 客户 " +
