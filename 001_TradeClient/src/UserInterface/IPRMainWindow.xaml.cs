@@ -517,11 +517,11 @@ namespace TradeClient.UserInterface
 			// Startup chain: user info, then supported banks, then announcements. Each step moves
 			// on whether it succeeds or fails, so a failure early on cannot block the later
 			// requests.
-			PELVONORHttpManager.OnSuccessEventHandle sbSuccHander = delegate(string a, byte[] b)
+			sbSuccHander = delegate(string a, byte[] b)
 			{
 				SelectPublishMsg(null, null);
 			};
-			PELVONORHttpManager.OnFailedEventHandle sbFailHander = delegate(string a)
+			sbFailHander = delegate(string a)
 			{
 				SelectPublishMsg(null, null);
 			};
