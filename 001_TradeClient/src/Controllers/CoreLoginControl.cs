@@ -474,14 +474,35 @@ namespace TradeClient.Controllers
             return String.Format("{0}(Q{1})", strErr, mErr);
         }
 
+        /// <summary>
+        /// Asks the gateway to send a verification code to the phone; the reply carries SuccMsg
+        /// or ErrMsg.
+        /// </summary>
         internal void SendPhoneVerifyCode(string phoneNum, PELVONORHttpManager.OnSuccessEventHandle succHander, PELVONORHttpManager.OnFailedEventHandle failHander)
         {
+            JsonData param = new JsonData();
+            param["Phone"] = phoneNum;
 
+            byte[] data = IPRUtil.BuildBodyAndAddPrefixWithDataAndType(Encoding.UTF8.GetBytes(param.ToJson()), (ushort)CusType.SendPhoneVerifyCode, "");
+            PELVONORHttpManager.getHttpManager().startHttpRequest(IPRConfig.HTTP_SERVER_URL, Encoding.Default.GetString(data));
+            PELVONORHttpManager.getHttpManager().OnSuccess += succHander;
+            PELVONORHttpManager.getHttpManager().OnFailed += failHander;
         }
 
+        /// <summary>
+        /// Checks the code the phone received, under the keys of the registration request; the
+        /// reply carries SuccMsg or ErrMsg.
+        /// </summary>
         internal void VerifyPhoneCode(string phoneNum, string code, PELVONORHttpManager.OnSuccessEventHandle succHander, PELVONORHttpManager.OnFailedEventHandle failHander)
         {
+            JsonData param = new JsonData();
+            param["Phone"] = phoneNum;
+            param["Reg_verify_code"] = code;
 
+            byte[] data = IPRUtil.BuildBodyAndAddPrefixWithDataAndType(Encoding.UTF8.GetBytes(param.ToJson()), (ushort)CusType.VerifyPhoneCode, "");
+            PELVONORHttpManager.getHttpManager().startHttpRequest(IPRConfig.HTTP_SERVER_URL, Encoding.Default.GetString(data));
+            PELVONORHttpManager.getHttpManager().OnSuccess += succHander;
+            PELVONORHttpManager.getHttpManager().OnFailed += failHander;
         }
 
         internal void SelectSystemPublish(PELVONORHttpManager.OnSuccessEventHandle succHander, PELVONORHttpManager.OnFailedEventHandle failHander)

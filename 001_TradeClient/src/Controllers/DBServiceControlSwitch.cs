@@ -77,6 +77,8 @@ namespace TradeClient.Interface
         GetInOutScale = 248,
         GetInOutWareScale = 249,
         Rate = 250,
-        Banklist = 251
+        Banklist = 251,
+        SendPhoneVerifyCode = 252,
+        VerifyPhoneCode = 253
     }
 }
