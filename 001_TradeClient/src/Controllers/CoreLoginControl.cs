@@ -352,6 +352,19 @@ namespace TradeClient.Controllers
         }
 
 
+        /// <summary>
+        /// Simulated registration: connects to the trade server and asks it for a new account
+        /// (SimulateRegister); the answer reaches the window through HandleSimRegister.
+        /// </summary>
+        internal void CoreSimulateRegister(UserInterface.IPRSimulationRegWindow window)
+        {
+            loginType = TradeLoginType.SimulateRegister;
+            simRegWinodw = window;
+            IPRRequstManager.SharedTraderRequestManager.onConnected -= new IPRRequstManager.OnConnected(onConnectedCoreTrade);
+            IPRRequstManager.SharedTraderRequestManager.onConnected += new IPRRequstManager.OnConnected(onConnectedCoreTrade);
+            IPRRequstManager.SharedTraderRequestManager.StartConnectToServer();
+        }
+
         internal void CloseTraderConnect()
         {
             IPRRequstManager.SharedTraderRequestManager.TSShutDown();

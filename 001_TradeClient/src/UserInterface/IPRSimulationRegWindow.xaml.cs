@@ -239,9 +239,10 @@ namespace TradeClient.UserInterface
             BackgroundWorker bw = new BackgroundWorker();
             bw.DoWork += (wsender, we) =>
             {
-                // isWait is set inside DoWork, after the worker has started. A DidRegisterSuccess
-                // call that arrives before this line would be overwritten.
+                // isWait is set before the registration is sent, so its answer (DidRegisterSuccess)
+                // cannot come first and be overwritten.
                 isWait = true;
+                CoreLoginControl.SharedLoginControl.CoreSimulateRegister(this);
                 while (isWait) // 挂起
                 {
                     Thread.Sleep(10);
