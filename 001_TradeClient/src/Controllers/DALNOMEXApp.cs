@@ -13,7 +13,7 @@ namespace TradeClient.Controllers
     /// Process-wide singleton, created when the type is first used. The protected constructor
     /// leaves SharedInstance as the normal way to reach it.
     /// </summary>
-    public class IPRApp
+    public partial class IPRApp
     {
         private static IPRApp _sharedInstance = new IPRApp();
 
@@ -90,18 +90,12 @@ namespace TradeClient.Controllers
         }
 
         /// <summary>
-        /// The notice is skipped for the rest of the day when IS_SHOW is "True" (true.ToString())
-        /// and SETTING_DATE equals today's date string. Any other combination shows the modal
-        /// dialog.
+        /// Shows the modal dialog unless the notices are turned off for today
+        /// (IsSystemPublishHiddenToday).
         /// </summary>
         internal void ShowSystemPublish(SysMessageModel msgData)
         {
-            IniFileConfig ini = new IniFileConfig("LANRIVIK_sysmessage_True.ini");
-		string isShow=	ini.IniReadValue("SYS_MESSAGE","IS_SHOW");
-		string currdate = PELVONOR.Utils.PELVONORUtil.GetCurrentDate();
-		string settingdate = ini.IniReadValue("SYS_MESSAGE","SETTING_DATE");
-		
-		if(isShow!=null&&isShow==true.ToString()&&settingdate!=null&&settingdate.Equals(currdate))
+		if(IsSystemPublishHiddenToday())
 		{
 		return;
 		}

@@ -3,7 +3,6 @@ using TradeClient.Utils;
 using System;
 using System.Text;
 using TradeClient.NetWork.IPRCommunication;
-using System.Windows;
 
 namespace TradeClient.Model
 {
@@ -30,7 +29,7 @@ namespace TradeClient.Model
         }
     }
 
-    internal class RegisterSender : RegReal
+    internal partial class RegisterSender : RegReal
     {
         public RegisterSender()
         {
@@ -206,11 +205,6 @@ namespace TradeClient.Model
             }
             return true;
         }
-
-        /// <summary>
-        /// 设置开户验证码来源
-        /// </summary>
-        public System.Windows.Media.ImageSource VerfiyCodeSource { get; set; }
 
         internal void ClearPassword()
         {
