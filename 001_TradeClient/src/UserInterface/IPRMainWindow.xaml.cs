@@ -274,7 +274,8 @@ namespace TradeClient.UserInterface
             rightGrid.Children.Clear();
             Frame f = new Frame();
             f.NavigationUIVisibility = NavigationUIVisibility.Hidden;
-            f.Navigate(new OnlineBuyWarePage());
+            this.LeftMenuWindow = new OnlineBuyWarePage();
+            f.Navigate(this.LeftMenuWindow);
             rightGrid.Children.Add(f);
         }
 
@@ -440,6 +441,8 @@ namespace TradeClient.UserInterface
                 ft.NavigationUIVisibility = NavigationUIVisibility.Hidden;
                 ft.Navigate(new IPRLockSystemPage(false));
                 tradeGrid.Children.Add(ft);
+                // The lock page shows in the trade row, which stays closed (height 0) until opened.
+                tradeRowDefinition.Height = new GridLength(IPRConfig.TRADER_GRID_HEIGHT);
             };
 
             ChartBtn.Click += (A_1, A_2) =>//账户图
@@ -514,11 +517,11 @@ namespace TradeClient.UserInterface
 			// Startup chain: user info, then supported banks, then announcements. Each step moves
 			// on whether it succeeds or fails, so a failure early on cannot block the later
 			// requests.
-			PELVONORHttpManager.OnSuccessEventHandle sbSuccHander = delegate(string a, byte[] b)
+			sbSuccHander = delegate(string a, byte[] b)
 			{
 				SelectPublishMsg(null, null);
 			};
-			PELVONORHttpManager.OnFailedEventHandle sbFailHander = delegate(string a)
+			sbFailHander = delegate(string a)
 			{
 				SelectPublishMsg(null, null);
 			};
