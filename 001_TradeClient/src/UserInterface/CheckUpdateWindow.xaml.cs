@@ -75,12 +75,15 @@ namespace TradeClient.UserInterface
                 }
             };
 
+            // A failed request reaches HandlerServerErrorException through this until the version answer comes.
+            AppDataCenter.SharedInstance.CheckUpdateWindow = this;
             //异步多线程 请求服务端
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += new DoWorkEventHandler(worker_DoWork);
             worker.RunWorkerCompleted += (A_1, A_2) =>
             {
-                new IPRLoginWindow().Show();
+                // The same login window as the server-error path opens, whichever comes first.
+                Utils.IPRUtil.ShowWindow<IPRLoginWindow>(ref loginWindow, IPRLoginWindowClassName, null);
                 this.Close();
             };
             //启动线程之前设置报告进度属性才会起作用
