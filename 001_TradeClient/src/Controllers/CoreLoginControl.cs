@@ -266,7 +266,7 @@ namespace TradeClient.Controllers
                 {
                     DRAROVEXHelper.RunOnUIThread(() =>
                     {
-                        IPRApp.SharedInstance.ShowAlert("当前服务器繁忙,没有可以连接的行情服务器！");
+                        IPRApp.SharedInstance.ShowAlertNoMainWindow("当前服务器繁忙,没有可以连接的行情服务器！");
 
                     });
                 }
@@ -282,7 +282,7 @@ namespace TradeClient.Controllers
                         loginWindow.busyCtrl.IsBusy = false;
                         loginWindow = null;
                     }
-                    IPRApp.SharedInstance.ShowAlert(errMsg);
+                    IPRApp.SharedInstance.ShowAlertNoMainWindow(errMsg);
                 });
             }
         }

@@ -120,6 +120,8 @@ namespace TradeClient.UserInterface
         {
             _username = username.Text.Trim();
             _password = password.Password.Trim();
+            // A quote-only attempt before this one must not make this login quote-only.
+            this.IsQuotLogin = false;
 
             
             if (string.IsNullOrEmpty(_username.Trim()))
@@ -191,7 +193,7 @@ namespace TradeClient.UserInterface
                     if (AppDataCenter.SharedInstance.TSServiceInfoList == null ||
                         AppDataCenter.SharedInstance.TSServiceInfoList.Count <= 0)
                     {
-                        IPRApp.SharedInstance.ShowAlert("系统繁忙,请稍后再试...");
+                        IPRApp.SharedInstance.ShowAlertNoMainWindow("系统繁忙,请稍后再试...");
                         return;
                     }
                         
@@ -345,7 +347,7 @@ namespace TradeClient.UserInterface
             if (AppDataCenter.SharedInstance.QSServiceInfoList == null ||
                 AppDataCenter.SharedInstance.QSServiceInfoList.Count <= 0)
             {
-                IPRApp.SharedInstance.ShowAlert("没有可以连接的行情服务器");
+                IPRApp.SharedInstance.ShowAlertNoMainWindow("没有可以连接的行情服务器");
                 return;
             }
             IPRUtil.SetServiceConfig(2, true);

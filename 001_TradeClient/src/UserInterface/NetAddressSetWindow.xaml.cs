@@ -270,7 +270,7 @@ namespace TradeClient.UserInterface
             // then closes the window. With no row chosen it shows an alert.
             if (currentSelected == null)
             {
-                IPRApp.SharedInstance.ShowAlert("请先选择站点");
+                IPRApp.SharedInstance.ShowAlertNoMainWindow("请先选择站点");
                 return;
             }
             IPRConfig.SOCKET_SERVER_TRADE_URL = currentSelected.Host;
