@@ -51,7 +51,8 @@ namespace TradeClient.Utils
 
         /// <summary>
         /// Shows the overlay with text; if no reply clears it within IPRConfig.TIMEOUT seconds, the
-        /// overlay goes and the time-out message is shown.
+        /// overlay goes and the time-out message is shown. A reply clears it by HandlerResultWaitLoading
+        /// or, as the login's socket answers do, by setting IsBusy false.
         /// </summary>
         public static void RequestWaitLoading(BusyIndicator busy, string text)
         {
@@ -59,7 +60,7 @@ namespace TradeClient.Utils
             busy.IsBusy = true;
             TimeOutBgWorker.GetInstance.StartTimoutTimer((sender, e) =>
             {
-                if (!e.Cancelled)
+                if (!e.Cancelled && busy.IsBusy)
                 {
                     busy.IsBusy = false;
                     MessageBox.Show(IPRConfig.TIMEOUTMESSAGE);
