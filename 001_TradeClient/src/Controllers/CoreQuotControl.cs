@@ -47,7 +47,6 @@ namespace TradeClient.Controllers
 
 
         TradeClient.UserInterface.IPRMainWindow wareQuotWindow;
-        TradeClient.NetWork.IPRRequstManager quotManager = IPRRequstManager.SharedQuotRequestManager;
         /// <summary>
         /// If the websocket is running, the subscription goes through it and the listed ware ids
         /// are not used.
@@ -61,7 +60,8 @@ namespace TradeClient.Controllers
                 return;
             }
 
-            quotManager.QuotWareRecord(listString.ToArray(), NetWork.IPRCommunication.QC_WARE_QUOT_REQ.QC_QUOT_REQ_TYPE.WARE_SUBSCRIBE);
+            // The manager of the current login: a new login replaces it (SetIPRequestManagerNull).
+            IPRRequstManager.SharedQuotRequestManager.QuotWareRecord(listString.ToArray(), NetWork.IPRCommunication.QC_WARE_QUOT_REQ.QC_QUOT_REQ_TYPE.WARE_SUBSCRIBE);
         }
 
         /// <summary>
