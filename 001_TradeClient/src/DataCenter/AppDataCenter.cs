@@ -250,8 +250,9 @@ namespace TradeClient.DataCenter
 						}
 						WareQuotModel wareQuotModel = new WareQuotModel(coreWareModel);
 						WareQuotModel wareQuotByWareId = GetWareQuotByWareId(m_nMarket);
+						// Both quantities in lots: WareQuotModel has divided the pushed volume by the lot.
 						if (wareQuotByWareId != null &&
-								coreWareModel.M_nContQty >
+								wareQuotModel.m_nContQty >
 								wareQuotByWareId
 									.m_nContQty)
 						{
@@ -263,11 +264,11 @@ namespace TradeClient.DataCenter
 								QC_WARE_TICK_ANSW.WareTick item2 = default(QC_WARE_TICK_ANSW
 									.WareTick);
 								item2.m_nCount = 1u;
-								if (coreWareModel.M_nContQty >
+								if (wareQuotModel.m_nContQty >
 								    wareQuotByWareId.m_nContQty)
 								{
 									item2.m_nQuantity =
-										(uint)(coreWareModel.M_nContQty -
+										(uint)(wareQuotModel.m_nContQty -
 										       wareQuotByWareId
 											       .m_nContQty);
 								}
@@ -372,8 +373,9 @@ namespace TradeClient.DataCenter
 				WareQuotModel wareQuotByWareId = GetWareQuotByWareId(text);
 				// A rise in cumulative traded quantity since the stored quote means new trades
 				// happened; the difference becomes one synthetic tick. For example, a stored count
-				// of 1200 and a pushed count of 1250 add a tick of 50.
-				if (wareQuotByWareId != null && wareQuot.m_nContQty > wareQuotByWareId.m_nContQty)
+				// of 1200 and a pushed count of 1250 add a tick of 50. Both counts are in lots, as
+				// WareQuotModel holds them; the raw pushed volume is not.
+				if (wareQuotByWareId != null && wareQuotModel.m_nContQty > wareQuotByWareId.m_nContQty)
 				{
 					WareTickListModel wareTickListModel = GetWareTickListOfWare(text);
 					if (wareTickListModel != null)
@@ -381,10 +383,10 @@ namespace TradeClient.DataCenter
 						QC_WARE_TICK_ANSW.WareTick item = default(QC_WARE_TICK_ANSW
 							.WareTick);
 						item.m_nCount = 1u;
-						if (wareQuot.m_nContQty >
+						if (wareQuotModel.m_nContQty >
 						    wareQuotByWareId.m_nContQty)
 						{
-							item.m_nQuantity = (uint)(wareQuot
+							item.m_nQuantity = (uint)(wareQuotModel
 								.m_nContQty -
 							                          wareQuotByWareId
 								                          .m_nContQty);
