@@ -508,10 +508,10 @@ namespace TradeClient.DataCenter
 			{
 				warelist = txt.JsonToObject<warelist>(typeof(warelist));
 				// The rep field must split on '_' into exactly four parts: part 2 is the ware id
-				// looked up in WaresDic, and part 3 is the period. Any other shape skips the
-				// append but still triggers a redraw, with a null id.
+				// looked up in WaresDic, and part 3 is the period. Any other shape, or an id not in
+				// WaresDic, skips the append but still triggers a redraw, with a null id.
 				string[] array = warelist.rep.Split('_');
-				if (array.Length == 4)
+				if (array.Length == 4 && SharedInstance.WaresDic.ContainsKey(array[2]))
 				{
 					text = IPRUtil.StringFromCharArray(SharedInstance.WaresDic[array[2]]
 						.m_cWare);
