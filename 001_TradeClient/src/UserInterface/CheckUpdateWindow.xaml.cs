@@ -272,6 +272,8 @@ namespace TradeClient.UserInterface
                                     AppDataCenter.SharedInstance.TSServiceInfoList.Add(item);
                                 }
                             }
+                            // The sites the address window (线路设置) lists.
+                            AppDataCenter.SharedInstance.FontServiceInfoList = ServiceInfo.SitesOf(serviceInfoList);
                         }
                     }
                 }

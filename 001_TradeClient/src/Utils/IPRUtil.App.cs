@@ -162,23 +162,21 @@ namespace TradeClient.Utils
         /// <summary>
         /// Points the program at the next server not yet used from the lists the start-up fills:
         /// type 1 the trade server, 2 the quote server, any other the HTTP gateway. reset starts
-        /// the list over; false means no server is left.
+        /// the list over, from the configured server (the site chosen under 线路设置) when it is
+        /// listed; false means no server is left.
         /// </summary>
         public static bool SetServiceConfig(uint type = 0, bool reset = false)
         {
             if (type == 1 || type == 2)
             {
                 List<ServiceInfo2> list = type == 1 ? AppDataCenter.SharedInstance.TSServiceInfoList : AppDataCenter.SharedInstance.QSServiceInfoList;
-                if (reset)
-                {
-                    list.ForEach(s => s.IsUsed = false);
-                }
-                ServiceInfo2 server = list.Find(s => !s.IsUsed);
+                ServiceInfo2 server = type == 1
+                    ? ServiceInfo2.Next(list, reset, IPRConfig.SOCKET_SERVER_TRADE_URL, IPRConfig.SOCKET_PORT_TRADE)
+                    : ServiceInfo2.Next(list, reset, IPRConfig.SOCKET_SERVER_QUOT_URL, IPRConfig.SOCKET_PORT_QUOT);
                 if (server == null)
                 {
                     return false;
                 }
-                server.IsUsed = true;
                 if (type == 1)
                 {
                     IPRConfig.SOCKET_SERVER_TRADE_URL = server.Host;
