@@ -1,12 +1,16 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using TradeClient.UserInterface;
 using TradeClient.Utils;
 using Xunit;
 
 namespace TradeClient.Tests
 {
-    // The server address job (线路设置) from the server list of the start.
+    // The server address job (线路设置) from the server list of the start, and the main window's
+    // period buttons.
     public class StartAndChartTests
     {
         // The answer to message 223 as CheckUpdateWindow reads it: two hosts, each with a trade
@@ -32,6 +36,23 @@ namespace TradeClient.Tests
             Assert.Null(ServiceInfo2.Next(trade, false, sites[1].Host, int.Parse(sites[1].TradePort)));
             // Settings naming no listed server start from the first.
             Assert.Equal("9988", ServiceInfo2.Next(trade, true, "localhost", 1).Port);
+        }
+
+        // The period a button sends to the quote server and files its bars under is the code the
+        // chart's toolbar, the bar store and QC_WARE_TREND_REQ use: minutes, 1500 day, 1600 week,
+        // 1700 month.
+        [Fact]
+        public void ThePeriodButtonsSendTheChartsPeriodCodes()
+        {
+            Dictionary<string, int> tags = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Linked", "IPRMainWindow.xaml"))
+                .Descendants().Where(e => e.Name.LocalName == "TimeSpanButton" && e.Attribute("Tag") != null)
+                .ToDictionary(e => (string)e.Attribute("Content"), e => int.Parse((string)e.Attribute("Tag")));
+            var periods = new Dictionary<string, int>
+            {
+                { "1分钟", 1 }, { "5分钟", 5 }, { "15分钟", 15 }, { "30分钟", 30 }, { "1小时", 60 },
+                { "2小时", 120 }, { "4小时", 240 }, { "日K", 1500 }, { "周K", 1600 }, { "月K", 1700 }
+            };
+            Assert.Equal(periods.OrderBy(p => p.Key), tags.OrderBy(p => p.Key));
         }
     }
 }

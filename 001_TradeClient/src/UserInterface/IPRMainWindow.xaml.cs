@@ -561,9 +561,9 @@ namespace TradeClient.UserInterface
                 }
                 object ajson = button.Tag;
                 button.IsSelected = true;
-                // Buttons whose Tag parses as an int, such as "80" or "60", pass that period
-                // straight to the K-line page. Buttons without a Tag are handled by name below. A
-                // Tag that fails to parse is silently ignored.
+                // Buttons whose Tag parses as an int pass that period straight to the K-line page,
+                // in the chart toolbar's codes (minutes; 1500 day, 1600 week, 1700 month). Buttons
+                // without a Tag are handled by name below. A Tag that fails to parse is ignored.
                 if (ajson != null)
                 {
                     //能直接转换为时间跨度的居多数都走此逻辑
@@ -655,7 +655,7 @@ namespace TradeClient.UserInterface
                 {
                     if (AppDataCenter.SharedInstance.KLineCtrl == null)
                     {
-                        // The period is narrowed to Int16. The Tag values used here (60 to 88) fit
+                        // The period is narrowed to Int16. The Tag values used here (1 to 1700) fit
                         // that type.
                         AppDataCenter.SharedInstance.KLineCtrl = new IPRQuotKLinePage(wareQuotListControl.WareQuotDataGrid.SelectedItem as CoreWareModel, (Int16)timeSpan)
                         {
