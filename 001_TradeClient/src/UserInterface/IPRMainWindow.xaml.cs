@@ -1028,23 +1028,30 @@ namespace TradeClient.UserInterface
             IntPtr hwnd = new WindowInteropHelper(this).Handle;
             // Registers system-wide hotkeys against this window's handle. It has to run in
             // OnSourceInitialized, because the HWND does not exist before this point. Only these
-            // six ids are registered here.
-            RegisterHotKey(hwnd, ENTER_HOTKEYID, 1, 114);
-            RegisterHotKey(hwnd, UP_HOTKEYID, 1, 114);
-            RegisterHotKey(hwnd, DOWN_HOTKEYID, 1, 114);
-            RegisterHotKey(hwnd, ESC_HOTKEYID, 1, 114);
-            RegisterHotKey(hwnd, F5_HOTKEYID, 1, 114);
-            RegisterHotKey(hwnd, F10_HOTKEYID, 1, 114);
+            // six ids are registered here, each id being the virtual key of its own key, with no
+            // modifier; the other ids arrive as the window's WM_KEYDOWN, whose wParam is the key.
+            RegisterHotKey(hwnd, ENTER_HOTKEYID, 0, ENTER_HOTKEYID);
+            RegisterHotKey(hwnd, UP_HOTKEYID, 0, UP_HOTKEYID);
+            RegisterHotKey(hwnd, DOWN_HOTKEYID, 0, DOWN_HOTKEYID);
+            RegisterHotKey(hwnd, ESC_HOTKEYID, 0, ESC_HOTKEYID);
+            RegisterHotKey(hwnd, F5_HOTKEYID, 0, F5_HOTKEYID);
+            RegisterHotKey(hwnd, F10_HOTKEYID, 0, F10_HOTKEYID);
             (PresentationSource.FromVisual(this) as HwndSource).AddHook(WndProc);
         }
 
         /// <summary>
-        /// Window message hook. It compares wParam with the hotkey ids, and every branch returns
-        /// IntPtr.Zero without setting handle, so WPF still processes the message. All exceptions
-        /// are swallowed so that an error in one key action cannot take down the message loop.
+        /// Window message hook. For a hotkey (WM_HOTKEY 0x0312) or a key press (WM_KEYDOWN 0x0100)
+        /// it compares wParam with the hotkey ids; other messages carry other values there. Every
+        /// branch returns IntPtr.Zero without setting handle, so WPF still processes the message.
+        /// All exceptions are swallowed so that an error in one key action cannot take down the
+        /// message loop.
         /// </summary>
         private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handle)
         {
+            if (msg != 0x0312 && msg != 0x0100)
+            {
+                return IntPtr.Zero;
+            }
             // On 64-bit the hotkey id sits in the low 32 bits of wParam. The shift pair keeps only
             // those bits, sign-extended, so the comparisons with the int ids work the same on both
             // sizes.
