@@ -495,6 +495,8 @@ namespace TradeClient.UserInterface
 
 			// Opens on the quote list. e is null, so CurrentViewIndex keeps its value here.
 			TimeSpanButton_Click(this.QuotTimeSpanButton, null);
+			// The websocket opened at the splash, before this window could show its status.
+			UpdateRunStatus(WebSocketBase.GetInstanceManager.isRun() ? 1 : 2);
 
 
             CurrentTradeDateLabel.Content = IPRUtil.UInt32DateToYYYYMMDDFromUInt32((uint)AppDataCenter.SharedInstance.CurrentTradeDate);
