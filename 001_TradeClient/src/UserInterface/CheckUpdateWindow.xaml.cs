@@ -226,9 +226,10 @@ namespace TradeClient.UserInterface
                     {
                         throw new Exception("清杀已打开该客户端出错：" + ex.Message);
                     }
-                    this.Close();
+                    // Opened before this closes: closing the last window ends the program.
                     //启动自动更新窗口
                     new AutoUpdateWindow(updateUrl).Show();
+                    this.Close();
                 }
                 else
                 {

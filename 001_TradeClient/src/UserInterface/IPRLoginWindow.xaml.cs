@@ -326,9 +326,10 @@ namespace TradeClient.UserInterface
 
                         throw new Exception("清杀已打开该客户端出错：" + ex.Message);
                     }
-                    this.Close();
+                    // Opened before this closes: closing the last window ends the program.
                     AutoUpdateWindow aW = new AutoUpdateWindow(updateUrl);
                     aW.Show();
+                    this.Close();
                 }
                 else
                 {
