@@ -38,132 +38,6 @@ namespace TradeClient.UserInterface
         }
     }
 
-    /// <summary>
-    /// Server row in the address list. Status raises change notification so ping results refresh
-    /// the grid cell; the other properties do not.
-    /// </summary>
-    class ServiceInfo : NotifyProperty
-    {
-        string status;
-
-        public string Host
-        {
-            get;
-            set;
-        }
-        public string Port
-        {
-            get;
-            set;
-        }
-        public int Type
-        {
-            get;
-            set;
-        }
-        public string HostName
-        {
-            get;
-            set;
-        }
-        public bool IsUsed
-        {
-            get;
-            set;
-        }
-        public long ResponseTime
-        {
-            get;
-            set;
-        }
-        public bool IsValid
-        {
-            get;
-            set;
-        }
-        public string HTTPPort
-        {
-            get;
-            set;
-        }
-        public string TradePort
-        {
-            get;
-            set;
-        }
-        public string QuotPort
-        {
-            get;
-            set;
-        }
-        public string Status
-        {
-            get
-            {
-                return status;
-            }
-            set
-            {
-                status = value;
-                OnChangedProperties("Status");
-            }
-        }
-    }
-
-    /// <summary>
-    /// Data-contract form of a server entry. IsUsed has no DataMember attribute, so it is not
-    /// serialised with the others.
-    /// </summary>
-    [Serializable]
-    [DataContract]
-    class ServiceInfo2
-    {
-        [DataMember]
-        public int Id
-        {
-            get;
-            set;
-        }
-        [DataMember]
-        public string Host
-        {
-            get;
-            set;
-        }
-        [DataMember]
-        public string Port
-        {
-            get;
-            set;
-        }
-        [DataMember]
-        public int Type
-        {
-            get;
-            set;
-        }
-        [DataMember]
-        public int Nettype
-        {
-            get;
-            set;
-        }
-        [DataMember]
-        public string Ndate
-        {
-            get;
-            set;
-        }
-        /// <summary>
-        /// true:正在使用中,不用配置
-        /// false:初始状态[不管有没有配置]
-        /// </summary>
-        public bool IsUsed
-        {
-            get;
-            set;
-        }
-    }
     public partial class NetAddressSetWindow : Window
     {
         List<ServiceInfo> serviceList;
@@ -270,7 +144,7 @@ namespace TradeClient.UserInterface
             // then closes the window. With no row chosen it shows an alert.
             if (currentSelected == null)
             {
-                IPRApp.SharedInstance.ShowAlert("请先选择站点");
+                IPRApp.SharedInstance.ShowAlertNoMainWindow("请先选择站点");
                 return;
             }
             IPRConfig.SOCKET_SERVER_TRADE_URL = currentSelected.Host;
