@@ -854,9 +854,10 @@ namespace TradeClient.UserInterface.InOutManager
                 }
             };
 
+            // Failures are raised on the network thread.
             PELVONORHttpManager.getHttpManager().OnFailed += (ioErrorMsg) =>
             {
-                DALNOMEXMainWindow.SharedInstance.busyCtrl.IsBusy = false;
+                DALNOMEXUtil.DoActionInUIThread(() => DALNOMEXMainWindow.SharedInstance.busyCtrl.IsBusy = false);
             };
         }
 
