@@ -935,23 +935,8 @@ namespace TradeClient.UserInterface.InOutManager
             this.Out_bank2.Focus();
 
 
-            JsonData jdRequestData = new JsonData();
-            jdRequestData["In_or_out"] = 1;    //先查看可否出金，再决定
-            // The amount is in thousandths. The cast drops any fraction left after multiplying, so
-            // 1.23 becomes 1230.
-            jdRequestData["Amount"] = (long)(Double.Parse(col_req_out_money) * 1000);
-            jdRequestData["Trader"] = AppDataCenter.SharedInstance.TraderId;
-            jdRequestData["Apply_from"] = 0;
-            jdRequestData["Nickpwd"] = PELVONORCipher.INBAES.EncryptToBase64String(EncryptUtils.ToMD5Encrypt16(nickPassword));
-            jdRequestData["Account_name"] = AppDataCenter.SharedInstance.userInfo.Account_name;
-            // The account name and number come from the stored user info, not from the combos.
-            jdRequestData["Account_no"] = AppDataCenter.SharedInstance.userInfo.Bank_no;
-            jdRequestData["Bank_name"] = Out_bank2.SelectedValue.ToString();
-            jdRequestData["Pay_type"] = int.Parse(Out_Pay_type.SelectedValue.ToString());
-
-            #region 增加终端标识
-            jdRequestData["Terminal"] = "PC";
-            #endregion
+            JsonData jdRequestData = OutMoneyRequest(col_req_out_money, AppDataCenter.SharedInstance.TraderId, nickPassword,
+                AppDataCenter.SharedInstance.userInfo, Out_bank2.SelectedValue, Out_Pay_type.SelectedValue);
 
             String request = jdRequestData.ToJson();
             byte[] bufferArray = DALNOMEXUtil.BuildBodyAndAddPrefixWithDataAndType(Encoding.UTF8.GetBytes(request), 137, "TC");

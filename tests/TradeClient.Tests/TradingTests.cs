@@ -1,0 +1,31 @@
+using LitJson;
+using PELVONORCipher;
+using TradeClient.Model;
+using TradeClient.UserInterface.InOutManager;
+using TradeClient.Utils;
+using Xunit;
+
+namespace TradeClient.Tests
+{
+    /// <summary>Orders, queries and money: the requests the trading pages build, as the servers read them.</summary>
+    public class TradingTests
+    {
+        [Fact]
+        public void AWithdrawalAsksForTheAmountInThousandthsWithTheCombosValues()
+        {
+            UserInfo user = new UserInfo { Account_name = "张三", Bank_no = "6222020000000001" };
+
+            // 2.01 * 1000 is 2009.9999… as a double: the amount must still be 2010.
+            JsonData body = DALNOMEXInOutMoneyPage.OutMoneyRequest("2.01", 880001, "123456", user, "ICBC", 3);
+
+            Assert.Equal(2010L, (long)body["Amount"]);
+            Assert.Equal(1, (int)body["In_or_out"]);
+            Assert.Equal(880001L, (long)body["Trader"]);
+            Assert.Equal("6222020000000001", (string)body["Account_no"]);
+            Assert.Equal("ICBC", (string)body["Bank_name"]);
+            Assert.Equal(3, (int)body["Pay_type"]);
+            Assert.Equal("PC", (string)body["Terminal"]);
+            Assert.Equal(INBAES.EncryptToBase64String(EncryptUtils.ToMD5Encrypt16("123456")), (string)body["Nickpwd"]);
+        }
+    }
+}
