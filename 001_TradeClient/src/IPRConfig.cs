@@ -22,7 +22,7 @@ namespace TradeClient
         private static string APP_DATA_FLODER = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
         public static string PRE_ORDER_LOCAL_FLODER = APP_DATA_FLODER + @"\OrderXml\";
 
-        public static string PRE_ORDER_LOCAL_PATH_END = "\\" + DateTime.Now.ToString("yyyyMMdd") + ".xml";
+        public static string PRE_ORDER_LOCAL_PATH_END { get { return "\\" + DateTime.Now.ToString("yyyyMMdd") + ".xml"; } }
 
         /// <summary>
         /// 超时时间

@@ -1,3 +1,4 @@
+using System;
 using LitJson;
 using PELVONORCipher;
 using TradeClient.Model;
@@ -26,6 +27,16 @@ namespace TradeClient.Tests
             Assert.Equal(3, (int)body["Pay_type"]);
             Assert.Equal("PC", (string)body["Terminal"]);
             Assert.Equal(INBAES.EncryptToBase64String(EncryptUtils.ToMD5Encrypt16("123456")), (string)body["Nickpwd"]);
+        }
+
+        [Fact]
+        public void PreOrdersGoToTheFileOfTheDayTheyAreSavedOn()
+        {
+            // A session that began on an earlier day: a path computed once at start-up still holds that day.
+            var once = typeof(IPRConfig).GetField("PRE_ORDER_LOCAL_PATH_END");
+            if (once != null) once.SetValue(null, "\\20000101.xml");
+
+            Assert.Equal("\\" + DateTime.Now.ToString("yyyyMMdd") + ".xml", IPRConfig.PRE_ORDER_LOCAL_PATH_END);
         }
     }
 }

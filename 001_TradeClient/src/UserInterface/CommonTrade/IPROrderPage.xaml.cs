@@ -104,9 +104,10 @@ namespace TradeClient.UserInterface.CommonTrade
         #endregion
 
         /// <summary>
-        /// The file path is fixed at construction from the trader id current at that moment.
+        /// The file of the trader logged in, for the day it is read or written on, as the order
+        /// control saves pre-orders.
         /// </summary>
-        private string PRE_ORDER_LOCAL_PATH = IPRConfig.PRE_ORDER_LOCAL_FLODER + AppDataCenter.SharedInstance.TraderId + IPRConfig.PRE_ORDER_LOCAL_PATH_END;
+        private string PRE_ORDER_LOCAL_PATH { get { return IPRConfig.PRE_ORDER_LOCAL_FLODER + AppDataCenter.SharedInstance.TraderId + IPRConfig.PRE_ORDER_LOCAL_PATH_END; } }
         private List<PreOrder> preOrderList = new List<PreOrder>();
         private List<PreOrder> tempPreList = new List<PreOrder>();
         private XmlDocument doc;
