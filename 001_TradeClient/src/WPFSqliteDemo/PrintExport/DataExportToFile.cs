@@ -96,7 +96,7 @@ namespace WPFSqliteDemo.PrintExport
                 saveDialog.Filter = filter;
                 saveDialog.FilterIndex = 1;
                 saveDialog.RestoreDirectory = true;
-                saveDialog.FileName = fileName + DateTime.Now.ToString("yyyyMMddhhmmss");
+                saveDialog.FileName = fileName + DateTime.Now.ToString("yyyyMMddHHmmss");
                 if (saveDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     fileUrl = saveDialog.FileName;
