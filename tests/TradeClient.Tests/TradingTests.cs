@@ -2,6 +2,8 @@ using System;
 using LitJson;
 using PELVONORCipher;
 using TradeClient.Model;
+using TradeClient.NetWork.IPRCommunication;
+using TradeClient.UserInterface.CommonTrade;
 using TradeClient.UserInterface.InOutManager;
 using TradeClient.Utils;
 using Xunit;
@@ -11,6 +13,22 @@ namespace TradeClient.Tests
     /// <summary>Orders, queries and money: the requests the trading pages build, as the servers read them.</summary>
     public class TradingTests
     {
+        [Fact]
+        public void AnOrderTakesSideTypePriceAndLotsFromTheForm()
+        {
+            TC_ORDER_REQ order = new TC_ORDER_REQ();
+
+            IPROrderControl.SetOrderValues(ref order, IPROrderControl.DoOrderType.EntrustBuy, 880001, "600001", "12.34", "3");
+
+            Assert.Equal(('B', (short)0, 12340u, 3L), (order.m_cBuyOrSal, order.m_nOrderType, order.m_nPrice, order.m_nQuotity));
+            Assert.Equal(("600001", 'A', 880001L), (IPRUtil.StringFromCharArray(order.m_cWare), order.m_cOpenOrFlat, order.m_nTraderID));
+
+            // A market sale goes at the first bid the quote shows.
+            IPROrderControl.SetOrderValues(ref order, IPROrderControl.DoOrderType.MarketSale, 880001, "600001", "12.30", "2");
+
+            Assert.Equal(('S', (short)1, 12300u, 2L), (order.m_cBuyOrSal, order.m_nOrderType, order.m_nPrice, order.m_nQuotity));
+        }
+
         [Fact]
         public void AWithdrawalAsksForTheAmountInThousandthsWithTheCombosValues()
         {

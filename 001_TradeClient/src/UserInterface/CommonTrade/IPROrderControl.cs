@@ -25,18 +25,6 @@ namespace TradeClient.UserInterface.CommonTrade
     /// </summary>
     public partial class IPROrderControl: UserControl,INotifyPropertyChanged
     {
-        /// <summary>
-        /// 下单类型枚举
-        /// </summary>
-        public enum DoOrderType
-        {
-            EntrustBuy=1,//委托买入
-            EntrustSale=2,//委托卖出
-            MarketBuy=3,//市价买入
-            MarketSale=4,//市价卖出
-            PreOrder=5,
-        }
-
         //属性修改通知
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -845,46 +833,30 @@ namespace TradeClient.UserInterface.CommonTrade
                 return false;
             }
 
-            prepareOrder.m_nTraderID = AppDataCenter.SharedInstance.TraderId;
-            // The ware id goes into a fixed 12-character field of the request.
-            prepareOrder.m_cWare = IPRUtil.CopyToCharArray(CurrentWare.M_cWare, 0, 12);
-            prepareOrder.m_cOpenOrFlat = 'A';//默认先开仓
+            string price = null;
+            string quantity = null;
             switch (this._currentType)
             {
                 case DoOrderType.EntrustBuy:
-                    prepareOrder.m_nPrice = IPRUtil.GetPriceFormValue(entrust_buy_warePrice.Text);
-                    prepareOrder.m_cBuyOrSal = 'B';
-                    // Order type 0 is used for limit orders and pre-orders, 1 for market orders.
-                    prepareOrder.m_nOrderType = 0;
-                    prepareOrder.m_nQuotity = IPRUtil.GetAmountFormValue(entrust_buy_textBoxOrderNum.Text);
+                    price = entrust_buy_warePrice.Text;
+                    quantity = entrust_buy_textBoxOrderNum.Text;
                     break;
                 case DoOrderType.EntrustSale:
-                    prepareOrder.m_nPrice = IPRUtil.GetPriceFormValue(entrust_sale_warePrice.Text);
-                    prepareOrder.m_cBuyOrSal = 'S';
-                    prepareOrder.m_nOrderType = 0;
-                    prepareOrder.m_nQuotity = IPRUtil.GetAmountFormValue(entrust_sale_textBoxOrderNum.Text);
+                    price = entrust_sale_warePrice.Text;
+                    quantity = entrust_sale_textBoxOrderNum.Text;
                     break;
                 case DoOrderType.MarketBuy:
                     // A market buy is priced at the first offer price and a market sale at the
                     // first bid price.
-                    prepareOrder.m_nPrice = IPRUtil.GetPriceFormValue(CurrentWare.M_nOfferPrice1);
-                    prepareOrder.m_cBuyOrSal = 'B';
-                    prepareOrder.m_nOrderType = 1;
-                    prepareOrder.m_nQuotity = IPRUtil.GetAmountFormValue(market_buy_textBoxOrderNum.Text);
+                    price = CurrentWare.M_nOfferPrice1;
+                    quantity = market_buy_textBoxOrderNum.Text;
                     break;
                 case DoOrderType.MarketSale:
-                    prepareOrder.m_nPrice = IPRUtil.GetPriceFormValue(CurrentWare.M_nBidPrice1);
-                    prepareOrder.m_cBuyOrSal = 'S';
-                    prepareOrder.m_nOrderType = 1;
-                    prepareOrder.m_nQuotity = IPRUtil.GetAmountFormValue(market_sale_textBoxOrderNum.Text);
-                    break;
-                case DoOrderType.PreOrder:
-                    // Only the order type is set for pre-orders. Price, side and quantity are
-                    // filled in by PreOrderBuyButtonClick or PreOrderSaleButtonClick after this
-                    // returns true.
-                    prepareOrder.m_nOrderType = 0;
+                    price = CurrentWare.M_nBidPrice1;
+                    quantity = market_sale_textBoxOrderNum.Text;
                     break;
             }
+            SetOrderValues(ref prepareOrder, this._currentType, AppDataCenter.SharedInstance.TraderId, CurrentWare.M_cWare, price, quantity);
             return true;
         }
 
