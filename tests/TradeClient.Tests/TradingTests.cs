@@ -30,6 +30,15 @@ namespace TradeClient.Tests
         }
 
         [Fact]
+        public void TheAccountReportAsksForItsDatesAsYyyyMMddNumbers()
+        {
+            ChartCondition condition = new ChartCondition { Deal_num = 880001, BeginTime = "2024-01-05", EndTime = "2024-02-29" };
+
+            Assert.Equal((20240105u, 20240229u), (condition.Begin, condition.End));
+            Assert.Equal(0u, new ChartCondition().Begin);
+        }
+
+        [Fact]
         public void AWithdrawalAsksForTheAmountInThousandthsWithTheCombosValues()
         {
             UserInfo user = new UserInfo { Account_name = "张三", Bank_no = "6222020000000001" };
