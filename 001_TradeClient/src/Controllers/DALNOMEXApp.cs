@@ -86,7 +86,13 @@ namespace TradeClient.Controllers
             data.m_Summary = str;
             data.m_nMsgType = flat.m_nMsgType;
 
-            this.ShowSystemPublish(data);
+            // A pushed message carries its text, not the id of a page: SystemMsgBox shows the text,
+            // where SysMsgWindow would open the page of id 0.
+            if (IsSystemPublishHiddenToday())
+            {
+                return;
+            }
+            new TalreNor.Views.SystemMsgBox { Owner = this.OwnerWindow }.ShowMsg(data);
         }
 
         /// <summary>

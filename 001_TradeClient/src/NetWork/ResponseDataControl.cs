@@ -45,7 +45,10 @@ namespace TradeClient.NetWork
         {
             if (this.httpManager == null)
             {
-                this.httpManager = HttpManager.getHttpManager();
+                // A manager of its own: HttpManager aborts the request in flight when the next one starts,
+                // so sharing the controllers' getHttpManager() made the start page's query and the main
+                // window's user-info, bank and announcement chain cancel each other at login.
+                this.httpManager = new HttpManager();
             }
         }
 
