@@ -139,9 +139,9 @@ namespace TradeClient.UserInterface.ModifyInfo
         }
        
         /// <summary>
-        /// The combobox holds at most one item, the supported bank whose trimmed name (its Text;
-        /// the Value is the bank code) equals the trimmed Bank_name. When nothing matches, it is
-        /// left empty, and ModifyInfo_button_Click then refuses to submit.
+        /// The combobox holds at most one item, the supported bank whose trimmed Value equals the
+        /// trimmed Bank_name. When nothing matches, it is left empty, and ModifyInfo_button_Click
+        /// then refuses to submit.
         /// </summary>
         private void UpdateWithUserInfo()
         {
@@ -156,7 +156,7 @@ namespace TradeClient.UserInterface.ModifyInfo
                     {
                         // The match is exact and case-sensitive. Only surrounding whitespace is
                         // ignored.
-                        if (itemBank.Text.Trim().Equals(modelInfo.Bank_name.Trim()))
+                        if (itemBank.Value.ToString().Trim().Equals(modelInfo.Bank_name.Trim()))
                         {
                             bankItem = itemBank;
                             break;
