@@ -1,6 +1,7 @@
 // Stand-in (stubs/TradeServer): the trade server and the quote server over TCP, in the program's own
 // packets (IPRCommunication, linked). A packet is cut by the total length in its HEAD; an answer
-// carries the type of its request. Nothing is answered on a connection before its login.
+// carries the type of its request. Nothing but a simulated registration (0x30) is answered on a
+// connection before its login.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,6 +11,7 @@ using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
+using PELVONORCipher;
 using TradeClient.NetWork.IPRCommunication;
 using TradeClient.Utils;
 
@@ -155,6 +157,21 @@ namespace TradeServer
                     // The system message the trade server pushes (0x13): its text follows; type 1 is read as UTF-8.
                     c.Send(Packet(0x13, new OM_MESSAGE_REQ { m_nMsgType = 1 }, tail: Encoding.UTF8.GetBytes(Store.Data.PushMessage)));
                 }
+                return;
+            }
+            if (type == 0x30)
+            {
+                // A simulated account: the next trader id, user sim<id> and a drawn six-digit password, sent AES-encrypted.
+                long id = Store.Data.Accounts.Max(x => x.TraderId) + 1;
+                string password = Random.Shared.Next(1000000).ToString("D6");
+                Account sim = new Account { User = "sim" + id, TraderId = id, FirstLogin = true, FirstInout = true, PasswordMd5 = EncryptUtils.ToMD5Encrypt16(password) };
+                sim.Info["Traderid"] = id;
+                sim.Info["Nickname"] = sim.User;
+                Store.Data.Accounts.Add(sim);
+                c.Send(Packet(type, new OM_SIMULATE_REGISTER_ANSW
+                {
+                    m_nTrader = (uint)id, m_cUser = IPRUtil.CopyToByteArray(sim.User, 20), m_cPassword = INBAES.EncryptWithString(password)
+                }));
                 return;
             }
             Account a = c.Account;

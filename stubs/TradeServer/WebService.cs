@@ -29,6 +29,8 @@ namespace TradeServer
         private static readonly JsonSerializerOptions JsonOut = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
         private readonly HttpListener listener = new HttpListener();
         private readonly List<WebSocket> quoteSockets = new List<WebSocket>();
+        /// <summary>The last verification code given out for each phone (252); there is no SMS, the answer shows it.</summary>
+        private static readonly Dictionary<string, string> phoneCodes = new Dictionary<string, string>();
 
         public void Start(params int[] ports)
         {
@@ -239,23 +241,50 @@ namespace TradeServer
                     return Store.FindUser(Text(request, "Nickname")) == null ? Ok("该登录名可以使用") : Error("该登录名已被使用");
                 case 26:
                     {
-                        string name = Text(request, "Nickname");
-                        if (name == "" || Store.FindUser(name) != null)
+                        string name = Text(request, "Nickname"), code = Text(request, "Reg_verify_code"), sent;
+                        // A simulated registration names the account the trade server just made (0x30): its id and user.
+                        bool simulated = a != null && a.User == name;
+                        if (name == "" || (!simulated && Store.FindUser(name) != null))
                         {
                             return Error("该登录名已被使用");
                         }
-                        // The registration sends its passwords as AES-Base64 of the plain text.
-                        Account added = new Account
+                        if (code != "" && (!phoneCodes.TryGetValue(Text(request, "Phone"), out sent) || sent != code))
                         {
-                            User = name, TraderId = Store.Data.Accounts.Max(x => x.TraderId) + 1, FirstLogin = true, FirstInout = true,
-                            PasswordMd5 = EncryptUtils.ToMD5Encrypt16(Decrypted(Text(request, "Nickpwd"))),
-                            FundPasswordMd5 = EncryptUtils.ToMD5Encrypt16(Decrypted(Text(request, "Fundpasswd"))), Info = request.AsObject().DeepClone().AsObject()
+                            return Error("验证码错误");
+                        }
+                        Account added = simulated ? a : new Account
+                        {
+                            User = name, TraderId = Store.Data.Accounts.Max(x => x.TraderId) + 1, FirstLogin = true, FirstInout = true
                         };
+                        // The registration sends its passwords as AES-Base64 of the plain text.
+                        added.PasswordMd5 = EncryptUtils.ToMD5Encrypt16(Decrypted(Text(request, "Nickpwd")));
+                        added.FundPasswordMd5 = EncryptUtils.ToMD5Encrypt16(Decrypted(Text(request, "Fundpasswd")));
+                        added.Info = request.AsObject().DeepClone().AsObject();
                         added.Info.Remove("Nickpwd");
                         added.Info.Remove("Fundpasswd");
                         added.Info["Traderid"] = added.TraderId;
-                        Store.Data.Accounts.Add(added);
+                        if (!simulated)
+                        {
+                            Store.Data.Accounts.Add(added);
+                        }
                         return Ok("注册成功，交易账号 " + added.TraderId);
+                    }
+                case (byte)CusType.SendPhoneVerifyCode:
+                    {
+                        string phone = Text(request, "Phone");
+                        if (phone == "")
+                        {
+                            return Error("手机号不能为空");
+                        }
+                        // No SMS: the code is drawn here, remembered for the phone and shown in the answer.
+                        phoneCodes[phone] = Random.Shared.Next(1000000).ToString("D6");
+                        return Ok("验证码已发送至 " + phone + "（模拟服务器不发短信，验证码 " + phoneCodes[phone] + "）");
+                    }
+                case (byte)CusType.VerifyPhoneCode:
+                    {
+                        string sent;
+                        return phoneCodes.TryGetValue(Text(request, "Phone"), out sent) && sent == Text(request, "Reg_verify_code")
+                            ? Ok("验证码正确") : Error("验证码错误");
                     }
                 case (byte)CusType.Accounquy_Req:
                     return a == null ? Error("交易员不存在") : new JsonObject { ["Sign_type"] = a.SignType, ["Sign_state"] = a.SignState };
