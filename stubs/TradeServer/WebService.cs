@@ -145,6 +145,14 @@ namespace TradeServer
             return null;
         }
 
+        /// <summary>Whether a yyyyMMdd day lies in the request's BeginTime..EndTime (yyyyMMdd numbers or yyyy-MM-dd texts; a missing end is open).</summary>
+        private static bool InRange(JsonNode request, long day)
+        {
+            long Day(string key) { long value; return long.TryParse(Text(request, key).Replace("-", ""), out value) ? value : 0; }
+            long begin = Day("BeginTime"), end = Day("EndTime");
+            return (begin == 0 || day >= begin) && (end == 0 || day <= end);
+        }
+
         /// <summary>One page of rows (PageIndex from 1; 0 is the first page too; PageSize 0 is all) and its Page object, which repeats the request's.</summary>
         private static JsonObject Paged(string listKey, IEnumerable<JsonNode> rows, JsonNode request)
         {
@@ -298,13 +306,18 @@ namespace TradeServer
                     a.SignState = (int)Number(request, "Sign_state");
                     return Ok(type == (byte)CusType.Sigon_in ? "签约成功" : "解约成功");
                 case (byte)CusType.Applymon:
-                    return a == null ? Error("交易员不存在") : Paged("InoutHistory", a.InOut, request);
+                    return a == null ? Error("交易员不存在") : Paged("InoutHistory", a.InOut.Where(r => InRange(request, long.Parse(Text(r, "Serial_time").Substring(0, 10).Replace("-", "")))), request);
                 case 137:
                     {
                         long amount = Number(request, "Amount");
                         if (a == null || Decrypted(Text(request, "Nickpwd")) != a.FundPasswordMd5)
                         {
                             return Error("资金密码错误");
+                        }
+                        // Bank_name carries the bank's code from the bank list (251).
+                        if (!Store.Data.Banks.Any(b => Text(b, "Bank_code") == Text(request, "Bank_name")))
+                        {
+                            return Error("不支持的银行");
                         }
                         bool deposit = path.StartsWith("/kftpay/proxy_online_bank_direct");
                         if (amount <= 0 || (!deposit && amount > a.FreeCash))
@@ -316,7 +329,7 @@ namespace TradeServer
                         a.InOut.Add(new JsonObject
                         {
                             ["Serial"] = serial.ToString(), ["In_or_out"] = deposit ? 0 : 1, ["Serial_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
-                            ["Amount"] = amount, ["Trader"] = a.TraderId, ["Account_name"] = Text(request, "Bank_name"), ["Account_no"] = Text(request, "Account_no"),
+                            ["Amount"] = amount, ["Trader"] = a.TraderId, ["Account_name"] = Text(a.Info, "Account_name"), ["Account_no"] = Text(request, "Account_no"),
                             ["State"] = 1, ["Check_msg"] = "", ["Err_code"] = "", ["Err_reason"] = ""
                         });
                         a.Cash += deposit ? amount : -amount;
@@ -329,10 +342,7 @@ namespace TradeServer
                         return Ok("出金成功");
                     }
                 case 43:
-                    {
-                        long begin = Number(request, "BeginTime"), end = Number(request, "EndTime");
-                        return a == null ? Error("交易员不存在") : Paged("OpenOrders", a.Deals.Where(d => d.Date >= begin && d.Date <= end).Select(d => DealRow(a, d)), request);
-                    }
+                    return a == null ? Error("交易员不存在") : Paged("OpenOrders", a.Deals.Where(d => InRange(request, d.Date)).Select(d => DealRow(a, d)), request);
                 case DBServiceControlSwitch.SelectUserChartSum:
                     {
                         if (a == null)
@@ -348,10 +358,10 @@ namespace TradeServer
                                 ["M_nInMoney"] = money.m_nInMoney.ToString(), ["M_nOutMoney"] = money.m_nOutMoney.ToString(), ["M_nBailMoney"] = money.m_nBailMoney.ToString(),
                                 ["M_nProfitLoss"] = money.m_nProfitLoss.ToString()
                             }),
-                            ["ShareWares"] = new JsonArray(a.Subscriptions.Select(Copy).ToArray()),
+                            ["ShareWares"] = new JsonArray(a.Subscriptions.Where(s => InRange(request, Number(s, "Initdate"))).Select(Copy).ToArray()),
                             ["Phs"] = new JsonArray(),
                             ["Bsums"] = new JsonArray(),
-                            ["Contacts"] = new JsonArray(a.Deals.Select(d => (JsonNode)new JsonObject
+                            ["Contacts"] = new JsonArray(a.Deals.Where(d => InRange(request, d.Date)).Select(d => (JsonNode)new JsonObject
                             {
                                 ["M_cWareID"] = d.Ware, ["M_nContNo"] = d.No, ["M_nDate"] = d.Date, ["M_nTime"] = d.Time, ["M_cBuyOrSal"] = d.Side.ToString(),
                                 ["M_nContNum"] = d.Qty, ["M_nContPrice"] = d.Price.ToString(), ["M_nBrokerage"] = d.Brokerage.ToString()
@@ -390,7 +400,7 @@ namespace TradeServer
                         return Copy(subscription);
                     }
                 case 98:
-                    return a == null ? Error("交易员不存在") : Paged("ShareWares", a.Subscriptions, request);
+                    return a == null ? Error("交易员不存在") : Paged("ShareWares", a.Subscriptions.Where(s => InRange(request, Number(s, "Initdate"))), request);
                 case DBServiceControlSwitch.SelectIssueOrPriorApply:
                     // No allotment is drawn by the stand-in.
                     return Paged("Phs", Enumerable.Empty<JsonNode>(), request);
@@ -479,8 +489,8 @@ namespace TradeServer
                 case "/app/render_wareinfo":
                     {
                         Ware w = Store.FindWare(query["ware_id"]);
-                        JsonNode info = Store.Data.ShareInfo.FirstOrDefault(s => Text(s, "m_WareId") == query["ware_id"]);
-                        return w == null ? null : "<h3>" + H(w.Id) + " " + H(w.Name) + "</h3><p>" + H((Store.LastPrice(w) / 1000m).ToString("0.000")) + "</p><p>" + H(info?["m_BaseInfo"]) + "</p>";
+                        JsonNode info = Store.Data.ShareInfo.FirstOrDefault(s => Text(s, "Ware_id") == query["ware_id"]);
+                        return w == null ? null : "<h3>" + H(w.Id) + " " + H(w.Name) + "</h3><p>" + H((Store.LastPrice(w) / 1000m).ToString("0.000")) + "</p><p>" + H(info?["Baseinfo"]) + "</p>";
                     }
                 case "/kftpay/pay":
                     {
