@@ -257,25 +257,29 @@ namespace TradeServer
         public static int Percent(long part, long whole) => whole == 0 ? 0 : (int)(part * 100000 / whole);
 
         /// <summary>
-        /// The bars of a ware for a period in minutes (1500 day, 1600 week, 1700 month), today's or
-        /// the earlier days', oldest first: a minute bar starts at its trading section's start plus
-        /// whole periods, as the chart counts them.
+        /// The bars of a ware for a period in minutes (1500 day, 1600 week, 1700 month), those of the
+        /// period today falls in (today's minutes, this week) or the earlier ones, oldest first: a
+        /// minute bar starts at its trading section's start plus whole periods, as the chart counts them.
         /// </summary>
-        public static List<QC_WARE_TREND_ANSW.WareTrend> Bars(Ware w, int period, bool today)
+        public static List<QC_WARE_TREND_ANSW.WareTrend> Bars(Ware w, int period, bool current)
         {
             var bars = new List<QC_WARE_TREND_ANSW.WareTrend>();
-            uint prev = w.PrePrice;
-            foreach (var g in TicksOf(w.Id, today).GroupBy(t => ((ulong)PeriodDate(period, t.Date) << 32) | PeriodTime(period, t.Time)))
+            uint prev = w.PrePrice, now = PeriodDate(period, Today);
+            foreach (var g in Data.Ticks.Where(t => t.Ware == w.Id).GroupBy(t => ((ulong)PeriodDate(period, t.Date) << 32) | PeriodTime(period, t.Time)))
             {
                 uint close = g.Last().Price;
                 long qty = g.Sum(t => t.Qty);
-                bars.Add(new QC_WARE_TREND_ANSW.WareTrend
+                var bar = new QC_WARE_TREND_ANSW.WareTrend
                 {
                     m_nDate = (uint)(g.Key >> 32), m_nTime = (uint)g.Key, m_nOpenPrice = g.First().Price, m_nClosePrice = close,
                     m_nHighPrice = g.Max(t => t.Price), m_nLowPrice = g.Min(t => t.Price), m_nQuantity = qty,
                     m_nMoney = g.Sum(t => t.Price * t.Qty), m_nUpGad = (int)close - (int)prev, m_nIncrease = Percent((long)close - prev, prev),
                     m_nTurnove = Percent(qty, w.TotalShare), m_nPrePrice = (int)prev, m_nTotalShare = w.TotalShare
-                });
+                };
+                if ((bar.m_nDate == now) == current)
+                {
+                    bars.Add(bar);
+                }
                 prev = close;
             }
             return bars;
