@@ -59,7 +59,7 @@ namespace TradeClient.Tests
         [Fact]
         public void PreOrdersGoToTheFileOfTheDayTheyAreSavedOn()
         {
-            // A session that began on an earlier day: a path computed once at start-up still holds that day.
+            // A run of the program that started on an earlier day: a path computed once at start-up still holds that day.
             var once = typeof(IPRConfig).GetField("PRE_ORDER_LOCAL_PATH_END");
             if (once != null) once.SetValue(null, "\\20000101.xml");
 

@@ -374,7 +374,7 @@ namespace TradeClient.DataCenter
 				// A rise in cumulative traded quantity since the stored quote means new trades
 				// happened; the difference becomes one synthetic tick. For example, a stored count
 				// of 1200 and a pushed count of 1250 add a tick of 50. Both counts are in lots, as
-				// WareQuotModel holds them; the raw pushed volume is not.
+				// WareQuotModel holds them.
 				if (wareQuotByWareId != null && wareQuotModel.m_nContQty > wareQuotByWareId.m_nContQty)
 				{
 					WareTickListModel wareTickListModel = GetWareTickListOfWare(text);

@@ -46,8 +46,7 @@ namespace TradeClient.NetWork
             if (this.httpManager == null)
             {
                 // A manager of its own: HttpManager aborts the request in flight when the next one starts,
-                // so sharing the controllers' getHttpManager() made the start page's query and the main
-                // window's user-info, bank and announcement chain cancel each other at login.
+                // so these requests and the controllers' (getHttpManager()) do not cancel each other.
                 this.httpManager = new HttpManager();
             }
         }
