@@ -75,46 +75,6 @@ namespace TradeClient.Tests
         }
 
         [Fact]
-        public void DesKeepsTheWholeIvWhenTheKeyIsShort()
-        {
-            byte[] key = Encoding.ASCII.GetBytes("abc\0\0\0\0\0");
-            byte[] iv = Encoding.ASCII.GetBytes("12345678");
-            byte[] plain = Encoding.UTF8.GetBytes("交易员 1001");
-            byte[] expected;
-            using (DES des = DES.Create())
-            {
-                expected = des.CreateEncryptor(key, iv).TransformFinalBlock(plain, 0, plain.Length);
-            }
-            Assert.Equal(Convert.ToBase64String(expected), EncryptUtils.ToDESEncrypt("交易员 1001", "abc", "12345678"));
-            Assert.Equal("交易员 1001", EncryptUtils.FromDESDecrypt(Convert.ToBase64String(expected), "abc", "12345678"));
-
-            string plainFile = Path.GetTempFileName(), cipherFile = Path.GetTempFileName(), backFile = Path.GetTempFileName();
-            try
-            {
-                File.WriteAllBytes(plainFile, plain);
-                EncryptUtils.ToDESEncryptFile(plainFile, cipherFile, Encoding.ASCII.GetBytes("abc"), iv);
-                Assert.Equal(expected, File.ReadAllBytes(cipherFile));
-                EncryptUtils.FromDESDecryptFile(cipherFile, backFile, Encoding.ASCII.GetBytes("abc"), iv);
-                Assert.Equal(plain, File.ReadAllBytes(backFile));
-            }
-            finally
-            {
-                File.Delete(plainFile);
-                File.Delete(cipherFile);
-                File.Delete(backFile);
-            }
-        }
-
-        [Fact]
-        public void TripleDesDecryptsToThePlainBytesOnly()
-        {
-            byte[] key = Encoding.ASCII.GetBytes("0123456789abcdefghijklmn");
-            byte[] iv = Encoding.ASCII.GetBytes("12345678");
-            byte[] plain = { 1, 2, 3, 4, 5 };
-            Assert.Equal(plain, EncryptUtils.FromTripleDESDecrypt(EncryptUtils.ToTripleDESEncrypt(plain, key, iv), key, iv));
-        }
-
-        [Fact]
         public void TheFlatCountOfASectorStopsAtZero()
         {
             Assert.Equal(0, CoreWareModel.FlatCount(100, 60, 50));

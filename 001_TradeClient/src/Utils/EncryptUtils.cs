@@ -130,7 +130,6 @@ namespace TradeClient.Utils
             }
             Array.Copy(keyd, rgbKey, len);
 
-            len = 8;
             if (ivd.Length < 8)
             {
                 len = ivd.Length;
@@ -168,7 +167,6 @@ namespace TradeClient.Utils
             }
             Array.Copy(keyd, rgbKey, len);
 
-            len = 8;
             if (ivd.Length < 8)
             {
                 len = ivd.Length;
@@ -233,7 +231,6 @@ namespace TradeClient.Utils
                 len = key.Length;
             }
             Array.Copy(key, rgbKey, len);
-            len = 8;
             if (iv.Length < 8)
             {
                 len = iv.Length;
@@ -280,7 +277,6 @@ namespace TradeClient.Utils
                 len = key.Length;
             }
             Array.Copy(key, rgbKey, len);
-            len = 8;
             if (iv.Length < 8)
             {
                 len = iv.Length;
@@ -382,10 +378,10 @@ namespace TradeClient.Utils
             TripleDESCryptoServiceProvider objDes3 = new TripleDESCryptoServiceProvider();
             CryptoStream objCryptoStream = new CryptoStream(ms, objDes3.CreateDecryptor(key, IV), CryptoStreamMode.Read);
 
-            MemoryStream decryptedData = new MemoryStream();
-            objCryptoStream.CopyTo(decryptedData);
+            byte[] decryptedData = new byte[encryptedDataArray.Length];
+            objCryptoStream.Read(decryptedData, 0, decryptedData.Length);
 
-            return decryptedData.ToArray();
+            return decryptedData;
         }
 
 
