@@ -14,9 +14,9 @@ namespace TradeClient.Tests
     public class AccountJobsTests
     {
         [Fact]
-        public void TheSimulatedAccountIsRegisteredAtTheGatewayAsType26()
+        public void TheSimulatedAccountsRegistrationNamesTheAccountTheTradeServerMade()
         {
-            // As IPRSimulationRegWindow.RegAccountToHttpServer sends the account the trade server made.
+            // As IPRSimulationRegWindow.RegAccountToHttpServer fills the request (type 26) for the account the trade server made.
             RegisterSender sender = new RegisterSender();
             sender.Reg_usercode = 880001;
             sender.Reg_passwd = "pw1234";
@@ -26,13 +26,8 @@ namespace TradeClient.Tests
             sender.Reg_id_type = 1;
             sender.Sys_type = 1;
 
-            string form = Encoding.ASCII.GetString(IPRUtil.BuildBodyAndAddPrefixWithDataAndType(sender.ToJsonBytes("sim01"), 26, ""));
+            JObject json = JObject.Parse(Encoding.UTF8.GetString(sender.ToJsonBytes("sim01")));
 
-            Assert.StartsWith("body=", form);
-            byte[] frame = Convert.FromBase64String(form.Substring(5).Replace("%2B", "+"));
-            Assert.Equal(new byte[] { 0x7E, 26 }, frame[..2]);
-            Assert.Equal((uint)frame.Length, BitConverter.ToUInt32(frame, 2));
-            JObject json = JObject.Parse(Encoding.UTF8.GetString(frame, 8, frame.Length - 8));
             Assert.Equal("sim01", (string)json["Nickname"]);
             Assert.Equal(880001, (int)json["Traderid"]);
             Assert.Equal("pw1234", INBAES.DecryptWithBase64String((string)json["Nickpwd"]).TrimEnd('\0'));

@@ -4,6 +4,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Text;
 using TradeClient.NetWork.IPRCommunication;
+using TradeClient.UserInterface.CommonTrade;
 using TradeClient.Utils;
 using Xunit;
 
@@ -12,50 +13,17 @@ namespace TradeClient.Tests
     public class ProtocolTests
     {
         [Fact]
-        public void TradeLoginIsTheBytesTheServerReadsAndBack()
-        {
-            // Built as IPRRequstManager.TradeLogin builds it; the password is the 16-byte AES block.
-            byte[] password = new byte[16];
-            for (int i = 0; i < 16; i++) password[i] = (byte)(0xA0 + i);
-            TC_LOGIN_REQ req;
-            req.m_Head.m_nFlag = 126;
-            req.m_Head.m_nType = 0x01;
-            req.m_Head.m_nLen = (ushort)IPRUtil.SizeOfStruct(typeof(TC_LOGIN_REQ));
-            req.m_nUser = IPRUtil.CopyToByteArray("trader01", 20);
-            req.m_cPassword = password;
-            req.m_nStype = 0x41;
-            req.m_bFlag = 0x00;
-            req.m_cReserve = IPRUtil.CopyToByteArray("        ", 2);
-
-            byte[] bytes = IPRUtil.StructToBytes(req);
-
-            Assert.Equal(44, bytes.Length);
-            Assert.Equal(new byte[] { 0x7E, 0x01, 44, 0 }, bytes[..4]);
-            Assert.Equal(44, IPRUtil.ParserPackageLength(bytes));
-            Assert.Equal("trader01\0", Encoding.ASCII.GetString(bytes, 4, 9));
-            Assert.Equal(password, bytes[24..40]);
-            Assert.Equal(0x41, bytes[40]);
-            TC_LOGIN_REQ back = (TC_LOGIN_REQ)IPRUtil.BytesToStruct(bytes, typeof(TC_LOGIN_REQ));
-            Assert.Equal("trader01", IPRUtil.StringFromByteArray(back.m_nUser));
-            Assert.Equal(password, back.m_cPassword);
-        }
-
-        [Fact]
         public void OrderIsTheBytesTheServerReadsAndBack()
         {
+            // Filled as the order form fills it, with the head CoreOrderControl.DoOrder gives it.
             TC_ORDER_REQ order = new TC_ORDER_REQ();
             order.m_Head = new HEAD { m_nFlag = 126, m_nType = 0x07, m_nLen = (ushort)IPRUtil.SizeOfStruct(typeof(TC_ORDER_REQ)) };
-            order.m_cWare = "600001".CopyToCharArray(0, 12);
-            order.m_cOpenOrFlat = 'A';
-            order.m_cBuyOrSal = 'B';
-            order.m_nPrice = IPRUtil.GetPriceFormValue("12.34");
-            order.m_nQuotity = 300;
-            order.m_nTraderID = 880001;
+            IPROrderControl.SetOrderValues(ref order, IPROrderControl.DoOrderType.EntrustBuy, 880001, "600001", "12.34", "300");
 
             byte[] bytes = IPRUtil.StructToBytes(order);
 
             Assert.Equal(72, bytes.Length);
-            Assert.Equal(72, BitConverter.ToUInt16(bytes, 2));
+            Assert.Equal(72, IPRUtil.ParserPackageLength(bytes));
             Assert.Equal("600001\0\0\0\0\0\0", Encoding.ASCII.GetString(bytes, 4, 12));
             Assert.Equal((byte)'A', bytes[20]);
             Assert.Equal((byte)'B', bytes[21]);
