@@ -61,11 +61,20 @@ namespace BellaTix
     private double? _dragFrom;
     private int _dragStartIndex;
     private bool _historyAsked;
+    private INBKLineConstant.KLineType _lineType = INBKLineConstant.KLineType.KLineCandleType;
+    private readonly List<INBKLineConstant.UserDrawRecord> _drawings = new List<INBKLineConstant.UserDrawRecord>();
+    private readonly List<INBKLineConstant.TechRecord> _techs = new List<INBKLineConstant.TechRecord>();
+    private List<INBKLineItemModel> _showItems = new List<INBKLineItemModel>();
+    private float _itemSpace = 8f;
+    private float _contentOffsetX = AxisWidth;
+    private double _highestPrice;
+    private double _lowestPrice;
 
     public INBKLineView()
     {
       _priceGrid = new INBKLinePriceGrid(this);
       _maGrid = new INBMAGrid(_priceGrid);
+      ReqKlineCount = 1000;
     }
 
     public short TimeSpan { get; set; }
@@ -75,40 +84,68 @@ namespace BellaTix
     public int PreClose { get; set; }
     public long LastContQty { get; set; }
     public long LastContMoney { get; set; }
-    public int ReqKlineCount { get; set; } = 1000;
+    public int ReqKlineCount { get; set; }
 
-    public INBKLineConstant.KLineType KlneViewLineType { get; private set; } = INBKLineConstant.KLineType.KLineCandleType;
+    public INBKLineConstant.KLineType KlneViewLineType
+    {
+      get { return _lineType; }
+    }
 
-    public List<INBKLineConstant.UserDrawRecord> DrawingsRecordList { get; } = new List<INBKLineConstant.UserDrawRecord>();
+    public List<INBKLineConstant.UserDrawRecord> DrawingsRecordList
+    {
+      get { return _drawings; }
+    }
 
-    public List<INBKLineConstant.TechRecord> TechRecordList { get; } = new List<INBKLineConstant.TechRecord>();
+    public List<INBKLineConstant.TechRecord> TechRecordList
+    {
+      get { return _techs; }
+    }
 
     /// <summary>
     /// The first visible bar and the visible bars, as the last layout left them.
     /// </summary>
     public int ShowKLineStartIndex { get; set; }
-    public List<INBKLineItemModel> ShowKLineItems { get; private set; } = new List<INBKLineItemModel>();
+    public List<INBKLineItemModel> ShowKLineItems
+    {
+      get { return _showItems; }
+    }
 
     /// <summary>
     /// Width of one bar in pixels.
     /// </summary>
-    public float ItemSpace { get; private set; } = 8f;
+    public float ItemSpace
+    {
+      get { return _itemSpace; }
+    }
 
     /// <summary>
     /// Blank rows above and below the prices in the price pane.
     /// </summary>
-    public int KLineViewOffsetHeight { get; } = 12;
+    public int KLineViewOffsetHeight
+    {
+      get { return 12; }
+    }
 
     /// <summary>
     /// Left edge of the bars: the width of the axis labels, 0 when ShrinkageIn has hidden them.
     /// </summary>
-    public float ContentOffsetX { get; private set; } = AxisWidth;
+    public float ContentOffsetX
+    {
+      get { return _contentOffsetX; }
+    }
 
     /// <summary>
     /// The price range of the visible bars (prices * 1000).
     /// </summary>
-    public double HighestPrice { get; private set; }
-    public double LowestPrice { get; private set; }
+    public double HighestPrice
+    {
+      get { return _highestPrice; }
+    }
+
+    public double LowestPrice
+    {
+      get { return _lowestPrice; }
+    }
 
     /// <summary>
     /// The bars to show, oldest first. Bars that arrive in front of the old first bar (history)
@@ -119,7 +156,7 @@ namespace BellaTix
       get { return _klines; }
       set
       {
-        _klines = value ?? new List<INBKLineItemModel>();
+        _klines = value != null ? value : new List<INBKLineItemModel>();
         int shift = _klines.FindIndex(b => Key(b) == _firstKey);
         if (shift > 0)
         {
@@ -141,7 +178,7 @@ namespace BellaTix
     /// </summary>
     public int GetStartReqIndex(short period)
     {
-      List<INBKLineItemModel> bars = PELVONORDataSourceCenter.SharedInstance.GetTrend(ConvertMarketWareId ?? WareId, period);
+      List<INBKLineItemModel> bars = PELVONORDataSourceCenter.SharedInstance.GetTrend(ConvertMarketWareId != null ? ConvertMarketWareId : WareId, period);
       return bars == null ? 0 : bars.Count;
     }
 
@@ -167,7 +204,7 @@ namespace BellaTix
 
     private void SetLineType(INBKLineConstant.KLineType type)
     {
-      KlneViewLineType = type;
+      _lineType = type;
       _followEnd = true;
       Draw();
     }
@@ -218,7 +255,7 @@ namespace BellaTix
 
     public void ShrinkageIn()
     {
-      ContentOffsetX = ContentOffsetX > 0 ? 0f : AxisWidth;
+      _contentOffsetX = ContentOffsetX > 0 ? 0f : AxisWidth;
       Draw();
     }
 
@@ -278,7 +315,10 @@ namespace BellaTix
       if (start < 0 && !_historyAsked)
       {
         _historyAsked = true;
-        RequestHistoryDataDelegate?.Invoke();
+        if (RequestHistoryDataDelegate != null)
+        {
+          RequestHistoryDataDelegate();
+        }
       }
       ShowKLineStartIndex = Math.Max(0, start);
       _followEnd = ShowKLineStartIndex + _visibleCount >= _klines.Count;
@@ -323,19 +363,19 @@ namespace BellaTix
       {
         // The trend spreads the day's trading minutes over the width.
         int minutes = PELVONORDataSourceCenter.SharedInstance.TradeSectionList.GroupBy(s => s.StartTime).Sum(s => s.First().SectMin);
-        ItemSpace = (float)chartWidth / Math.Max(1, Math.Max(count, minutes));
+        _itemSpace = (float)chartWidth / Math.Max(1, Math.Max(count, minutes));
         _visibleCount = Math.Max(1, count);
         ShowKLineStartIndex = 0;
       }
       else
       {
-        ItemSpace = _klineSpace;
+        _itemSpace = _klineSpace;
         _visibleCount = Math.Max(1, (int)(chartWidth / _klineSpace));
         int lastStart = Math.Max(0, count - _visibleCount);
         ShowKLineStartIndex = _followEnd ? lastStart : Math.Max(0, Math.Min(ShowKLineStartIndex, lastStart));
       }
       int end = Math.Min(count, ShowKLineStartIndex + _visibleCount) - 1;
-      ShowKLineItems = end >= ShowKLineStartIndex ? _klines.GetRange(ShowKLineStartIndex, end - ShowKLineStartIndex + 1) : new List<INBKLineItemModel>();
+      _showItems = end >= ShowKLineStartIndex ? _klines.GetRange(ShowKLineStartIndex, end - ShowKLineStartIndex + 1) : new List<INBKLineItemModel>();
       _pos.m_Begin = ShowKLineStartIndex;
       _pos.m_End = end;
       _pos.m_Ratio = ItemSpace;
@@ -351,18 +391,18 @@ namespace BellaTix
           high = PreClose + range;
           low = PreClose - range;
         }
-        HighestPrice = high;
-        LowestPrice = low;
+        _highestPrice = high;
+        _lowestPrice = low;
       }
       else
       {
-        HighestPrice = ShowKLineItems.Count > 0 ? ShowKLineItems.Max(b => b.High) : 0;
-        LowestPrice = ShowKLineItems.Count > 0 ? ShowKLineItems.Min(b => b.Low) : 0;
+        _highestPrice = ShowKLineItems.Count > 0 ? ShowKLineItems.Max(b => b.High) : 0;
+        _lowestPrice = ShowKLineItems.Count > 0 ? ShowKLineItems.Min(b => b.Low) : 0;
       }
       if (HighestPrice <= LowestPrice)
       {
-        HighestPrice += 10;
-        LowestPrice = Math.Max(0, LowestPrice - 10);
+        _highestPrice += 10;
+        _lowestPrice = Math.Max(0, LowestPrice - 10);
       }
 
       // The price pane takes three shares of the height, each indicator pane one.
@@ -426,7 +466,8 @@ namespace BellaTix
 
     private void Paint(Drawing.Graphics g, int w, int h)
     {
-      Color background = Background is SolidColorBrush brush ? brush.Color : Colors.Black;
+      SolidColorBrush brush = Background as SolidColorBrush;
+      Color background = brush != null ? brush.Color : Colors.Black;
       g.Clear(Drawing.Color.FromArgb(background.A, background.R, background.G, background.B));
       if (PELVONORGrid.rhColor == null)
       {
@@ -533,9 +574,9 @@ namespace BellaTix
       _mouse = e.GetPosition(this);
       _mouseIn = true;
       int index = IndexAt(_mouse.X);
-      if (index >= 0)
+      if (index >= 0 && MouseStayKlineModelDelegate != null)
       {
-        MouseStayKlineModelDelegate?.Invoke(_klines[index]);
+        MouseStayKlineModelDelegate(_klines[index]);
       }
       if (_dragFrom.HasValue && e.LeftButton == MouseButtonState.Pressed)
       {
@@ -567,7 +608,11 @@ namespace BellaTix
         return;
       }
       // Every point of a line lies on the pane of its first point.
-      PELVONORGrid pane = _drawing.Pane as PELVONORGrid ?? GridAt(point.Y);
+      PELVONORGrid pane = _drawing.Pane as PELVONORGrid;
+      if (pane == null)
+      {
+        pane = GridAt(point.Y);
+      }
       if (pane == null)
       {
         return;
@@ -580,9 +625,9 @@ namespace BellaTix
         INBKLineConstant.UserDrawRecord record = _drawing;
         _drawing = null;
         DrawingsRecordList.Add(record);
-        if (record.type == INBKLineConstant.DrawLineType.Signet)
+        if (record.type == INBKLineConstant.DrawLineType.Signet && DrawLabelDelegate != null)
         {
-          DrawLabelDelegate?.Invoke(this);
+          DrawLabelDelegate(this);
         }
         Draw();
       }

@@ -30,7 +30,12 @@ namespace BellaTix.DataSource
 
     public int TraderDate { get; set; }
 
-    public List<PELVONORTradeSection> TradeSectionList { get; } = new List<PELVONORTradeSection>();
+    private readonly List<PELVONORTradeSection> _tradeSections = new List<PELVONORTradeSection>();
+
+    public List<PELVONORTradeSection> TradeSectionList
+    {
+      get { return _tradeSections; }
+    }
 
     /// <summary>
     /// The stored bars of the period, oldest first, or null when none have arrived.

@@ -50,19 +50,23 @@ namespace TradeClient.UserInterface.CustomViews
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-            if (GetTemplateChild("PART_Header") is UIElement header)
+            UIElement header = GetTemplateChild("PART_Header") as UIElement;
+            if (header != null)
             {
                 header.MouseLeftButtonDown += (s, e) => { if (e.ButtonState == MouseButtonState.Pressed) DragMove(); };
             }
-            if (GetTemplateChild("PART_Close") is Button close)
+            Button close = GetTemplateChild("PART_Close") as Button;
+            if (close != null)
             {
                 close.Click += (s, e) => CBClose();
             }
-            if (GetTemplateChild("PART_Confirm") is Button confirm)
+            Button confirm = GetTemplateChild("PART_Confirm") as Button;
+            if (confirm != null)
             {
                 confirm.Click += (s, e) => RaiseEvent(new RoutedEventArgs(ConfirmClickEvent, this));
             }
-            if (GetTemplateChild("PART_Cancel") is Button cancel)
+            Button cancel = GetTemplateChild("PART_Cancel") as Button;
+            if (cancel != null)
             {
                 cancel.Click += (s, e) => RaiseEvent(new RoutedEventArgs(CancelClickEvent, this));
             }
