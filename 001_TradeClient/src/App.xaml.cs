@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.Threading;
 using System.Windows;
 
 namespace TradeClient
@@ -7,5 +9,17 @@ namespace TradeClient
     /// </summary>
     public partial class App : Application
     {
+        /// <summary>
+        /// Runs with the short date pattern yyyy-MM-dd, the text the pages' DatePickers are set with
+        /// and read back as.
+        /// </summary>
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            CultureInfo culture = (CultureInfo)CultureInfo.CurrentCulture.Clone();
+            culture.DateTimeFormat.ShortDatePattern = "yyyy-MM-dd";
+            Thread.CurrentThread.CurrentCulture = culture;
+            CultureInfo.DefaultThreadCurrentCulture = culture;
+            base.OnStartup(e);
+        }
     }
 }

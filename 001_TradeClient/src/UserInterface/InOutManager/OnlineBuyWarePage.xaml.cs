@@ -392,8 +392,8 @@ namespace TradeClient.UserInterface.InOutManager
             condition.Deal_num = AppDataCenter.SharedInstance.TraderId;
             condition.PageIndex = this.PageIndex;
             condition.PageSize = this.DefultPageSize;
-            condition.BeginTime = DateText(this.StartDate);
-            condition.EndTime = DateText(this.EndDate);
+            condition.BeginTime = this.StartDate.Text.Trim();
+            condition.EndTime = this.EndDate.Text.Trim();
             IPRUtil.RequestWaitLoading(busyCtrl, "正在加载...");
             DBServiceControl s = new DBServiceControl();
             s.ResultSelectInitWareListHandler = (jsonString) =>
@@ -488,8 +488,8 @@ namespace TradeClient.UserInterface.InOutManager
             condition.Deal_num = AppDataCenter.SharedInstance.TraderId;
             condition.PageIndex = this.PageIndex;
             condition.PageSize = this.DefultPageSize;
-            condition.BeginTime = DateText(this.StartDate);
-            condition.EndTime = DateText(this.EndDate);
+            condition.BeginTime = this.StartDate.Text.Trim();
+            condition.EndTime = this.EndDate.Text.Trim();
             if (!busyCtrl.IsBusy)
             {
                 IPRUtil.RequestWaitLoading(busyCtrl, "正在加载...");
@@ -518,8 +518,8 @@ namespace TradeClient.UserInterface.InOutManager
             condition.Deal_num = AppDataCenter.SharedInstance.TraderId;
             condition.PageIndex = this.PageIndex;
             condition.PageSize = this.DefultPageSize;
-            condition.BeginTime = DateText(this.StartDate);
-            condition.EndTime = DateText(this.EndDate);
+            condition.BeginTime = this.StartDate.Text.Trim();
+            condition.EndTime = this.EndDate.Text.Trim();
             if (!busyCtrl.IsBusy)
             {
                 IPRUtil.RequestWaitLoading(busyCtrl, "正在加载...");
@@ -538,16 +538,6 @@ namespace TradeClient.UserInterface.InOutManager
             Dictionary<string, Object> jsonParam1 = new Dictionary<string, object>();
             jsonParam1.Add("issueOrPriorQuery", condition);
             s.AllHttpRequest(jsonParam1, 116);
-        }
-
-        /// <summary>
-        /// The picked day as yyyy-MM-dd, the form ChartCondition turns into yyyyMMdd; the picker's
-        /// own Text follows the culture's short date ("2024/5/1"), which it cannot read. No day
-        /// gives "".
-        /// </summary>
-        private static string DateText(DatePicker picker)
-        {
-            return picker.SelectedDate.HasValue ? picker.SelectedDate.Value.ToString("yyyy-MM-dd") : "";
         }
 
         /// <summary>
