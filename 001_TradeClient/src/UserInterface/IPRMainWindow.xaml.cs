@@ -1033,17 +1033,15 @@ namespace TradeClient.UserInterface
             (PresentationSource.FromVisual(this) as HwndSource).AddHook(WndProc);
         }
 
-        // Registers the six hotkeys against this window's handle while the window is active, and
-        // gives the keys back to the other programs and to this program's dialogs when it is not.
-        // Each id is the virtual key of its own key, with no modifier; the other ids arrive as the
-        // window's WM_KEYDOWN, whose wParam is the key.
+        // Registers Esc, F5 and F10 as hotkeys against this window's handle while the window is
+        // active, and gives the keys back to the other programs and to this program's dialogs when
+        // it is not. Each id is the virtual key of its own key, with no modifier; the other ids,
+        // Enter and the arrows among them, arrive as the window's WM_KEYDOWN, whose wParam is the
+        // key, so the controls inside the window see those keys too.
         protected override void OnActivated(EventArgs e)
         {
             base.OnActivated(e);
             IntPtr hwnd = new WindowInteropHelper(this).Handle;
-            RegisterHotKey(hwnd, ENTER_HOTKEYID, 0, ENTER_HOTKEYID);
-            RegisterHotKey(hwnd, UP_HOTKEYID, 0, UP_HOTKEYID);
-            RegisterHotKey(hwnd, DOWN_HOTKEYID, 0, DOWN_HOTKEYID);
             RegisterHotKey(hwnd, ESC_HOTKEYID, 0, ESC_HOTKEYID);
             RegisterHotKey(hwnd, F5_HOTKEYID, 0, F5_HOTKEYID);
             RegisterHotKey(hwnd, F10_HOTKEYID, 0, F10_HOTKEYID);
@@ -1053,7 +1051,7 @@ namespace TradeClient.UserInterface
         {
             base.OnDeactivated(e);
             IntPtr hwnd = new WindowInteropHelper(this).Handle;
-            foreach (int id in new[] { ENTER_HOTKEYID, UP_HOTKEYID, DOWN_HOTKEYID, ESC_HOTKEYID, F5_HOTKEYID, F10_HOTKEYID })
+            foreach (int id in new[] { ESC_HOTKEYID, F5_HOTKEYID, F10_HOTKEYID })
             {
                 UnregisterHotKey(hwnd, id);
             }
