@@ -36,7 +36,7 @@ namespace TradeClient.Controllers
         /// <summary>
         /// Marshals to the UI thread and shows a modeless, topmost dialog, so the call returns
         /// before the user closes it. The dialog is also stored in the main window's
-        /// retMessageDialog.
+        /// retMessageDialog once the main window has been created.
         /// </summary>
         public void ShowAlert(string txt)
         {
@@ -48,7 +48,10 @@ namespace TradeClient.Controllers
 			popupDlg.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 			popupDlg.Topmost = true;
 			popupDlg.Show();
-	IPRMainWindow.SharedInstance.retMessageDialog = popupDlg;
+	if (IPRMainWindow.IsCreatedInstance())
+	{
+		IPRMainWindow.SharedInstance.retMessageDialog = popupDlg;
+	}
 });
         }
 
@@ -87,12 +90,13 @@ namespace TradeClient.Controllers
             data.m_nMsgType = flat.m_nMsgType;
 
             // A pushed message carries its text, not the id of a page: SystemMsgBox shows the text,
-            // where SysMsgWindow would open the page of id 0.
+            // where SysMsgWindow would open the page of id 0. The box belongs to the main window,
+            // and stands alone before the main window exists.
             if (IsSystemPublishHiddenToday())
             {
                 return;
             }
-            new TalreNor.Views.SystemMsgBox { Owner = this.OwnerWindow }.ShowMsg(data);
+            new TalreNor.Views.SystemMsgBox { Owner = AppDataCenter.SharedInstance.MainWindow }.ShowMsg(data);
         }
 
         /// <summary>
