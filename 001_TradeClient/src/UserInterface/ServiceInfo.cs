@@ -79,14 +79,15 @@ namespace TradeClient.UserInterface
 
         /// <summary>
         /// The sites 线路设置 lists, from the server list of the start (message 223): one per host,
-        /// with that host's trade and quote ports (the configured one where the host serves only
-        /// one of them) and the HTTP port in use.
+        /// named by the host, with that host's trade and quote ports (the configured one where the
+        /// host serves only one of them) and the HTTP port in use.
         /// </summary>
         internal static List<ServiceInfo> SitesOf(List<ServiceInfo2> servers)
         {
             return servers.GroupBy(s => s.Host).Select(host => new ServiceInfo
             {
                 Host = host.Key,
+                HostName = host.Key,
                 TradePort = PortOf(host, ServerType.TRADE) ?? IPRConfig.SOCKET_PORT_TRADE.ToString(),
                 QuotPort = PortOf(host, ServerType.QUOTE) ?? IPRConfig.SOCKET_PORT_QUOT.ToString(),
                 HTTPPort = IPRConfig.PORT_HTTP
