@@ -358,14 +358,20 @@ namespace TradeClient.UserInterface
 
         }
 
+        /// <summary>
+        /// 开户申请 by the server type box: 模拟盘 opens the simulated account's form, 真实盘 the real
+        /// account's. Both forms open the login window again when they go back.
+        /// </summary>
         private void register_Click(object sender, RoutedEventArgs e)
         {
-            NewRegisterWindow jdW = new NewRegisterWindow()
+            if (IPRUtil.GetComboBoxSelectItemIntValue(SericeTypeBox) == 0)
             {
-                Url = IPRConfig.HTTP_REGISTER_USER_URL,
-                Title = "开户申请"
-            };
-            jdW.Show();
+                new IPRSimulationRegWindow().Show();
+            }
+            else
+            {
+                new IPRRegisterWindow().Show();
+            }
             this.Close();
         }
 

@@ -148,13 +148,13 @@ namespace TradeClient.UserInterface
 
         private void OkButtonClick(object sender, RoutedEventArgs e)
         {
-            // The same button does two jobs. Once the result grid is showing it closes the window;
-            // before that it submits the code.
+            // The same button does two jobs. Once the result grid is showing it goes back to the
+            // login (CBClose); before that it submits the code.
             if (this.OkButton.Equals(sender))
             {
                 if (this.SuccessGrid.Visibility == Visibility.Visible)
                 {
-                    this.Close();
+                    this.CBClose();
                 }
                 else
                 {
@@ -322,7 +322,7 @@ namespace TradeClient.UserInterface
         }
         /// <summary>
         /// Switches to the result view showing the trader id, user name and password. It also
-        /// relabels OK so that the next click closes the window.
+        /// relabels OK so that the next click goes back to the login.
         /// </summary>
         internal void UpdateForRegisterSuccess()
         {
