@@ -464,7 +464,7 @@ namespace TradeClient.UserInterface
             {
                 this.CurrentViewIndex = 11;
 
-                ExitDialog dialog = new ExitDialog()
+                PELVONORSafeExitWindow dialog = new PELVONORSafeExitWindow()
                 {
                     Owner = this
                 };
@@ -1710,6 +1710,33 @@ namespace TradeClient.UserInterface
             {
                 selectSysMsgWindow.Activate();
             }            
+        }
+
+        /// <summary>
+        /// Shows the share information page in the main display area, where the quote list and
+        /// the K-line page show; 行情 or Esc brings the quote list back.
+        /// </summary>
+        private void ShareInfoButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.CurrentViewIndex = 11;
+            DealDetailGrid.Visibility = Visibility.Collapsed;
+            this.ClearTimeSpanButtonSelectedState();
+            AppDataCenter.SharedInstance.KLineCtrl = null;
+            TopGrid.Children.Clear();
+            Frame mainFrame = new Frame();
+            mainFrame.NavigationUIVisibility = NavigationUIVisibility.Hidden;
+            mainFrame.Navigate(new TopMenu.Information.IPRShareInformationWindow());
+            TopGrid.Children.Add(mainFrame);
+        }
+
+        private void AboutButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.CurrentViewIndex = 11;
+            TopMenu.About.IPRAboutWindow aboutWindow = new TopMenu.About.IPRAboutWindow()
+            {
+                Owner = this
+            };
+            aboutWindow.ShowDialog();
         }
 
         private int currentQSTime=0;
