@@ -464,7 +464,7 @@ namespace TradeClient.UserInterface
             {
                 this.CurrentViewIndex = 11;
 
-                ExitDialog dialog = new ExitDialog()
+                PELVONORSafeExitWindow dialog = new PELVONORSafeExitWindow()
                 {
                     Owner = this
                 };
@@ -1033,17 +1033,15 @@ namespace TradeClient.UserInterface
             (PresentationSource.FromVisual(this) as HwndSource).AddHook(WndProc);
         }
 
-        // Registers the six hotkeys against this window's handle while the window is active, and
-        // gives the keys back to the other programs and to this program's dialogs when it is not.
-        // Each id is the virtual key of its own key, with no modifier; the other ids arrive as the
-        // window's WM_KEYDOWN, whose wParam is the key.
+        // Registers Esc, F5 and F10 as hotkeys against this window's handle while the window is
+        // active, and gives the keys back to the other programs and to this program's dialogs when
+        // it is not. Each id is the virtual key of its own key, with no modifier; the other ids,
+        // Enter and the arrows among them, arrive as the window's WM_KEYDOWN, whose wParam is the
+        // key, so the controls inside the window see those keys too.
         protected override void OnActivated(EventArgs e)
         {
             base.OnActivated(e);
             IntPtr hwnd = new WindowInteropHelper(this).Handle;
-            RegisterHotKey(hwnd, ENTER_HOTKEYID, 0, ENTER_HOTKEYID);
-            RegisterHotKey(hwnd, UP_HOTKEYID, 0, UP_HOTKEYID);
-            RegisterHotKey(hwnd, DOWN_HOTKEYID, 0, DOWN_HOTKEYID);
             RegisterHotKey(hwnd, ESC_HOTKEYID, 0, ESC_HOTKEYID);
             RegisterHotKey(hwnd, F5_HOTKEYID, 0, F5_HOTKEYID);
             RegisterHotKey(hwnd, F10_HOTKEYID, 0, F10_HOTKEYID);
@@ -1053,7 +1051,7 @@ namespace TradeClient.UserInterface
         {
             base.OnDeactivated(e);
             IntPtr hwnd = new WindowInteropHelper(this).Handle;
-            foreach (int id in new[] { ENTER_HOTKEYID, UP_HOTKEYID, DOWN_HOTKEYID, ESC_HOTKEYID, F5_HOTKEYID, F10_HOTKEYID })
+            foreach (int id in new[] { ESC_HOTKEYID, F5_HOTKEYID, F10_HOTKEYID })
             {
                 UnregisterHotKey(hwnd, id);
             }
@@ -1712,6 +1710,33 @@ namespace TradeClient.UserInterface
             {
                 selectSysMsgWindow.Activate();
             }            
+        }
+
+        /// <summary>
+        /// Shows the share information page in the main display area, where the quote list and
+        /// the K-line page show; 行情 or Esc brings the quote list back.
+        /// </summary>
+        private void ShareInfoButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.CurrentViewIndex = 11;
+            DealDetailGrid.Visibility = Visibility.Collapsed;
+            this.ClearTimeSpanButtonSelectedState();
+            AppDataCenter.SharedInstance.KLineCtrl = null;
+            TopGrid.Children.Clear();
+            Frame mainFrame = new Frame();
+            mainFrame.NavigationUIVisibility = NavigationUIVisibility.Hidden;
+            mainFrame.Navigate(new TopMenu.Information.IPRShareInformationWindow());
+            TopGrid.Children.Add(mainFrame);
+        }
+
+        private void AboutButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.CurrentViewIndex = 11;
+            TopMenu.About.IPRAboutWindow aboutWindow = new TopMenu.About.IPRAboutWindow()
+            {
+                Owner = this
+            };
+            aboutWindow.ShowDialog();
         }
 
         private int currentQSTime=0;
