@@ -24,8 +24,9 @@ namespace TradeClient.Tests
         {
             List<ServiceInfo2> servers = ServerList.JsonToObject(new List<ServiceInfo2>());
             List<ServiceInfo> sites = ServiceInfo.SitesOf(servers);
-            Assert.Equal(new[] { ("127.0.0.1", "9988", "8888"), ("127.0.0.2", "9989", "8889") },
-                sites.Select(s => (s.Host, s.TradePort, s.QuotPort)));
+            // The 站点 column shows HostName: each site is named by its host.
+            Assert.Equal(new[] { ("127.0.0.1", "127.0.0.1", "9988", "8888"), ("127.0.0.2", "127.0.0.2", "9989", "8889") },
+                sites.Select(s => (s.HostName, s.Host, s.TradePort, s.QuotPort)));
 
             // "使用" writes the second site's host and trade port to the settings; the login then
             // starts the trade list over (SetServiceConfig(1, true)).
