@@ -8,7 +8,7 @@ namespace TradeClient.Model
         public string Serial { get; set; }          // 流水号
         public string In_or_out { get; set; }       // 存款 / 取款
         public string Apply_time { get; set; }      // 申请时间
-        public long Amount { get; set; }            // 金额
+        public string Amount { get; set; }          // 金额
         public long Trader { get; set; }            // 交易员
         public string Bank_name { get; set; }       // 账户名
         public string Account_no { get; set; }      // 账号

@@ -409,7 +409,7 @@ namespace TradeClient.UserInterface.InOutManager
                         // withdrawal.
                         model.In_or_out = ((int)item["In_or_out"]) == 0 ? "存款" : "取款";
                         model.Apply_time = String.Format("{0}", item["Serial_time"]);
-                        model.Amount = long.Parse(item["Amount"].ToString());
+                        model.Amount = DALNOMEXUtil.GetShowPriceString(item["Amount"].ToString());
                         model.Trader = long.Parse(item["Trader"].ToString());
                         model.Bank_name = String.Format("{0}", item["Account_name"]);
                         model.Account_no =String.Format("{0}",  item["Account_no"]);
