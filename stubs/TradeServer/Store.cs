@@ -33,7 +33,7 @@ namespace TradeServer
     public class Order
     {
         public uint No; public uint Date; public uint Time; public string Ware; public char Side; public uint Price;
-        public long Qty; public long Filled; public long Frozen;
+        public long Qty; public long Filled; public long Frozen; public long Brokerage;
     }
 
     public class Deal
@@ -185,6 +185,7 @@ namespace TradeServer
             long money = order.Price * order.Qty;
             long brokerage = BrokerageOf(w, order.Price, order.Qty);
             order.Filled = order.Qty;
+            order.Brokerage = brokerage;
             a.Cash += order.Side == 'B' ? -money - brokerage : money - brokerage;
             a.BrokerageToday += brokerage;
             long held;
@@ -199,7 +200,7 @@ namespace TradeServer
             return new TC_ORDER_QUERY_ANSW.COrder
             {
                 m_nDate = o.Date, m_nSerialNo = o.No, m_cWareID = o.Ware.CopyToCharArray(0, 12), m_nPrice = o.Price,
-                m_nQuotity = (uint)o.Qty, m_nContNum = (uint)o.Filled, m_nBailMoney = o.Frozen, m_nTime = o.Time,
+                m_nQuotity = (uint)o.Qty, m_nContNum = (uint)o.Filled, m_nBailMoney = o.Frozen, m_nBrokerage = o.Brokerage, m_nTime = o.Time,
                 m_cBuyOrSal = o.Side, m_cOpenOrFlat = 'A'
             };
         }
@@ -212,7 +213,10 @@ namespace TradeServer
                 m_nTrader = a.TraderId, m_nBalance = a.Cash, m_nCredit = a.Credit, m_nInMoney = a.InMoney, m_nOutMoney = a.OutMoney,
                 m_nBrokerage = a.BrokerageToday, m_nTempBail = a.Frozen, m_nRemain = a.FreeCash, m_nCanUseMoney = a.FreeCash,
                 m_nCanOutMoney = a.FreeCash, m_nLastTradeDate = lastDeal?.Date ?? 0, m_nLastTradeTime = lastDeal?.Time ?? 0,
-                m_nTotalMarket = a.Positions.Sum(p => FindWare(p.Key) == null ? 0 : LastPrice(FindWare(p.Key)) * p.Value)
+                m_nTotalMarket = a.Positions.Sum(p => FindWare(p.Key) == null ? 0 : LastPrice(FindWare(p.Key)) * p.Value),
+                // 买入占用: the money resting buys hold; 卖出占用: the value of the units resting sells hold, at their prices.
+                m_nBuyContMoney = a.Orders.Where(o => o.Side == 'B').Sum(o => o.Frozen),
+                m_nSaleContMoney = a.Orders.Where(o => o.Side == 'S').Sum(o => o.Price * (o.Qty - o.Filled))
             };
         }
 

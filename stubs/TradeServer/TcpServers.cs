@@ -212,7 +212,8 @@ namespace TradeServer
                 case 0x5C:
                     {
                         TC_ORDER_PAGE_QUERY_REQ req = Read<TC_ORDER_PAGE_QUERY_REQ>(packet);
-                        List<Order> all = a.Orders.Concat(a.Cancels).OrderBy(o => o.No).ToList();
+                        // Today's orders that stand, resting or filled; the cancelled ones are 0x34's.
+                        List<Order> all = a.Orders.OrderBy(o => o.No).ToList();
                         List<object> page = all.Skip((int)req.m_nOffset).Take((int)Math.Min(req.m_nCount, Fit(typeof(TC_ORDER_PAGE_QUERY_ANSW), typeof(TC_ORDER_QUERY_ANSW.COrder))))
                             .Select(o => (object)Store.OrderRecord(o)).ToList();
                         c.Send(Packet(type, new TC_ORDER_PAGE_QUERY_ANSW { m_nCount = (uint)page.Count, m_nTotal = (uint)all.Count, m_nOffset = req.m_nOffset }, page));
