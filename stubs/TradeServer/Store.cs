@@ -72,6 +72,7 @@ namespace TradeServer
     public class Data
     {
         public int HttpPort; public int WebSocketPort; public int TradePort; public int QuotePort; public long FirmId;
+        public string OtaVersion; public string UpdateUrl;
         public QuoteAccount QuoteAccount; public int StepMin; public List<Section> Sections; public List<Market> Markets;
         public List<Ware> Wares; public List<Tick> Ticks; public List<Account> Accounts; public string PushMessage;
         public JsonArray Firms; public JsonArray Banks; public JsonArray Messages; public JsonArray ShareInfo;

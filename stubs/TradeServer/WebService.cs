@@ -76,6 +76,11 @@ namespace TradeServer
                     Write(context, answer is string url ? Encoding.ASCII.GetBytes(url) : Frame(type, (JsonNode)answer), "application/octet-stream");
                     return;
                 }
+                if (path == Store.Data.UpdateUrl)
+                {
+                    Write(context, UpdateZip(), "application/zip");
+                    return;
+                }
                 string page;
                 lock (Store.Gate)
                 {
@@ -116,6 +121,18 @@ namespace TradeServer
             int headLength = IPRUtil.SizeOfStruct(typeof(IPRHttpStruct.HEAD));
             IPRHttpStruct.HEAD head = new IPRHttpStruct.HEAD { flag = 0x7e, Type = type, Length = (uint)(headLength + body.Length), res = 0 };
             return IPRUtil.StructToBytes(head).Concat(body.ToArray()).ToArray();
+        }
+
+        /// <summary>The update package served at UpdateUrl: a zip of one small text file that names the version.</summary>
+        private static byte[] UpdateZip()
+        {
+            MemoryStream zip = new MemoryStream();
+            using (ZipArchive archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+            using (StreamWriter file = new StreamWriter(archive.CreateEntry("update.txt").Open()))
+            {
+                file.Write("Update " + Store.Data.OtaVersion + " from the stand-in server.");
+            }
+            return zip.ToArray();
         }
 
         #region 请求 (the gateway's requests by type)
@@ -183,10 +200,10 @@ namespace TradeServer
             switch (type)
             {
                 case DBServiceControlSwitch.CheckSystemVersion:
-                    // The stand-in holds no newer version: the newest it names is the one asking.
+                    // The newest version and the address of its zip, as data.json names them.
                     return new JsonObject
                     {
-                        ["Ota_version"] = Text(request, "OtaVer"), ["Update_url"] = "", ["Firmid"] = Store.Data.FirmId,
+                        ["Ota_version"] = Store.Data.OtaVersion, ["Update_url"] = Store.Data.UpdateUrl, ["Firmid"] = Store.Data.FirmId,
                         ["TradeDate"] = Store.Today, ["Date"] = Store.Today
                     };
                 case DBServiceControlSwitch.GetUrlService:
