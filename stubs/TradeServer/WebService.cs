@@ -321,6 +321,14 @@ namespace TradeServer
                     }
                     a.SignType = (int)Number(request, "Sign_type");
                     a.SignState = (int)Number(request, "Sign_state");
+                    if (type == (byte)CusType.Sigon_in)
+                    {
+                        // The signed bank and account, under the keys user info (165) returns.
+                        a.Info["Bank_name"] = Text(request, "Bank_code");
+                        a.Info["Bank_no"] = Text(request, "Account_no");
+                        a.Info["Account_name"] = Text(request, "Account_name");
+                        a.Info["Bank_address"] = Text(request, "Account_open");
+                    }
                     return Ok(type == (byte)CusType.Sigon_in ? "签约成功" : "解约成功");
                 case (byte)CusType.Applymon:
                     return a == null ? Error("交易员不存在") : Paged("InoutHistory", a.InOut.Where(r => InRange(request, long.Parse(Text(r, "Serial_time").Substring(0, 10).Replace("-", "")))), request);
