@@ -105,6 +105,13 @@ namespace TradeServer
                 a.FundPasswordMd5 = EncryptUtils.ToMD5Encrypt16(a.FundPassword);
                 a.Credit = a.Cash;
             }
+            foreach (JsonNode issue in Data.Issues)
+            {
+                // An issue's sale starts Day days from today (as a tick's day) and lasts Saledays days.
+                DateTime begin = DateTime.Today.AddDays((int)issue["Day"]);
+                issue["BeginDate"] = int.Parse(begin.ToString("yyyyMMdd"));
+                issue["Endtime"] = int.Parse(begin.AddDays(Math.Max(1, (int)issue["Saledays"]) - 1).ToString("yyyyMMdd"));
+            }
         }
 
         public static Ware FindWare(string id) => Data.Wares.FirstOrDefault(w => w.Id == id);

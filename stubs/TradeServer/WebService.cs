@@ -193,6 +193,41 @@ namespace TradeServer
             ["M_cBuyOrSal"] = d.Side.ToString(), ["M_cOpenFlat"] = "A", ["M_nTime"] = d.Time
         };
 
+        /// <summary>
+        /// The trader's subscriptions of the request's BeginTime..EndTime whose issue's sale has ended
+        /// (its Endtime passed), each allotted in full: as a 配号 row (114, the report's Phs) its units
+        /// numbered Min_num..Max_num after those of the issue's earlier subscriptions, or as a 中签 row
+        /// (116, the report's Bsums) with the price and the money paid; both dated the sale's Endtime.
+        /// </summary>
+        private static IEnumerable<JsonNode> Allotted(Account a, JsonNode request, bool won)
+        {
+            foreach (JsonObject s in a.Subscriptions.Where(s => InRange(request, Number(s, "Initdate"))))
+            {
+                JsonNode issue = Store.Data.Issues.FirstOrDefault(i => Text(i, "Ware_id") == Text(s, "Ware_id"));
+                long end = Number(issue, "Endtime"), count = Number(s, "Warenum"), based = Number(s, "Base");
+                if (issue == null || end >= Store.Today)
+                {
+                    continue;
+                }
+                JsonObject row = s.DeepClone().AsObject();
+                if (won)
+                {
+                    row["ZQDate"] = end;
+                    row["Contprice"] = Number(s, "Issueprice");
+                    row["Contmoney"] = (based > 0 ? count - count / based * Number(s, "Donate") : count) * Number(s, "Issueprice");
+                }
+                else
+                {
+                    long first = 1 + Store.Data.Accounts.SelectMany(x => x.Subscriptions)
+                        .Where(x => Text(x, "Ware_id") == Text(s, "Ware_id") && Number(x, "Id") < Number(s, "Id")).Sum(x => Number(x, "Warenum"));
+                    row["Min_num"] = first;
+                    row["Max_num"] = first + count - 1;
+                    row["Assigndate"] = end;
+                }
+                yield return row;
+            }
+        }
+
         /// <summary>The JSON answer of a request (type may become 0, "not supported"), or the payment address of a deposit.</summary>
         private object Answer(ref byte type, JsonNode request, string path, Uri url)
         {
@@ -384,8 +419,8 @@ namespace TradeServer
                                 ["M_nProfitLoss"] = money.m_nProfitLoss.ToString()
                             }),
                             ["ShareWares"] = new JsonArray(a.Subscriptions.Where(s => InRange(request, Number(s, "Initdate"))).Select(Copy).ToArray()),
-                            ["Phs"] = new JsonArray(),
-                            ["Bsums"] = new JsonArray(),
+                            ["Phs"] = new JsonArray(Allotted(a, request, false).ToArray()),
+                            ["Bsums"] = new JsonArray(Allotted(a, request, true).ToArray()),
                             ["Contacts"] = new JsonArray(a.Deals.Where(d => InRange(request, d.Date)).Select(d => (JsonNode)new JsonObject
                             {
                                 ["M_cWareID"] = d.Ware, ["M_nContNo"] = d.No, ["M_nDate"] = d.Date, ["M_nTime"] = d.Time, ["M_cBuyOrSal"] = d.Side.ToString(),
@@ -398,7 +433,8 @@ namespace TradeServer
                         };
                     }
                 case DBServiceControlSwitch.SelectIssueList:
-                    return Copy(Store.Data.Issues);
+                    // State 1 asks for the issues on sale, 0 for those whose sale has ended (allotted).
+                    return new JsonArray(Store.Data.Issues.Where(i => (Number(i, "Endtime") >= Store.Today ? 1 : 0) == Number(request, "State")).Select(Copy).ToArray());
                 case DBServiceControlSwitch.ShareWareToTrader:
                     {
                         JsonNode issue = Store.Data.Issues.FirstOrDefault(i => Text(i, "Ware_id") == Text(request, "Ware_id"));
@@ -415,6 +451,7 @@ namespace TradeServer
                             return Error("可用资金不足");
                         }
                         a.Cash -= cost;
+                        issue["Salednum"] = Number(issue, "Salednum") + count;
                         JsonObject subscription = issue.DeepClone().AsObject();
                         subscription["Id"] = Store.NextNo();
                         subscription["Traderid"] = a.TraderId;
@@ -427,10 +464,9 @@ namespace TradeServer
                 case 98:
                     return a == null ? Error("交易员不存在") : Paged("ShareWares", a.Subscriptions.Where(s => InRange(request, Number(s, "Initdate"))), request);
                 case DBServiceControlSwitch.SelectIssueOrPriorApply:
-                    // No allotment is drawn by the stand-in.
-                    return Paged("Phs", Enumerable.Empty<JsonNode>(), request);
+                    return a == null ? Error("交易员不存在") : Paged("Phs", Allotted(a, request, false), request);
                 case DBServiceControlSwitch.OnlineBuyCancel:
-                    return Paged("Bsums", Enumerable.Empty<JsonNode>(), request);
+                    return a == null ? Error("交易员不存在") : Paged("Bsums", Allotted(a, request, true), request);
                 case DBServiceControlSwitch.OnlineBuyCancel_Request:
                     {
                         JsonObject subscription = a?.Subscriptions.FirstOrDefault(s => Number(s, "Id") == Number(request, "Id"));
@@ -441,6 +477,11 @@ namespace TradeServer
                         long count = Number(subscription, "Warenum"), based = Number(subscription, "Base");
                         a.Cash += (based > 0 ? count - count / based * Number(subscription, "Donate") : count) * Number(subscription, "Issueprice");
                         a.Subscriptions.Remove(subscription);
+                        JsonNode issue = Store.Data.Issues.FirstOrDefault(i => Text(i, "Ware_id") == Text(subscription, "Ware_id"));
+                        if (issue != null)
+                        {
+                            issue["Salednum"] = Number(issue, "Salednum") - count;
+                        }
                         return Ok("撤销成功");
                     }
                 case (byte)TradeType.SelectWarePickComContractService:
