@@ -394,9 +394,12 @@ namespace TradeClient.UserInterface.KLine
             ctxmenu.addMenu(TechPSY, TechBeeTech, width, height);
             ctxmenu.addMenu(TechBIAS, TechBeeTech, width, height);
             ctxmenu.addMenu(TechWR, TechBeeTech, width, height);
+            ctxmenu.addMenu(TechBRAR, TechBeeTech, width, height);
             ctxmenu.addMenu(TechCCI, TechBeeTech, width, height);
+            ctxmenu.addMenu(TechDMI, TechBeeTech, width, height);
             ctxmenu.addMenu(TechCR, TechBeeTech, width, height);
             ctxmenu.addMenu(TechDMA, TechBeeTech, width, height);
+            ctxmenu.addMenu(TechTRIX, TechBeeTech, width, height);
 
             // Removing before adding keeps one subscription if this method runs again.
             ctxmenu.OnMenuItemClicked -= onContextMenu;
