@@ -136,6 +136,7 @@ namespace TradeClient.Controllers
 
                     wareQuotWindow.UserFavWareQuotListView.HandleSelectWareQuotInfo(UserFavWaresList);
                     wareQuotWindow.WareQuotListView.HandlerUserFavWareQuotInfo(UserFavWaresList,false);
+                    wareQuotWindow.WareQuotListView.HandlerTotalIndexQuotInfo(IndexWaresList);
                 }
                 
 

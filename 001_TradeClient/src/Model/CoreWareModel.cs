@@ -1853,10 +1853,10 @@ namespace TradeClient.Model
             internal static Comparison<CoreWareModel> CompareWithIncrease = (warex, warey) =>
             {
                 // Instruments are sorted by percentage change, largest first, because the
-                // comparison result is negated. Double.Parse throws if M_nIncrease is null or
-                // holds a placeholder such as "-", so every compared model must already hold a
-                // numeric increase.
-                return -(Double.Parse(warex.M_nIncrease).CompareTo(Double.Parse(warey.M_nIncrease)));
+                // comparison result is negated. The numeric copy of the increase is compared; it
+                // is 0 where M_nIncrease is null or holds the "-" placeholder (no quote yet, or no
+                // change).
+                return -(warex.M_nIncrease_Double.CompareTo(warey.M_nIncrease_Double));
             };
     }
 }

@@ -111,6 +111,10 @@ namespace TradeClient.UserInterface
         /// 当前选中的商品是否属于自选行情
         /// </summary>
         private bool IsMySelfQuot = false;
+        /// <summary>
+        /// 当前显示的行情列表页面
+        /// </summary>
+        private IPRWareQuotListPage QuotListPageShown = null;
 
         private System.DateTime lastTime = System.DateTime.Now;
 
@@ -624,6 +628,18 @@ namespace TradeClient.UserInterface
                         }
                         this.IsMySelfQuot = true;
                     }
+                    else if (button.Name == "RankTimeSpanButton")
+                    {
+                        AppDataCenter.SharedInstance.KLineCtrl = null;
+                        // Sorted by rise each time it is shown.
+                        WareQuotRankListView.RankWareRefresh();
+                        currentPage = WareQuotRankListView;
+                    }
+                    else if (button.Name == "IndexTimeSpanButton")
+                    {
+                        AppDataCenter.SharedInstance.KLineCtrl = null;
+                        currentPage = IndexQuotListView;
+                    }
                     else if (button.Name == "KLineTimeSpanButton")
                     {
                         AppDataCenter.SharedInstance.KLineCtrl = null;
@@ -632,6 +648,7 @@ namespace TradeClient.UserInterface
                     //涉及到页面的切换放在这里
                     if (currentPage != null)
                     {
+                        QuotListPageShown = currentPage as IPRWareQuotListPage;
                         TopGrid.Children.Clear();
                         Frame mainFrame = new Frame();
                         mainFrame.NavigationUIVisibility = NavigationUIVisibility.Hidden;
@@ -655,6 +672,11 @@ namespace TradeClient.UserInterface
                 if (IsMySelfQuot&&UserFavWareQuotListView != null)
                 {
                     wareQuotListControl = UserFavWareQuotListView.GetCurrentWareQuotListControl();
+                }
+                // The rank and index lists are the source while one of them is the list shown.
+                if (QuotListPageShown == WareQuotRankListView || QuotListPageShown == IndexQuotListView)
+                {
+                    wareQuotListControl = QuotListPageShown.GetCurrentWareQuotListControl();
                 }
                 if (wareQuotListControl != null && wareQuotListControl.WareQuotDataGrid.SelectedIndex != -1)
                 {
@@ -685,6 +707,8 @@ namespace TradeClient.UserInterface
             this.QuotTimeSpanButton.IsSelected = false;
             this.KLineTimeSpanButton.IsSelected = false;
             this.MySelfTimeSpanButton.IsSelected = false;
+            this.RankTimeSpanButton.IsSelected = false;
+            this.IndexTimeSpanButton.IsSelected = false;
             this.DayButton.IsSelected = false;
             this.WeekButton.IsSelected = false;
             this.MonthButton.IsSelected = false;
@@ -718,7 +742,8 @@ namespace TradeClient.UserInterface
             {
                 this.SetCurrentWareQuotListControlSelected(wareid);
                 AppDataCenter.SharedInstance.KLineCtrl = null;
-                if (selectedButton.Name == "QuotTimeSpanButton" || selectedButton.Name == "MySelfTimeSpanButton")
+                if (selectedButton.Name == "QuotTimeSpanButton" || selectedButton.Name == "MySelfTimeSpanButton"
+                    || selectedButton.Name == "RankTimeSpanButton" || selectedButton.Name == "IndexTimeSpanButton")
                 {
                     selectedButton = this.KLineTimeSpanButton;
                 }
@@ -730,11 +755,13 @@ namespace TradeClient.UserInterface
         {
             if (WareQuotListView != null)
             {
-                // Always switches to the first market tab and clears the favourites flag before
-                // searching. A ware that is not in that tab leaves the selection unchanged.
+                // Always switches to the first market tab, clears the favourites flag and makes the
+                // market list the chart's source before searching. A ware that is not in that tab
+                // leaves the selection unchanged.
                 WareQuotListView.MarketTabControl.SelectedItem = WareQuotListView.MarketTabControl.Items[0];
                 WareQuotListControl wareQuotListControl = WareQuotListView.GetCurrentWareQuotListControl();
                 this.IsMySelfQuot = false;
+                this.QuotListPageShown = WareQuotListView;
                 foreach (var item in wareQuotListControl.WareQuotDataGrid.Items)
                 {
                     if ((item as CoreWareModel).M_cWare == wareId)

@@ -300,11 +300,19 @@ namespace TradeClient.UserInterface.TopMenu.Price
         /// </summary>
         public void RankWareRefresh()
         {
-            coreWareList.Sort(CoreWareModel.CompareWithIncrease);
-            var objPanel = GetCurrentWareQuotListControl();
-            if (objPanel != null)
+            // The lists the tabs show are sorted in place, and every tab's grid reads its list
+            // again.
+            foreach (List<CoreWareModel> list in Markets.Values)
             {
-                objPanel.WareQuotDataGrid.Items.Refresh();
+                list.Sort(CoreWareModel.CompareWithIncrease);
+            }
+            foreach (TabItem item in MarketTabControl.Items)
+            {
+                var objPanel = item.Content as WareQuotListControl;
+                if (objPanel != null)
+                {
+                    objPanel.WareQuotDataGrid.Items.Refresh();
+                }
             }
         }
 
