@@ -4,6 +4,7 @@
 // given as the first argument) starts.
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 
 namespace TradeServer
@@ -16,7 +17,8 @@ namespace TradeServer
             Data data = Store.Data;
             QuoteService quote = new QuoteService();
             WebService web = new WebService();
-            TradeService trade = new TradeService { QuotesMoved = moved => { quote.Push(moved); web.Push(moved); } };
+            // The indexes (market 0) move with the wares an order moved.
+            TradeService trade = new TradeService { QuotesMoved = moved => { moved.AddRange(data.Wares.Where(w => w.Market == 0 && moved.Count > 0).ToList()); quote.Push(moved); web.Push(moved); } };
             quote.Start(data.QuotePort);
             trade.Start(data.TradePort);
             web.Start(data.HttpPort, data.WebSocketPort);

@@ -1,6 +1,6 @@
 // Stand-in (stubs/TradeServer): the state of the stand-in servers, not a real market. It is loaded
 // from data.json beside the program and lives in memory only. Prices and money are in thousandths and
-// quantities in units, as the program's packets carry them. An order is matched against the last
+// quantities in units, as the program's orders carry them. An order is matched against the last
 // price alone: a buy at or above it, a sell at or below it, or a market order, trades at once at its
 // own price (a market order at the last price); any other order rests until it is cancelled.
 using System;
@@ -228,28 +228,86 @@ namespace TradeServer
             return last?.Price ?? w.PrePrice;
         }
 
-        /// <summary>Today's quote of a ware; volume and money count both sides of a trade, as the program expects.</summary>
+        /// <summary>Units of one side of trades as the program counts volume: both sides, in lots.</summary>
+        public static long BothSidesLots(Ware w, long units) => w.Lot == 0 ? 0 : 2 * units / w.Lot;
+
+        /// <summary>
+        /// Today's trades of a ware. An index (market 0) has one for each of today's trades of the
+        /// wares of the other markets, of its lots, at the index's value after it: the index's
+        /// previous close times those wares' value (price times total shares) over their value at
+        /// their previous closes.
+        /// </summary>
+        public static List<Tick> TodayOf(Ware w)
+        {
+            if (w.Market != 0)
+            {
+                return TicksOf(w.Id, true);
+            }
+            List<Ware> parts = Data.Wares.Where(p => p.Market != 0).ToList();
+            Dictionary<string, uint> prices = parts.ToDictionary(p => p.Id, p => p.PrePrice);
+            decimal Value() => parts.Sum(p => (decimal)prices[p.Id] * p.TotalShare);
+            decimal before = Value();
+            List<Tick> ticks = new List<Tick>();
+            foreach (Tick t in Data.Ticks.Where(t => t.Date == Today && prices.ContainsKey(t.Ware)))
+            {
+                prices[t.Ware] = t.Price;
+                int lot = FindWare(t.Ware).Lot;
+                uint value = before == 0 ? w.PrePrice : (uint)(w.PrePrice * Value() / before);
+                ticks.Add(new Tick { Ware = w.Id, Date = t.Date, Time = t.Time, Price = value, Qty = lot == 0 ? 0 : t.Qty / lot });
+            }
+            return ticks;
+        }
+
+        /// <summary>
+        /// Today's quote of a ware; volume and money count both sides of a trade, as the program
+        /// expects (the program divides the volume by the lot), 外盘/内盘 both sides in lots. An
+        /// index's money is that of the trades it follows.
+        /// </summary>
         public static QC_WARE_QUOT_ANSW.WareQuot Quote(Ware w)
         {
-            List<Tick> today = TicksOf(w.Id, true);
-            uint last = LastPrice(w);
+            List<Tick> today = TodayOf(w);
+            uint last = today.LastOrDefault()?.Price ?? w.PrePrice;
             long qty = today.Sum(t => t.Qty);
+            long money = (w.Market == 0 ? Data.Ticks.Where(t => t.Date == Today && FindWare(t.Ware).Market != 0) : today).Sum(t => t.Price * t.Qty);
             List<Order> resting = Data.Accounts.SelectMany(a => a.Orders).Where(o => o.Ware == w.Id && o.Filled < o.Qty).ToList();
             var bids = resting.Where(o => o.Side == 'B').GroupBy(o => o.Price).OrderByDescending(g => g.Key).Take(5).ToList();
             var offers = resting.Where(o => o.Side == 'S').GroupBy(o => o.Price).OrderBy(g => g.Key).Take(5).ToList();
             uint[] Level(IEnumerable<uint> values) => values.Concat(Enumerable.Repeat(0u, 5)).Take(5).ToArray();
+            long bidQty = bids.Sum(g => g.Sum(o => o.Qty - o.Filled)), offerQty = offers.Sum(g => g.Sum(o => o.Qty - o.Filled));
+            // 外盘 and 内盘: trades at a rise from the trade before (the first from the previous
+            // close) and at a fall; a trade at an unchanged price keeps the side of the one before.
+            long outer = 0, inner = 0;
+            bool up = true;
+            uint before = w.PrePrice;
+            foreach (Tick t in today)
+            {
+                up = t.Price == before ? up : t.Price > before;
+                outer += up ? t.Qty : 0;
+                inner += up ? 0 : t.Qty;
+                before = t.Price;
+            }
+            // 量比: today's volume a trading minute so far over that of the last five days with
+            // trades, rounded to a whole number, as the program shows it.
+            uint now = Now;
+            int seconds = (int)(now / 10000 * 3600 + now / 100 % 100 * 60 + now % 100);
+            int elapsed = Math.Max(1, Data.Sections.Sum(s => Math.Clamp((seconds - s.Start) / 60, 0, s.Minutes)));
+            List<long> days = Data.Ticks.Where(t => t.Ware == w.Id && t.Date < Today).GroupBy(t => t.Date).Select(g => g.Sum(t => t.Qty)).TakeLast(5).ToList();
+            double perMinute = days.Sum() / (double)Math.Max(1, days.Count * Data.Sections.Sum(s => s.Minutes));
             return new QC_WARE_QUOT_ANSW.WareQuot
             {
                 m_nDate = Today, m_nTime = today.LastOrDefault()?.Time ?? 0, m_cWare = w.Id.CopyToCharArray(0, 12),
                 m_nPrePrice = w.PrePrice, m_nOpenPrice = today.FirstOrDefault()?.Price ?? 0,
                 m_nHighPrice = today.Count > 0 ? today.Max(t => t.Price) : 0, m_nLowPrice = today.Count > 0 ? today.Min(t => t.Price) : 0,
-                m_nNewPrice = last, m_nContQty = 2 * qty, m_nMoney = 2 * today.Sum(t => t.Price * t.Qty),
+                m_nNewPrice = last, m_nContQty = 2 * qty, m_nMoney = 2 * money,
                 m_nUpGad = (int)last - (int)w.PrePrice, m_nIncrease = Percent((long)last - w.PrePrice, w.PrePrice),
                 m_nTurnove = Percent(qty, w.TotalShare), m_nCurrent = (int)(today.LastOrDefault()?.Qty ?? 0),
                 m_nAvgPrice = qty == 0 ? 0 : (int)(today.Sum(t => t.Price * t.Qty) / qty),
                 m_nBidPrice = Level(bids.Select(g => g.Key)), m_nBidQty = Level(bids.Select(g => (uint)g.Sum(o => o.Qty - o.Filled))),
                 m_nOfferPrice = Level(offers.Select(g => g.Key)), m_nOfferQty = Level(offers.Select(g => (uint)g.Sum(o => o.Qty - o.Filled))),
-                m_nCirculationShare = w.TotalShare, m_nTotalShare = w.TotalShare
+                m_nCirculationShare = w.TotalShare, m_nTotalShare = w.TotalShare,
+                m_nVolumeRatio = perMinute == 0 ? 0 : (int)Math.Round(qty / (double)elapsed / perMinute),
+                m_nCommittee = bidQty + offerQty == 0 ? 0 : (int)((bidQty - offerQty) * 1000000 / (bidQty + offerQty)),
+                m_nDiffEntrust = (int)(bidQty - offerQty), m_nOuter = (int)BothSidesLots(w, outer), m_nInner = (int)BothSidesLots(w, inner)
             };
         }
 
@@ -260,6 +318,8 @@ namespace TradeServer
         /// The bars of a ware for a period in minutes (1500 day, 1600 week, 1700 month), those of the
         /// period today falls in (today's minutes, this week) or the earlier ones, oldest first: a
         /// minute bar starts at its trading section's start plus whole periods, as the chart counts them.
+        /// Volume and money count both sides of a trade, the volume in lots, as the quote the chart
+        /// folds into its last bar.
         /// </summary>
         public static List<QC_WARE_TREND_ANSW.WareTrend> Bars(Ware w, int period, bool current)
         {
@@ -272,8 +332,8 @@ namespace TradeServer
                 var bar = new QC_WARE_TREND_ANSW.WareTrend
                 {
                     m_nDate = (uint)(g.Key >> 32), m_nTime = (uint)g.Key, m_nOpenPrice = g.First().Price, m_nClosePrice = close,
-                    m_nHighPrice = g.Max(t => t.Price), m_nLowPrice = g.Min(t => t.Price), m_nQuantity = qty,
-                    m_nMoney = g.Sum(t => t.Price * t.Qty), m_nUpGad = (int)close - (int)prev, m_nIncrease = Percent((long)close - prev, prev),
+                    m_nHighPrice = g.Max(t => t.Price), m_nLowPrice = g.Min(t => t.Price), m_nQuantity = BothSidesLots(w, qty),
+                    m_nMoney = 2 * g.Sum(t => t.Price * t.Qty), m_nUpGad = (int)close - (int)prev, m_nIncrease = Percent((long)close - prev, prev),
                     m_nTurnove = Percent(qty, w.TotalShare), m_nPrePrice = (int)prev, m_nTotalShare = w.TotalShare
                 };
                 if ((bar.m_nDate == now) == current)

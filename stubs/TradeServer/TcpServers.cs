@@ -316,8 +316,10 @@ namespace TradeServer
                         QC_WARE_TREND_REQ req = Read<QC_WARE_TREND_REQ>(packet);
                         Ware w = Store.FindWare(IPRUtil.StringFromCharArray(req.m_cWare));
                         List<QC_WARE_TREND_ANSW.WareTrend> bars = w == null ? new List<QC_WARE_TREND_ANSW.WareTrend>() : Store.Bars(w, req.m_nPeriod, type == 0x0F);
-                        // m_nStart bars back from the newest, m_nCount of them, oldest first.
-                        int end = Math.Max(0, bars.Count - (int)Math.Min(req.m_nStart, (uint)bars.Count));
+                        // m_nStart bars back from the newest, m_nCount of them, oldest first. The program
+                        // counts every bar it holds, for 0x11 the current period's bars of 0x0F too.
+                        long held = w == null || type == 0x0F ? 0 : Store.Bars(w, req.m_nPeriod, true).Count;
+                        int end = Math.Max(0, bars.Count - (int)Math.Min(Math.Max(0, req.m_nStart - held), bars.Count));
                         int take = Math.Min(Math.Max(0, (int)req.m_nCount), Fit(typeof(QC_WARE_TREND_ANSW), typeof(QC_WARE_TREND_ANSW.WareTrend)));
                         List<object> window = bars.Skip(Math.Max(0, end - take)).Take(Math.Min(end, take)).Select(b => (object)b).ToList();
                         c.Send(Packet(type, new QC_WARE_TREND_ANSW { m_cWare = req.m_cWare, m_nPeriod = (ushort)req.m_nPeriod, m_nCount = (ushort)window.Count }, window));
@@ -327,10 +329,11 @@ namespace TradeServer
                     {
                         QC_WARE_TICK_REQ req = Read<QC_WARE_TICK_REQ>(packet);
                         string id = IPRUtil.StringFromCharArray(req.m_cWare);
-                        List<Tick> ticks = Store.TicksOf(id, true);
+                        Ware w = Store.FindWare(id);
+                        List<Tick> ticks = w == null ? new List<Tick>() : Store.TicksOf(id, true);
                         List<object> page = ticks.Skip((int)Math.Min(req.m_nStart, (uint)ticks.Count))
                             .Take(Math.Min(Math.Max(0, (int)req.m_nCount), Fit(typeof(QC_WARE_TICK_ANSW), typeof(QC_WARE_TICK_ANSW.WareTick))))
-                            .Select(t => (object)new QC_WARE_TICK_ANSW.WareTick { m_nDate = t.Date, m_nTime = t.Time, m_nLastPrice = t.Price, m_nQuantity = (uint)t.Qty, m_nCount = 1 }).ToList();
+                            .Select(t => (object)new QC_WARE_TICK_ANSW.WareTick { m_nDate = t.Date, m_nTime = t.Time, m_nLastPrice = t.Price, m_nQuantity = (uint)Store.BothSidesLots(w, t.Qty), m_nCount = 1 }).ToList();
                         c.Send(Packet(type, new QC_WARE_TICK_ANSW { m_cWare = req.m_cWare, m_nTotal = (uint)ticks.Count, m_nStart = req.m_nStart, m_nCount = (uint)page.Count }, page));
                         break;
                     }

@@ -584,8 +584,8 @@ namespace TradeServer
                     ["M_nLowPrice"] = Price(q.m_nLowPrice), ["M_nNewPrice"] = Price(q.m_nNewPrice), ["M_nTurnove"] = Price(q.m_nTurnove) + "%",
                     ["M_nContQty"] = q.m_nContQty, ["M_nMoney"] = Price(q.m_nMoney), ["M_nIncrease"] = Price(q.m_nIncrease), ["M_nUpGad"] = q.m_nUpGad,
                     ["M_nBidPrice"] = Levels(q.m_nBidPrice), ["M_nBidQty"] = Levels(q.m_nBidQty), ["M_nOfferPrice"] = Levels(q.m_nOfferPrice),
-                    ["M_nOfferQty"] = Levels(q.m_nOfferQty), ["M_nDate"] = q.m_nDate, ["M_nTime"] = q.m_nTime, ["M_nVolumeRatio"] = 0, ["M_nCommittee"] = "0",
-                    ["M_nOuter"] = 0, ["M_nDiffEntrust"] = 0, ["M_nCurrent"] = q.m_nCurrent, ["M_nCirculationShare"] = q.m_nCirculationShare,
+                    ["M_nOfferQty"] = Levels(q.m_nOfferQty), ["M_nDate"] = q.m_nDate, ["M_nTime"] = q.m_nTime, ["M_nVolumeRatio"] = q.m_nVolumeRatio, ["M_nCommittee"] = q.m_nCommittee.ToString(),
+                    ["M_nOuter"] = q.m_nOuter, ["M_nDiffEntrust"] = q.m_nDiffEntrust, ["M_nCurrent"] = q.m_nCurrent, ["M_nCirculationShare"] = q.m_nCirculationShare,
                     ["M_nTotalShare"] = q.m_nTotalShare, ["M_nFlowMarketCap"] = "0", ["M_nTotalMarketCap"] = "0", ["M_nAvgPrice"] = q.m_nAvgPrice
                 };
             }
