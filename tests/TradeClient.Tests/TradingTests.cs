@@ -65,5 +65,13 @@ namespace TradeClient.Tests
 
             Assert.Equal("\\" + DateTime.Now.ToString("yyyyMMdd") + ".xml", IPRConfig.PRE_ORDER_LOCAL_PATH_END);
         }
+
+        [Fact]
+        public void ThePickUpListReadsTheSlipsArrayOfItsReply()
+        {
+            MyJsonData reply = MyJsonMapper.ToObject("{\"Page\":{\"PageIndex\":1,\"PageSize\":20,\"TotalCount\":1},\"Wpus\":[{\"Id\":7,\"Ware_id\":\"600101\",\"Quantity\":100}]}");
+
+            Assert.Equal("[{\"Id\":7,\"Ware_id\":\"600101\",\"Quantity\":100}]", ((MyJsonData)reply["Wpus"]).ToJson());
+        }
     }
 }

@@ -43,7 +43,7 @@ namespace TradeClient.Utils
             if (obj.IsArray)
             {
                 writer.WriteArrayStart();
-                foreach (JsonData item in (IOrderedDictionary)obj)
+                foreach (JsonData item in (IList)obj)
                     WriteJson(item, writer);
                 writer.WriteArrayEnd();
                 return;

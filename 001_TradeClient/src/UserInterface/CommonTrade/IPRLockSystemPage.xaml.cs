@@ -170,10 +170,12 @@ namespace TradeClient.UserInterface.CommonTrade
 
         private void password_KeyDown(object sender, KeyEventArgs e)
         {//回车登录
-            // Enter in either field submits, the same as the confirm button.
+            // Enter in either field submits, the same as the confirm button, and is marked handled
+            // so that the main window's Enter action does not also take it.
             if (e.Key == Key.Return)
             {
                 confirm_Click(sender, e);
+                e.Handled = true;
             }
         }
 
@@ -182,6 +184,7 @@ namespace TradeClient.UserInterface.CommonTrade
             if (e.Key == Key.Return)
             {
                 confirm_Click(sender, e);
+                e.Handled = true;
             }
         }
 

@@ -353,12 +353,9 @@ namespace TradeClient.UserInterface.SelectFunction
             // pages, 200 give 2, and 0 give 0.
             int totalCount = totalCounts % DefultSize > 0 ? (totalCounts / DefultSize) + 1 : totalCounts / DefultSize;
             totalCountLabel.Content = string.Format("{0}", totalCount);
-            // If nothing has been collected, the grid keeps whatever it was showing before.
-            if (null != openOrdersList && openOrdersList.Count > 0)
-            {
-                AccountCollectView.ItemsSource = openOrdersList;
-                AccountCollectView.Items.Refresh();
-            }
+            // The grid shows the collected rows, and is emptied when the search found none.
+            AccountCollectView.ItemsSource = openOrdersList;
+            AccountCollectView.Items.Refresh();
         }
 
         private void more_Click(object sender, RoutedEventArgs e)

@@ -133,6 +133,7 @@ namespace TradeClient.UserInterface.TopMenu.Price
                     tabItem.Style = (Style)FindResource("CBIPRHorizortalTabItem");
                     var quotList = new WareQuotListControl(keyMarketId);
                     quotList.WareQuotDataGrid.MouseDoubleClick += wareQuotList_MouseDoubleClick;
+                    quotList.WareQuotDataGrid.PreviewKeyDown += wareQuotList_PreviewKeyDown;
                     quotList.WareQuotDataGrid.SelectedCellsChanged += WareQuotDataGrid_SelectedCellsChanged;
                     quotList.ContextMenuOpening += quotList_ContextMenuOpening;
                     quotList.OnContexMenuItemClick = CTXMenuItemClick;
@@ -197,6 +198,7 @@ namespace TradeClient.UserInterface.TopMenu.Price
                 // AllWareKey is passed only as a marker; the constructor does not use marketId.
                 var quotList = new WareQuotListControl(AllWareKey);
                 quotList.WareQuotDataGrid.MouseDoubleClick += wareQuotList_MouseDoubleClick;
+                quotList.WareQuotDataGrid.PreviewKeyDown += wareQuotList_PreviewKeyDown;
                 quotList.WareQuotDataGrid.SelectedCellsChanged += WareQuotDataGrid_SelectedCellsChanged;
                 quotList.ContextMenuOpening += quotList_ContextMenuOpening;
                 quotList.OnContexMenuItemClick = CTXMenuItemClick;
@@ -258,6 +260,7 @@ namespace TradeClient.UserInterface.TopMenu.Price
 
             var quotList = new WareQuotListControl(AllWareKey);
             quotList.WareQuotDataGrid.MouseDoubleClick += wareQuotList_MouseDoubleClick;
+            quotList.WareQuotDataGrid.PreviewKeyDown += wareQuotList_PreviewKeyDown;
             quotList.WareQuotDataGrid.SelectedCellsChanged += WareQuotDataGrid_SelectedCellsChanged;
             quotList.ContextMenuOpening += quotList_ContextMenuOpening;
             quotList.OnContexMenuItemClick = CTXMenuItemClick;
@@ -323,6 +326,19 @@ namespace TradeClient.UserInterface.TopMenu.Price
             if (sender is DataGrid)
             {
                 ShowKLineOfCurrentSelectedWare();
+            }
+        }
+
+        /// <summary>
+        /// Enter on a row opens its chart as the double-click does. The key is marked handled
+        /// before the grid moves to the next row; Up and Down still move the selection.
+        /// </summary>
+        private void wareQuotList_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Enter)
+            {
+                ShowKLineOfCurrentSelectedWare();
+                e.Handled = true;
             }
         }
 
