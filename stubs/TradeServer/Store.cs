@@ -172,7 +172,7 @@ namespace TradeServer
             {
                 return answ;
             }
-            Order order = new Order { No = NextNo(), Date = Today, Time = Now, Ware = w.Id, Side = req.m_cBuyOrSal, Price = price, Qty = qty };
+            Order order = new Order { No = NextNo(), Date = Today, Time = TradeTime(Now), Ware = w.Id, Side = req.m_cBuyOrSal, Price = price, Qty = qty };
             a.Orders.Add(order);
             uint last = LastPrice(w);
             if (req.m_nOrderType == 1 || (order.Side == 'B' ? price >= last : price <= last))
@@ -186,6 +186,19 @@ namespace TradeServer
             moved.Add(w);
             answ.m_nOrderNo = order.No;
             return answ;
+        }
+
+        /// <summary>
+        /// The time of day an order and its trade are stamped with: the clock in a trading section,
+        /// outside every section the last trading minute before it, or before the open the first
+        /// section's first minute, so that every tick and bar lies in a section.
+        /// </summary>
+        private static uint TradeTime(uint hhmmss)
+        {
+            int seconds = Seconds(hhmmss);
+            Section before = Data.Sections.LastOrDefault(s => s.Start <= seconds);
+            int end = before == null ? 0 : before.Start + before.Minutes * 60;
+            return before == null ? Clock(Data.Sections[0].Start) : seconds < end ? hhmmss : Clock(end - 60);
         }
 
         private static void Fill(Account a, Order order, Ware w)
@@ -232,8 +245,6 @@ namespace TradeServer
 
         #region 行情 (quotes, bars, ticks)
 
-        public static List<Tick> TicksOf(string ware, bool today) => Data.Ticks.Where(t => t.Ware == ware && (t.Date == Today) == today).ToList();
-
         public static uint LastPrice(Ware w)
         {
             Tick last = Data.Ticks.LastOrDefault(t => t.Ware == w.Id && t.Date == Today);
@@ -243,24 +254,26 @@ namespace TradeServer
         /// <summary>Units of one side of trades as the program counts volume: both sides, in lots.</summary>
         public static long BothSidesLots(Ware w, long units) => w.Lot == 0 ? 0 : 2 * units / w.Lot;
 
+        public static List<Tick> TodayOf(Ware w) => TicksOf(w).Where(t => t.Date == Today).ToList();
+
         /// <summary>
-        /// Today's trades of a ware. An index (market 0) has one for each of today's trades of the
-        /// wares of the other markets, of its lots, at the index's value after it: the index's
-        /// previous close times those wares' value (price times total shares) over their value at
-        /// their previous closes.
+        /// The trades of a ware, every day's, oldest first. An index (market 0) has one for each
+        /// trade of the wares of the other markets, of its lots, at the index's value after it: the
+        /// index's previous close times those wares' value (price times total shares, each at its
+        /// last trade) over their value at their previous closes.
         /// </summary>
-        public static List<Tick> TodayOf(Ware w)
+        public static List<Tick> TicksOf(Ware w)
         {
             if (w.Market != 0)
             {
-                return TicksOf(w.Id, true);
+                return Data.Ticks.Where(t => t.Ware == w.Id).ToList();
             }
             List<Ware> parts = Data.Wares.Where(p => p.Market != 0).ToList();
             Dictionary<string, uint> prices = parts.ToDictionary(p => p.Id, p => p.PrePrice);
             decimal Value() => parts.Sum(p => (decimal)prices[p.Id] * p.TotalShare);
             decimal before = Value();
             List<Tick> ticks = new List<Tick>();
-            foreach (Tick t in Data.Ticks.Where(t => t.Date == Today && prices.ContainsKey(t.Ware)))
+            foreach (Tick t in Data.Ticks.Where(t => prices.ContainsKey(t.Ware)))
             {
                 prices[t.Ware] = t.Price;
                 int lot = FindWare(t.Ware).Lot;
@@ -272,8 +285,9 @@ namespace TradeServer
 
         /// <summary>
         /// Today's quote of a ware; volume and money count both sides of a trade, as the program
-        /// expects (the program divides the volume by the lot), 外盘/内盘 both sides in lots. An
-        /// index's money is that of the trades it follows.
+        /// expects (the program divides the volume by the lot), 外盘/内盘 both sides in lots; the
+        /// five bids and offers and 委差 in lots, as the program shows them and its order form counts
+        /// them. An index's money is that of the trades it follows.
         /// </summary>
         public static QC_WARE_QUOT_ANSW.WareQuot Quote(Ware w)
         {
@@ -285,7 +299,8 @@ namespace TradeServer
             var bids = resting.Where(o => o.Side == 'B').GroupBy(o => o.Price).OrderByDescending(g => g.Key).Take(5).ToList();
             var offers = resting.Where(o => o.Side == 'S').GroupBy(o => o.Price).OrderBy(g => g.Key).Take(5).ToList();
             uint[] Level(IEnumerable<uint> values) => values.Concat(Enumerable.Repeat(0u, 5)).Take(5).ToArray();
-            long bidQty = bids.Sum(g => g.Sum(o => o.Qty - o.Filled)), offerQty = offers.Sum(g => g.Sum(o => o.Qty - o.Filled));
+            long Lots(IEnumerable<Order> level) => level.Sum(o => o.Qty - o.Filled) / Math.Max(1, w.Lot);
+            long bidQty = bids.Sum(Lots), offerQty = offers.Sum(Lots);
             // 外盘 and 内盘: trades at a rise from the trade before (the first from the previous
             // close) and at a fall; a trade at an unchanged price keeps the side of the one before.
             long outer = 0, inner = 0;
@@ -300,8 +315,7 @@ namespace TradeServer
             }
             // 量比: today's volume a trading minute so far over that of the last five days with
             // trades, rounded to a whole number, as the program shows it.
-            uint now = Now;
-            int seconds = (int)(now / 10000 * 3600 + now / 100 % 100 * 60 + now % 100);
+            int seconds = Seconds(Now);
             int elapsed = Math.Max(1, Data.Sections.Sum(s => Math.Clamp((seconds - s.Start) / 60, 0, s.Minutes)));
             List<long> days = Data.Ticks.Where(t => t.Ware == w.Id && t.Date < Today).GroupBy(t => t.Date).Select(g => g.Sum(t => t.Qty)).TakeLast(5).ToList();
             double perMinute = days.Sum() / (double)Math.Max(1, days.Count * Data.Sections.Sum(s => s.Minutes));
@@ -314,8 +328,8 @@ namespace TradeServer
                 m_nUpGad = (int)last - (int)w.PrePrice, m_nIncrease = Percent((long)last - w.PrePrice, w.PrePrice),
                 m_nTurnove = Percent(qty, w.TotalShare), m_nCurrent = (int)(today.LastOrDefault()?.Qty ?? 0),
                 m_nAvgPrice = qty == 0 ? 0 : (int)(today.Sum(t => t.Price * t.Qty) / qty),
-                m_nBidPrice = Level(bids.Select(g => g.Key)), m_nBidQty = Level(bids.Select(g => (uint)g.Sum(o => o.Qty - o.Filled))),
-                m_nOfferPrice = Level(offers.Select(g => g.Key)), m_nOfferQty = Level(offers.Select(g => (uint)g.Sum(o => o.Qty - o.Filled))),
+                m_nBidPrice = Level(bids.Select(g => g.Key)), m_nBidQty = Level(bids.Select(g => (uint)Lots(g))),
+                m_nOfferPrice = Level(offers.Select(g => g.Key)), m_nOfferQty = Level(offers.Select(g => (uint)Lots(g))),
                 m_nCirculationShare = w.TotalShare, m_nTotalShare = w.TotalShare,
                 m_nVolumeRatio = perMinute == 0 ? 0 : (int)Math.Round(qty / (double)elapsed / perMinute),
                 m_nCommittee = bidQty + offerQty == 0 ? 0 : (int)((bidQty - offerQty) * 1000000 / (bidQty + offerQty)),
@@ -337,7 +351,7 @@ namespace TradeServer
         {
             var bars = new List<QC_WARE_TREND_ANSW.WareTrend>();
             uint prev = w.PrePrice, now = PeriodDate(period, Today);
-            foreach (var g in Data.Ticks.Where(t => t.Ware == w.Id).GroupBy(t => ((ulong)PeriodDate(period, t.Date) << 32) | PeriodTime(period, t.Time)))
+            foreach (var g in TicksOf(w).GroupBy(t => ((ulong)PeriodDate(period, t.Date) << 32) | PeriodTime(period, t.Time)))
             {
                 uint close = g.Last().Price;
                 long qty = g.Sum(t => t.Qty);
@@ -363,12 +377,16 @@ namespace TradeServer
             {
                 return 0;
             }
-            int seconds = (int)(hhmmss / 10000 * 3600 + hhmmss / 100 % 100 * 60 + hhmmss % 100);
+            int seconds = Seconds(hhmmss);
             Section section = Data.Sections.FirstOrDefault(s => seconds >= s.Start && seconds < s.Start + s.Minutes * 60);
             int start = section?.Start ?? 0;
             int begin = start + (seconds - start) / (Math.Max(1, period) * 60) * (Math.Max(1, period) * 60);
-            return (uint)(begin / 3600 * 10000 + begin / 60 % 60 * 100 + begin % 60);
+            return Clock(begin);
         }
+
+        private static int Seconds(uint hhmmss) => (int)(hhmmss / 10000 * 3600 + hhmmss / 100 % 100 * 60 + hhmmss % 100);
+
+        private static uint Clock(int seconds) => (uint)(seconds / 3600 * 10000 + seconds / 60 % 60 * 100 + seconds % 60);
 
         private static uint PeriodDate(int period, uint yyyymmdd)
         {

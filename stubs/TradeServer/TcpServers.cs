@@ -329,9 +329,8 @@ namespace TradeServer
                 case 0x40:
                     {
                         QC_WARE_TICK_REQ req = Read<QC_WARE_TICK_REQ>(packet);
-                        string id = IPRUtil.StringFromCharArray(req.m_cWare);
-                        Ware w = Store.FindWare(id);
-                        List<Tick> ticks = w == null ? new List<Tick>() : Store.TicksOf(id, true);
+                        Ware w = Store.FindWare(IPRUtil.StringFromCharArray(req.m_cWare));
+                        List<Tick> ticks = w == null ? new List<Tick>() : Store.TodayOf(w);
                         List<object> page = ticks.Skip((int)Math.Min(req.m_nStart, (uint)ticks.Count))
                             .Take(Math.Min(Math.Max(0, (int)req.m_nCount), Fit(typeof(QC_WARE_TICK_ANSW), typeof(QC_WARE_TICK_ANSW.WareTick))))
                             .Select(t => (object)new QC_WARE_TICK_ANSW.WareTick { m_nDate = t.Date, m_nTime = t.Time, m_nLastPrice = t.Price, m_nQuantity = (uint)Store.BothSidesLots(w, t.Qty), m_nCount = 1 }).ToList();

@@ -443,6 +443,10 @@ namespace TradeServer
                         {
                             return Error("申购品种不存在");
                         }
+                        if (Number(issue, "Endtime") < Store.Today)
+                        {
+                            return Error("申购已结束");
+                        }
                         // Every Base units ordered carry Donate free ones, as the program counts the money due.
                         long based = Number(issue, "Base"), charged = based > 0 ? count - count / based * Number(issue, "Donate") : count;
                         long cost = charged * Number(issue, "Issueprice");
@@ -473,6 +477,10 @@ namespace TradeServer
                         if (subscription == null)
                         {
                             return Error("申购记录不存在");
+                        }
+                        if (Number(subscription, "Endtime") < Store.Today)
+                        {
+                            return Error("申购已结束，不能撤销");
                         }
                         long count = Number(subscription, "Warenum"), based = Number(subscription, "Base");
                         a.Cash += (based > 0 ? count - count / based * Number(subscription, "Donate") : count) * Number(subscription, "Issueprice");
