@@ -172,7 +172,7 @@ namespace TradeServer
             {
                 return answ;
             }
-            Order order = new Order { No = NextNo(), Date = Today, Time = TradeTime(Now), Ware = w.Id, Side = req.m_cBuyOrSal, Price = price, Qty = qty };
+            Order order = new Order { No = NextNo(), Date = Today, Time = Now, Ware = w.Id, Side = req.m_cBuyOrSal, Price = price, Qty = qty };
             a.Orders.Add(order);
             uint last = LastPrice(w);
             if (req.m_nOrderType == 1 || (order.Side == 'B' ? price >= last : price <= last))
@@ -189,7 +189,7 @@ namespace TradeServer
         }
 
         /// <summary>
-        /// The time of day an order and its trade are stamped with: the clock in a trading section,
+        /// The time of day a trade is stamped with: the clock in a trading section,
         /// outside every section the last trading minute before it, or before the open the first
         /// section's first minute, so that every tick and bar lies in a section.
         /// </summary>
@@ -212,8 +212,9 @@ namespace TradeServer
             long held;
             a.Positions.TryGetValue(w.Id, out held);
             a.Positions[w.Id] = held + (order.Side == 'B' ? order.Qty : -order.Qty);
-            a.Deals.Add(new Deal { No = NextNo(), OrderNo = order.No, Date = order.Date, Time = order.Time, Ware = w.Id, Side = order.Side, Price = order.Price, Qty = order.Qty, Brokerage = brokerage });
-            Data.Ticks.Add(new Tick { Ware = w.Id, Date = order.Date, Time = order.Time, Price = order.Price, Qty = order.Qty });
+            uint time = TradeTime(order.Time);
+            a.Deals.Add(new Deal { No = NextNo(), OrderNo = order.No, Date = order.Date, Time = time, Ware = w.Id, Side = order.Side, Price = order.Price, Qty = order.Qty, Brokerage = brokerage });
+            Data.Ticks.Add(new Tick { Ware = w.Id, Date = order.Date, Time = time, Price = order.Price, Qty = order.Qty });
         }
 
         public static TC_ORDER_QUERY_ANSW.COrder OrderRecord(Order o)
