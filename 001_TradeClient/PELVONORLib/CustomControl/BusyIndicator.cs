@@ -98,6 +98,7 @@ namespace DRAROVEX.CustomControl
             {
                 Panel p = this.Parent as Panel;
                 adorner = new BusyAdorner(p);
+                adorner.SetMessage(Text);
                 // Passes the adorner's cancel on through the indicator's own Cancel, keeping the
                 // adorner as the sender.
                 adorner.Cancel += (s1, e1) => {
@@ -155,8 +156,8 @@ namespace DRAROVEX.CustomControl
             new UIPropertyMetadata("", new PropertyChangedCallback(OnTextPropertyChangedCallback)));
 
         /// <summary>
-        /// Text reaches the overlay only once the adorner exists. Values set earlier are not pushed
-        /// by this callback.
+        /// Text reaches the overlay only once the adorner exists. Values set earlier are handed to
+        /// the adorner when ShowAdorner creates it.
         /// </summary>
         public static void OnTextPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {

@@ -532,16 +532,16 @@ namespace DRAROVEX.CustomControl
             string text = textBox.Text;
 
             decimal v;
-            // Uses the current culture; text that fails to parse leaves Value and the text box
-            // unchanged.
-            if (decimal.TryParse(text, out v))
+            // Parses with the same number format the text is shown in; text that fails to parse
+            // leaves Value and the text box unchanged.
+            if (decimal.TryParse(text, NumberStyles.Number, m_NumberFormatInfo, out v))
             {
-                // v is formatted below as typed, not as coerced, so out-of-range input can show a
-                // different text from Value.
+                // The coerced Value is formatted below, so out-of-range input shows the clamped
+                // number that Value holds.
                 Value = v;
 
                 m_NumberFormatInfo.NumberDecimalDigits = DecimalPlaces;
-                string f = v.ToString("f", m_NumberFormatInfo);
+                string f = Value.ToString("f", m_NumberFormatInfo);
                 ValueString = f;
                 textBox.Text = ValueString;
             }

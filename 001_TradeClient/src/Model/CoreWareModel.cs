@@ -78,9 +78,9 @@ namespace TradeClient.Model
                 set
                 {
                     wareName = value;
-                    // The notification name "M_cWareName" differs from the property name
-                    // M_nWareName, so a binding on M_nWareName is not refreshed by this setter.
-                    OnChangedProperties("M_cWareName");
+                    // The combined name(code) text is read from the name, so it is refreshed too.
+                    OnChangedProperties("M_nWareName");
+                    OnChangedProperties("M_cWareAndName");
                 }
             }
 
@@ -89,7 +89,7 @@ namespace TradeClient.Model
                 get 
                 {
                     // The name is shown only once a code exists, formatted as name(code), and
-                    // otherwise as empty text. It raises no change notification of its own.
+                    // otherwise as empty text. The M_nWareName setter raises its notification.
                     if (!string.IsNullOrEmpty(M_cWare))
                     {
                         return M_nWareName + "(" + M_cWare + ")";
@@ -1361,6 +1361,7 @@ namespace TradeClient.Model
                 {
                     m_nCurrent = value;
                     OnChangedProperties("M_nCurrent");
+                    OnChangedProperties("M_nCurrent_Display");
                 }
             }
 
@@ -1598,8 +1599,7 @@ namespace TradeClient.Model
                 _wareQuot = wareQuot;
 
                 // nPrice holds the previous close, and every price colour below is measured
-                // against it. When the quote is null it stays at 0, so any positive price would
-                // compare as a rise.
+                // against it.
                 long nPrice = 0; // 当前价格与0比较颜色的问题
                 if (_wareQuot != null)
                 {
@@ -1616,9 +1616,11 @@ namespace TradeClient.Model
                     M_nHighPriceTextColor = SetPropertyTextColor(nPrice, _wareQuot.m_nHighPrice);
                     M_nLowPriceTextColor = SetPropertyTextColor(nPrice, _wareQuot.m_nLowPrice);
                 }
-                // This line and everything after it dereference _wareQuot with no null check, so
-                // only the four opening prices and their colours are guarded by the check above. A
-                // null quote still throws further down.
+                // The fields below come from the quote, so a null quote leaves them as they were.
+                if (_wareQuot == null)
+                {
+                    return;
+                }
                 M_nWareName = AppDataCenter.SharedInstance.GetWareNameByWareId(M_cWare);
                 M_nUpGad = IPRUtil.GetShowPriceString(_wareQuot.m_nUpGad.ToString());
                 M_nIncrease = IPRUtil.GetShowPriceString(_wareQuot.m_nIncrease.ToString());

@@ -577,9 +577,9 @@ namespace TradeClient.Model
                 {
                     count = Warenum;
                 }
-                // count × Issueprice is int arithmetic and can overflow before scaling when
-                // quantities or prices are large.
-                return IPRUtil.GetShowPriceString((count * Issueprice).ToString(), 1000);
+                // count × Issueprice is multiplied as long, so large quantities or prices do not
+                // overflow before scaling.
+                return IPRUtil.GetShowPriceString(((long)count * Issueprice).ToString(), 1000);
             }
         }
 

@@ -180,9 +180,11 @@ namespace TradeClient.Model
                     SetVerifyErrorMessage("验证码长度不足");
                 }
             }
+            else
+            {
+                SetVerifyErrorMessage("验证码不能为空");
+            }
 
-            // An empty code fails without setting a message, so VerifyErrorInfo can be null even
-            // though the form failed.
             return false;
         }
 

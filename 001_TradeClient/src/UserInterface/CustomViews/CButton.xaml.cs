@@ -327,18 +327,18 @@ namespace TradeClient.UserInterface.CustomViews
             {
                 try
                 {
-                    Application.GetResourceStream(new Uri("pack:// application:,,," + (string)e.NewValue));
+                    Application.GetResourceStream(new Uri("pack://application:,,," + (string)e.NewValue));
                 }
                 catch (Exception) //image path error. use default image
                 {
                     // Any exception from the lookup of the given path, such as a malformed URI or
-                    // a missing resource, drops to the default image path.
-                    Application.GetResourceStream(new Uri("pack:// application:,,," + DEFAULT_IMG_PATH));
+                    // a missing resource, sets the property to the default image path.
+                    sender.SetCurrentValue(e.Property, DEFAULT_IMG_PATH);
                 }
             }
             else //image path is null. use default image
             {
-                Application.GetResourceStream(new Uri("pack:// application:,,," + DEFAULT_IMG_PATH));
+                sender.SetCurrentValue(e.Property, DEFAULT_IMG_PATH);
             }
         }
 

@@ -74,8 +74,10 @@ namespace TradeClient.UserInterface.CustomViews
             backgroundImage.Stretch = Stretch.Fill;
             backgroundImage.HorizontalAlignment = HorizontalAlignment.Stretch;
             backgroundImage.VerticalAlignment = VerticalAlignment.Stretch;
-            // Added after the label, so the image draws on top of the title within the Grid.
+            // Added after the label, but the label's higher z-index keeps the title drawn above
+            // the image.
             contentGrid.Children.Add(backgroundImage);
+            Panel.SetZIndex(titleLab, 1);
 
             Loaded += BullButton_Loaded;
             

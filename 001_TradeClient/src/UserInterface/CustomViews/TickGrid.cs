@@ -151,14 +151,16 @@ namespace TradeClient.UserInterface.CustomViews
                         Background = Brushes.Transparent,
                         Content = tick.m_nLastPrice.ToString().GetShowPriceString(),
                     };
-                    // The previous close is scaled by 1000 and truncated, e.g. 12.3456 gives
-                    // 12345. Prices above it are red, below it green, and equal ones white.
-                    long pp = (long)((IPRUtil.SafeGetDouble(wareMol.M_nPrePrice) * 1000));
-                    if (tick.m_nLastPrice / 10 * 10 > pp)
+                    // The previous close is its shown two-decimal text scaled by 1000 and rounded,
+                    // e.g. 12.35 gives 12350, and the tick price is rounded to the same two
+                    // decimals it is shown with. Prices above it are red, below it green, and
+                    // equal ones white.
+                    long pp = (long)Math.Round(IPRUtil.SafeGetDouble(wareMol.M_nPrePrice) * 1000);
+                    if ((tick.m_nLastPrice + 5) / 10 * 10 > pp)
                     {
                         price.Foreground = Brushes.Red;
                     }
-                    else if (tick.m_nLastPrice / 10 * 10 < pp)
+                    else if ((tick.m_nLastPrice + 5) / 10 * 10 < pp)
                     {
                         price.Foreground = IPRMainWindow.SharedInstance.greenBrush;
                     }
