@@ -68,6 +68,23 @@ namespace TradeClient.Tests
             listener.Stop();
         }
 
+        [Fact]
+        public void AFailedConnectIsReported()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var reported = new BlockingCollection<bool>();
+
+            var socket = new PELVONORSocket("127.0.0.1", port);
+            socket.socketConnected += ok => reported.Add(ok);
+            socket.StartConnectToServer();
+
+            Assert.True(reported.TryTake(out bool connected, 5000), "the failed connect was not reported");
+            Assert.False(connected);
+        }
+
         private static byte[] Take(BlockingCollection<byte[]> arrived)
         {
             Assert.True(arrived.TryTake(out byte[] data, 5000), "no packet arrived");

@@ -330,6 +330,8 @@ namespace TradeClient.NetWork
             }
             catch (WebException ex)
             {
+                // An error status such as 404 or 500 carries its response, which the finally closes.
+                response = ex.Response;
 
                 // RequestCanceled comes from Abort in cleanHttp. It is reported through
                 // OnCanceled, not as a failure.
@@ -344,6 +346,12 @@ namespace TradeClient.NetWork
                 {
                     Failed(ex.Message);
                 }
+            }
+            catch (Exception ex)
+            {
+                // A body cut off while read, corrupt gzip data or a throwing handler is reported
+                // as a failure.
+                Failed(ex.Message);
             }
             finally
             {
@@ -391,9 +399,21 @@ namespace TradeClient.NetWork
 
                 PELVONOR.PELVONORLog.Info(e.Message);
 
-                // Any error while writing the body or starting the response read is reported
+                // An abort from cleanHttp is reported through OnCanceled, as in ResponseCallback;
+                // any other error while writing the body or starting the response read is reported
                 // through Failed.
-                Failed(e.Message);
+                WebException webEx = e as WebException;
+                if (webEx != null && webEx.Status == WebExceptionStatus.RequestCanceled)
+                {
+                    if (OnCanceled != null)
+                    {
+                        OnCanceled(Const.NET_CANCELED);
+                    }
+                }
+                else
+                {
+                    Failed(e.Message);
+                }
             }
         }
         /// <summary>
@@ -418,7 +438,15 @@ namespace TradeClient.NetWork
                     httpWeb_.Headers.Set("gosessionid", gosessionid);
                 }
 
-                httpWeb_.BeginGetRequestStream(getRequestStream, httpWeb_);
+                // A GET has no request stream, so its response is asked for at once.
+                if (_body != null)
+                {
+                    httpWeb_.BeginGetRequestStream(getRequestStream, httpWeb_);
+                }
+                else
+                {
+                    httpWeb_.BeginGetResponse(ResponseCallback, httpWeb_);
+                }
             }
         }
        

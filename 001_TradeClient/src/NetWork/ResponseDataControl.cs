@@ -13,7 +13,7 @@ namespace TradeClient.NetWork
 {
     /// <summary>
     /// Builds, frames and sends every HTTP request and unpacks the reply; replies reach callers
-    /// only through resultData, which the caller must set after taking SharedRequestManager.
+    /// only through resultData, which the caller must set before sending.
     /// </summary>
     public class ResponseDataControl
     {
@@ -59,9 +59,9 @@ namespace TradeClient.NetWork
                 {
                     _sharedRequestManager = new ResponseDataControl();
                 }
-                // Every access clears resultData, so a caller must take the instance and then
-                // assign its handler before sending, or an earlier caller's handler is dropped.
-                _sharedRequestManager.CleanStatus();
+                // resultData is left as it is, so taking the instance (as each new DBServiceControl
+                // does) never drops the handler of a request still in flight; each sender assigns
+                // its own handler before sending.
                 return _sharedRequestManager;
             }
         }

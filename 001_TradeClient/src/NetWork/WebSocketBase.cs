@@ -25,6 +25,8 @@ namespace TradeClient.NetWork
         EventWaitHandle waitHandle = new EventWaitHandle(false, EventResetMode.ManualReset);
         private object lockObj_ = new object();
         System.Timers.Timer t = new System.Timers.Timer(2000);
+        // Set by stop() and cleared by StartConnectToServerAsync; while set, a close does not reconnect.
+        private volatile bool stopped = false;
         public static WebSocketBase GetInstance()
         {
 
@@ -77,6 +79,7 @@ namespace TradeClient.NetWork
 
         public void StartConnectToServerAsync()
         {
+            stopped = false;
             webSocketClient.ConnectAsync();
             Console.WriteLine("Waiting WebSocket connnet......");
 
@@ -148,29 +151,30 @@ namespace TradeClient.NetWork
 
         /// <summary>
         /// Status 2 marks disconnected; isRecon is set so the next open asks for quotes again.
+        /// Unless stop() was called, one reconnect is made two seconds later on a pool thread; a
+        /// failed attempt closes again and so schedules the next.
         /// </summary>
         private void webSocketClient_Closed(Object sender, CloseEventArgs e)
         {
             AppDataCenter.SharedInstance.UpdateStatus(2);
-            if (!webSocketClient.IsAlive)
+            if (!stopped && !webSocketClient.IsAlive)
             {
                 AppDataCenter.SharedInstance.isRecon = true;
                 try
                 {
-                    webSocketClient.ConnectAsync();
+                    Task.Delay(2000).ContinueWith(delegate
+                    {
+                        if (!stopped)
+                        {
+                            webSocketClient.ConnectAsync();
+                        }
+                    });
                     CCLog.Info("WEBSocket断开重连");
                 }
                 catch (Exception ex)
                 {
                     CCLog.Info("WEBSocket断开重连" + ex.Message);
                 }
-            }
-            // If the first ConnectAsync threw, a second attempt is made here, and that one is not
-            // caught.
-            if (!webSocketClient.IsAlive)
-            {
-                AppDataCenter.SharedInstance.isRecon = true;
-                webSocketClient.ConnectAsync();
             }
         }
 
@@ -213,6 +217,7 @@ namespace TradeClient.NetWork
         /// </summary>
         public void stop()
         {
+            stopped = true;
             if (webSocketClient != null && webSocketClient.ReadyState == WebSocketState.Open)
             {
                 webSocketClient.Close();

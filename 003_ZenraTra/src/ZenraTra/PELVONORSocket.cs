@@ -336,7 +336,23 @@ namespace ZenraTra
                     }
                 }
                 else
+                {
+                    // A failed connect is ended with its error, its socket closed and the failure
+                    // reported, like a connect that fails in EndConnect.
                     this.isConnectted = false;
+                    try
+                    {
+                        s.EndConnect(iasyncResult);
+                    }
+                    catch (Exception ex1)
+                    {
+                        this.strErr = ex1.ToString();
+                    }
+                    s.Close();
+                    if (this.socketConnected != null)
+                        this.socketConnected(this.isConnectted);
+                    connectDone.Set();
+                }
 
             }
             
