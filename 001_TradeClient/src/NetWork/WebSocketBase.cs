@@ -174,6 +174,13 @@ namespace TradeClient.NetWork
                 catch (Exception ex)
                 {
                     CCLog.Info("WEBSocket断开重连" + ex.Message);
+                    // If the delayed attempt could not be scheduled, a second attempt is made at
+                    // once.
+                    if (!webSocketClient.IsAlive)
+                    {
+                        AppDataCenter.SharedInstance.isRecon = true;
+                        webSocketClient.ConnectAsync();
+                    }
                 }
             }
         }
