@@ -142,6 +142,11 @@ namespace TradeClient.Controllers
                 {
                     DRAROVEXHelper.RunOnUIThread(() =>
                     {
+                        if (loginWindow != null)
+                        {
+                            loginWindow.busyCtrl.IsBusy = false;
+                            loginWindow = null;
+                        }
                         IPRApp.SharedInstance.ShowAlertNoMainWindow("当前服务器繁忙,没有可以连接的交易服务器！");
 
                     });
@@ -236,6 +241,17 @@ namespace TradeClient.Controllers
             }
             else
             {
+                // A failed connection during a login ends it with an alert; a failed reconnection
+                // later is only logged.
+                PELVONOR.UI.DRAROVEXHelper.RunOnUIThread(() =>
+                {
+                    if (loginWindow != null)
+                    {
+                        loginWindow.busyCtrl.IsBusy = false;
+                        loginWindow = null;
+                        IPRApp.SharedInstance.ShowAlertNoMainWindow("连结行情服务器失败");
+                    }
+                });
                 CCLog.Info("======CoreLoginControl中onConnectedCoreQuot==========连结行情服务器失败");
             }
         }
@@ -266,6 +282,11 @@ namespace TradeClient.Controllers
                 {
                     DRAROVEXHelper.RunOnUIThread(() =>
                     {
+                        if (loginWindow != null)
+                        {
+                            loginWindow.busyCtrl.IsBusy = false;
+                            loginWindow = null;
+                        }
                         IPRApp.SharedInstance.ShowAlertNoMainWindow("当前服务器繁忙,没有可以连接的行情服务器！");
 
                     });
@@ -393,8 +414,8 @@ namespace TradeClient.Controllers
 
             byte[] data = IPRUtil.BuildBodyAndAddPrefixWithDataAndType(Encoding.UTF8.GetBytes(param.ToJson()), (ushort)CusType.GetMyRrrrr, "TC");
             PELVONORHttpManager.getHttpManager().startHttpRequest(IPRConfig.HTTP_SERVER_URL, Encoding.Default.GetString(data));
-            // Handlers are added to the shared HTTP manager after the request has started and are
-            // never removed here, so each call adds more subscribers.
+            // Handlers are added to the shared HTTP manager after the request has started, as
+            // starting a request removes every earlier subscriber.
             PELVONORHttpManager.getHttpManager().OnSuccess += succHander;
             PELVONORHttpManager.getHttpManager().OnFailed += failHander;
         }

@@ -115,6 +115,8 @@ namespace TradeClient.UserInterface
             pgbUpdate.Dispatcher.Invoke(new Action<double>(SetProgressMaximum), respone.ContentLength);
             ThreadPool.QueueUserWorkItem(new WaitCallback((object obj) =>
                            {
+                           try
+                           {
                                //写入数据到本地文件流中
                                using (Stream responeStream = respone.GetResponseStream())
                                {
@@ -169,7 +171,14 @@ namespace TradeClient.UserInterface
 
                                t.Start();
 
-
+                           }
+                           catch (Exception ex)
+                           {
+                               //下载中断或写文件出错
+                               MessageBox.Show("Error =>>" + ex.Message);
+                               CleanUp();
+                               Environment.Exit(1);
+                           }
                            }));
         }
 
@@ -205,19 +214,23 @@ namespace TradeClient.UserInterface
                     ZipEntry theEntry;
                     while ((theEntry = s.GetNextEntry()) != null)
                     {
-                        //创建当前ZipEntry的目录
-                        string directoryName = Path.Combine(tempDirectory, Path.GetDirectoryName(theEntry.Name));
-                        string fileName = Path.Combine(tempDirectory, Path.GetFileName(theEntry.Name));
-                        filePathList.Add(fileName);
+                        //创建当前ZipEntry的目录，文件保留其在更新包中的子文件夹
+                        string fileName = Path.GetFullPath(Path.Combine(tempDirectory, theEntry.Name));
+                        string directoryName = Path.GetDirectoryName(fileName);
+                        if (!fileName.StartsWith(Path.GetFullPath(tempDirectory) + Path.DirectorySeparatorChar))
+                        {
+                            throw new Exception("文件不在更新包目录内：" + theEntry.Name);
+                        }
                         if (directoryName.Length > 0 && !Directory.Exists(directoryName))
                         {
                             Directory.CreateDirectory(directoryName);
 
                         }
 
-                        //创建文件
-                        if (fileName != String.Empty)
+                        //创建文件（目录条目只建目录）
+                        if (theEntry.IsFile)
                         {
+                            filePathList.Add(fileName);
                             using (FileStream streamWriter = File.Create(fileName))
                             {
                                 byte[] data = new byte[2048];
@@ -267,8 +280,11 @@ namespace TradeClient.UserInterface
 
                 for (int i = 0; i < count; i++)
                 {
+                    //文件拷贝到程序目录下与更新包中相同的子文件夹
+                    string targetDirectory = Path.GetDirectoryName(Environment.CurrentDirectory + filePathList[i].Substring(Path.GetFullPath(tempDirectory).Length));
+                    Directory.CreateDirectory(targetDirectory);
                     copyStr += string.Format(@"xcopy /y/v ""{0}"" ""{1}"" 
-                        ", filePathList[i], Environment.CurrentDirectory);
+                        ", filePathList[i], targetDirectory);
 
                     removeStr += string.Format(@"del /f/q ""{0}"" 
                         ", filePathList[i]);

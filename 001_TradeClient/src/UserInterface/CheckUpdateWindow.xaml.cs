@@ -36,6 +36,10 @@ namespace TradeClient.UserInterface
         private bool _isCheckUpdateFinish;
         private bool isAlreadyShowDialog;
         /// <summary>
+        /// 是否 检查到新版本（此时由更新流程接管，不再打开登录窗口）
+        /// </summary>
+        private bool isUpdateFound;
+        /// <summary>
         /// Http请求管理对象
         /// </summary>
         private HttpManager httpManager;
@@ -82,9 +86,13 @@ namespace TradeClient.UserInterface
             worker.DoWork += new DoWorkEventHandler(worker_DoWork);
             worker.RunWorkerCompleted += (A_1, A_2) =>
             {
-                // The same login window as the server-error path opens, whichever comes first.
-                Utils.IPRUtil.ShowWindow<IPRLoginWindow>(ref loginWindow, IPRLoginWindowClassName, null);
-                this.Close();
+                // The same login window as the server-error path opens, whichever comes first,
+                // unless a new version was found: the update then closes this window itself.
+                if (!isUpdateFound)
+                {
+                    Utils.IPRUtil.ShowWindow<IPRLoginWindow>(ref loginWindow, IPRLoginWindowClassName, null);
+                    this.Close();
+                }
             };
             //启动线程之前设置报告进度属性才会起作用
             worker.ProgressChanged += (sender, e) =>
@@ -206,8 +214,9 @@ namespace TradeClient.UserInterface
         {
             AppDataCenter.SharedInstance.CheckUpdateWindow = null;
 
-            if ((long.Parse(localVersion.Replace(".", "")) < long.Parse(otaVersion.Replace(".", ""))))
+            if (new Version(localVersion) < new Version(otaVersion))
             {
+                isUpdateFound = true;
                 if (Utils.IPRUtil.IsConfirm("系统检测到有新版本:" + otaVersion + ",如果立即更新则会首先退出所有已打开的该客户端,然后执行更新,确定立即更新?", "更新提示"))
                 {
                     try
@@ -229,6 +238,11 @@ namespace TradeClient.UserInterface
                     // Opened before this closes: closing the last window ends the program.
                     //启动自动更新窗口
                     new AutoUpdateWindow(updateUrl).Show();
+                    // A login window opened before the answer came closes too.
+                    if (loginWindow != null)
+                    {
+                        loginWindow.Close();
+                    }
                     this.Close();
                 }
                 else

@@ -193,6 +193,7 @@ namespace TradeClient.UserInterface
                     if (AppDataCenter.SharedInstance.TSServiceInfoList == null ||
                         AppDataCenter.SharedInstance.TSServiceInfoList.Count <= 0)
                     {
+                        IPRUtil.HandlerResultWaitLoading(busyCtrl);
                         IPRApp.SharedInstance.ShowAlertNoMainWindow("系统繁忙,请稍后再试...");
                         return;
                     }
@@ -305,7 +306,7 @@ namespace TradeClient.UserInterface
         private void UpdateMainAppExeIfNeeded(string localVersion, string otaVersion, string updateUrl)
         {
             AppDataCenter.SharedInstance.CheckUpdateWindow = null;
-            bool isNeedUpdate = (long.Parse(localVersion.Replace(".", "")) < long.Parse(otaVersion.Replace(".", "")));
+            bool isNeedUpdate = (new Version(localVersion) < new Version(otaVersion));
             if (isNeedUpdate)
             {
                 //强更，杀进程，新开更新窗口
