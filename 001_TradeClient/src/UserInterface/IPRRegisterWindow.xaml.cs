@@ -106,7 +106,7 @@ namespace TradeClient.UserInterface
             };
             PELVONORHttpManager.getHttpManager().OnFailed += delegate(string msg)
             {
-                this.busyCtrl.IsBusy = false;
+                IPRUtil.DoActionInUIThread(() => this.busyCtrl.IsBusy = false);
             };
         }
         #endregion
@@ -160,7 +160,7 @@ namespace TradeClient.UserInterface
             };
             PELVONORHttpManager.getHttpManager().OnFailed += delegate(string msg)
             {
-                this.busyCtrl.IsBusy = false;
+                IPRUtil.DoActionInUIThread(() => this.busyCtrl.IsBusy = false);
             };
         }
         #endregion
@@ -195,7 +195,7 @@ namespace TradeClient.UserInterface
             };
             PELVONORHttpManager.getHttpManager().OnFailed += delegate(string failMsg)
             {
-                this.busyCtrl.IsBusy = false;
+                IPRUtil.DoActionInUIThread(() => this.busyCtrl.IsBusy = false);
             };
             #endregion
             // Busy is raised after the request starts. Only the success and failure callbacks
@@ -453,7 +453,7 @@ namespace TradeClient.UserInterface
             };
             PELVONORHttpManager.getHttpManager().OnFailed += delegate(string failMsg)
             {
-                this.busyCtrl.IsBusy = false;
+                IPRUtil.DoActionInUIThread(() => this.busyCtrl.IsBusy = false);
                 // The failure text from the network layer is appended to the alert.
                 IPRApp.SharedInstance.ShowAlert("注册失败，"+failMsg);
             };

@@ -303,7 +303,7 @@ namespace TradeClient.UserInterface
 
             PELVONORHttpManager.getHttpManager().startHttpRequest(IPRConfig.HTTP_SERVER_URL, Encoding.UTF8.GetString(buffers));
             // The handlers are attached to the shared HTTP manager after the request has started.
-            // They are never removed, so they also fire for later requests on that manager.
+            // The manager's next request removes them.
             PELVONORHttpManager.getHttpManager().OnSuccess += new PELVONORHttpManager.OnSuccessEventHandle((retMsg, dataBytes) =>
             {
                 dataBytes = IPRUtil.Decompress(dataBytes);
@@ -313,11 +313,14 @@ namespace TradeClient.UserInterface
                 UpdateForRegisterSuccess();
             });
             // The failure path also shows the success screen, because the trading account already
-            // exists at this point.
+            // exists at this point. Failures arrive off the UI thread.
             PELVONORHttpManager.getHttpManager().OnFailed += new PELVONORHttpManager.OnFailedEventHandle((failMsg) =>
             {
-                this.busyCtrl.IsBusy = false;
-                UpdateForRegisterSuccess();
+                IPRUtil.DoActionInUIThread(() =>
+                {
+                    this.busyCtrl.IsBusy = false;
+                    UpdateForRegisterSuccess();
+                });
             });
         }
         /// <summary>

@@ -280,8 +280,9 @@ namespace TradeClient.UserInterface.InOutManager
                     {
                         // The supported bank whose Value equals the user's Bank_name, after
                         // trimming, becomes the single deposit and withdraw bank. With no match,
-                        // both bank combos stay empty and both submit handlers refuse to proceed.
-                        if (item.Value.ToString().Trim().Equals(UserInfo.Bank_name.Trim()))
+                        // or no Bank_name, both bank combos stay empty and both submit handlers
+                        // refuse to proceed.
+                        if (UserInfo.Bank_name != null && item.Value.ToString().Trim().Equals(UserInfo.Bank_name.Trim()))
                         {
                             in_temp = item;
                             Out_bank2.Items.Add(item);
@@ -534,7 +535,13 @@ namespace TradeClient.UserInterface.InOutManager
             else
             {
                 // The history branch reads the pickers' current dates. If the pickers changed
-                // since the last query, later pages come from the new range.
+                // since the last query, later pages come from the new range; a cleared picker
+                // sends nothing, as in Query_Click.
+                if (!StartDate.SelectedDate.HasValue || !EndDate.SelectedDate.HasValue)
+                {
+                    DALNOMEXApp.SharedInstance.ShowAlert("开始日期和结束日期不能为空!");
+                    return;
+                }
                 string strBeginDate = StartDate.SelectedDate.Value.ToString("yyyy-MM-dd");
                 string strEndDate = EndDate.SelectedDate.Value.ToString("yyyy-MM-dd");
                 CoreMoneyControl.GetInstance.ApplyInoutMoney(p_nPageIndex, DefultSize, strBeginDate, strEndDate, DidFinishedRequest, DidFailRequest);
@@ -794,9 +801,10 @@ namespace TradeClient.UserInterface.InOutManager
                 }
             };
 
+            // Failures are raised on the network thread.
             PELVONORHttpManager.getHttpManager().OnFailed += (ioErrorMsg) =>
             {
-                DALNOMEXMainWindow.SharedInstance.busyCtrl.IsBusy = false;
+                DALNOMEXUtil.DoActionInUIThread(() => DALNOMEXMainWindow.SharedInstance.busyCtrl.IsBusy = false);
             };
         }
 
@@ -917,9 +925,8 @@ namespace TradeClient.UserInterface.InOutManager
                     return;
                 }
             }
-            // The cap is the number shown in the available-funds box, which was filled when the
-            // view was last updated.
-            if (!String.IsNullOrEmpty(col_req_out_money) && Double.Parse(col_req_out_money) > Double.Parse(Out_money_Available2.Text))
+            // The cap is the usable money of the first account entry, parsed above.
+            if (!String.IsNullOrEmpty(col_req_out_money) && Double.Parse(col_req_out_money) > tTemp)
             {
                 DALNOMEXApp.SharedInstance.ShowAlert("申请金额不能大于账户余额!");
                 return;

@@ -279,7 +279,10 @@ namespace TradeClient.UserInterface.InOutManager
                     if (IPRUtil.IsResultStatusSuccess<ResultStatus>(resultData))
                     {
                         // *-> 刷新
-                        this.superWindow.SelectTakeGoods();
+                        if (this.superWindow != null)
+                        {
+                            this.superWindow.SelectTakeGoods();
+                        }
                         IPRApp.SharedInstance.ShowAlert(resultData.SuccMsg);     
                         this.Close();
                     }                    

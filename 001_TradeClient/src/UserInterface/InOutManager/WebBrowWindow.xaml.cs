@@ -16,12 +16,12 @@ namespace TradeClient.UserInterface.InOutManager
         }
 
         /// <summary>
-        /// The target frame name and the POST body go straight to the browser control. The empty
-        /// string adds no extra headers.
+        /// The POST body goes straight to the browser control, and the page opens in it (no
+        /// target frame). The empty string adds no extra headers.
         /// </summary>
         public void PostNavigateUrl(string source, byte[] postData)
         {
-            this.webBrowser.Navigate(source,"_blank" , postData, "");
+            this.webBrowser.Navigate(source, null, postData, "");
         }
 
         /// <summary>

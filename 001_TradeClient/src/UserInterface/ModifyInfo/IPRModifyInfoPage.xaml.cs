@@ -124,10 +124,10 @@ namespace TradeClient.UserInterface.ModifyInfo
                 };
 
                 // On a network failure the form is filled from whatever profile is cached. A null
-                // cache clears every field.
+                // cache clears every field. Failures arrive off the UI thread.
                 PELVONORHttpManager.getHttpManager().OnFailed += ((string message) =>
                 {
-                    this.UpdateWithUserInfo();
+                    IPRUtil.DoActionInUIThread(() => this.UpdateWithUserInfo());
                     IPRApp.SharedInstance.ShowAlert("网络错误，请检查网络");
                 }); 
             }
@@ -155,8 +155,8 @@ namespace TradeClient.UserInterface.ModifyInfo
                     foreach (var itemBank in supportBanks)
                     {
                         // The match is exact and case-sensitive. Only surrounding whitespace is
-                        // ignored.
-                        if (itemBank.Value.ToString().Trim().Equals(modelInfo.Bank_name.Trim()))
+                        // ignored. A profile with no bank name matches no bank.
+                        if (modelInfo.Bank_name != null && itemBank.Value.ToString().Trim().Equals(modelInfo.Bank_name.Trim()))
                         {
                             bankItem = itemBank;
                             break;
@@ -420,7 +420,7 @@ namespace TradeClient.UserInterface.ModifyInfo
 
             PELVONORHttpManager.getHttpManager().OnFailed += ((string message) =>
             {
-                this.UpdateWithUserInfo();
+                IPRUtil.DoActionInUIThread(() => this.UpdateWithUserInfo());
                 IPRApp.SharedInstance.ShowAlert("网络错误，请检查网络");
             }); 
         }
