@@ -193,16 +193,17 @@ namespace TradeClient.NetWork
         /// <param name="result"></param>
         private void Success(string result, byte[] data)
         {
-            if (this.OnSuccess != null)
+            // OnSuccess is marshalled synchronously to the UI thread and read there, so handlers
+            // that the UI thread attaches right after startHttpRequest get even a fast reply.
+            // OnSuccessWithSender and both failure events run on the network callback thread, so
+            // their handlers must dispatch UI work themselves.
+            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
             {
-                // OnSuccess is marshalled synchronously to the UI thread. OnSuccessWithSender and
-                // both failure events run on the network callback thread, so their handlers must
-                // dispatch UI work themselves.
-                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+                if (this.OnSuccess != null)
                 {
-                    this.OnSuccess(result, data); }));
-       
-            }
+                    this.OnSuccess(result, data);
+                }
+            }));
             if (this.OnSuccessWithSender != null)
             {
 
