@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 
 using PELVONOR;
@@ -22,10 +23,15 @@ namespace TradeClient.Controllers
     public class CoreOrderControl
     {
         /// <summary>
-        /// Set only by the overloads that take a page; the reply handler clears it after one use,
-        /// so each page-specific request gets exactly one reply.
+        /// Who asked for each order query still unanswered, in the order they were sent: the page,
+        /// or null for the main window's order page. The trade channel answers in that order, so
+        /// each reply takes the first one and goes to whoever asked for it.
         /// </summary>
-        public SelectFuncPage selectFuncWindow;
+        public ConcurrentQueue<SelectFuncPage> selectFuncWindow = new ConcurrentQueue<SelectFuncPage>();
+        /// <summary>
+        /// The same for the contract queries.
+        /// </summary>
+        ConcurrentQueue<SelectFuncPage> openOrderFuncWindow = new ConcurrentQueue<SelectFuncPage>();
         static CoreOrderControl _getInstance = null;
 
         private CoreOrderControl()
@@ -56,22 +62,22 @@ namespace TradeClient.Controllers
 
         public void SelectEntrustOfTodayByTraderId(Int64 traderId, Int32 nOffset, UInt32 pageSize)
         {
+            this.selectFuncWindow.Enqueue(null);
             IPRRequstManager.SharedTraderRequestManager.QueryPageOrder(traderId, nOffset, pageSize);
         }
 
         /// <summary>
-        /// Only one page can wait at a time: a second call before the reply replaces the first
-        /// page, and only the second page is answered.
+        /// The page waits behind the queries sent before it, and is answered by its own reply.
         /// </summary>
         public void SelectEntrustOfTodayByTraderId(Int64 traderId,Int32 nOffset, UInt32 pageSize, SelectFuncPage selectFuncWindow)
         {
-            this.selectFuncWindow = selectFuncWindow;
+            this.selectFuncWindow.Enqueue(selectFuncWindow);
             IPRRequstManager.SharedTraderRequestManager.QueryPageOrder(traderId, nOffset, pageSize);
         }
 
         /// <summary>
-        /// Replies go to the waiting page if there is one, otherwise to the main window's order
-        /// page if it exists; never to both.
+        /// A reply goes to the page that asked for it, otherwise to the main window's order page if
+        /// it exists; never to both.
         /// </summary>
         public void HandleSelectEntrustOfTodayByPage(List<TradeClient.NetWork.IPRCommunication.TC_ORDER_QUERY_ANSW.COrder> openList, int total, int offset)
         {
@@ -86,12 +92,12 @@ namespace TradeClient.Controllers
                 }
             }
 
+            // A reply that no query waits for goes to the main window.
+            SelectFuncPage selectFuncWindow;
+            this.selectFuncWindow.TryDequeue(out selectFuncWindow);
             if (selectFuncWindow != null)
             {
                 selectFuncWindow.HandleEntrustOrderList(resultList, total,offset);
-                // Clearing it makes later unsolicited or repeated replies fall through to the main
-                // window instead.
-                this. selectFuncWindow = null;
             }
             else
             {
@@ -104,27 +110,29 @@ namespace TradeClient.Controllers
 
         public void SelectOpenOrderOfTodayByTraderId(Int64 traderId, Int32 nOffset, UInt32 pageSize)
         {
+            this.openOrderFuncWindow.Enqueue(null);
             IPRRequstManager.SharedTraderRequestManager.QueryPageContractRecord(traderId, nOffset, pageSize);
         }
 
         public void SelectOpenOrderOfTodayByTraderId(Int64 traderId, Int32 nOffset, UInt32 pageSize, SelectFuncPage selectFuncWindow)
         {
-            this.selectFuncWindow = selectFuncWindow;
+            this.openOrderFuncWindow.Enqueue(selectFuncWindow);
             IPRRequstManager.SharedTraderRequestManager.QueryPageContractRecord(traderId, nOffset, pageSize);
         }
 
         /// <summary>
-        /// Same routing as the order reply: the waiting page first and then cleared, otherwise the
-        /// main window.
+        /// Same routing as the order reply, by the contract queries' own queue: the page that
+        /// asked, otherwise the main window.
         /// </summary>
         public void HandleSelectOpenOrderOfTodayByPage(List<TradeClient.NetWork.IPRCommunication.TC_CONTRACT_ANSW.CContract> openList, int total, int offset)
         {
             List<Model.OpenOrderResult> resultList = ChangeFromCContract(openList);
 
+            SelectFuncPage selectFuncWindow;
+            this.openOrderFuncWindow.TryDequeue(out selectFuncWindow);
             if (selectFuncWindow != null)
             {
                 selectFuncWindow.HandleOpenOrderListByPage(resultList, total,offset);
-                this.selectFuncWindow = null;
             }
             else
             {
@@ -200,10 +208,11 @@ namespace TradeClient.Controllers
         }
 
         /// <summary>
-        /// This field is distinct from the lowercase selectFuncWindow used by order and contract
-        /// queries; position and cancellation replies use this one.
+        /// The page waiting for a position reply; the page waiting for a cancellation reply is
+        /// held apart in CancelSelectFuncPage, so either reply clears only its own.
         /// </summary>
         SelectFuncPage SelectFuncPage;
+        SelectFuncPage CancelSelectFuncPage;
         /// <summary>
         /// All the work runs on the UI thread, because the shared list and the windows are touched
         /// there.
@@ -414,7 +423,7 @@ namespace TradeClient.Controllers
         }
         internal void SelectCancelOrderByTraderId(SelectFuncPage SelectFuncPage,Int64 traderId)
         {
-            this.SelectFuncPage = SelectFuncPage;
+            this.CancelSelectFuncPage = SelectFuncPage;
             IPRRequstManager.SharedTraderRequestManager.QueryCancelRecord(traderId);
         }
 
@@ -430,10 +439,10 @@ namespace TradeClient.Controllers
                 cancelOrderList.Add(new CancelOrderModel(cancel));
             }
 
-            if (SelectFuncPage != null)
+            if (CancelSelectFuncPage != null)
             {
-                SelectFuncPage.HandleCancelOrderList(cancelOrderList);
-                SelectFuncPage = null;
+                CancelSelectFuncPage.HandleCancelOrderList(cancelOrderList);
+                CancelSelectFuncPage = null;
             }
 
             if (IPRMainWindow.IsCreatedInstance())

@@ -375,18 +375,21 @@ namespace TradeClient.UserInterface
                 case "trade":
                     ajson = new SelectFuncPage();
                     this.CurrentIsDoOrderPage = false;
+                    CurrentViewIndex = 11;
                     break;
                     #endregion
                     #region 菜单4
                 case "takegoods":
                     ajson = new IPRInOutMoneyPage();
                     this.CurrentIsDoOrderPage = false;
+                    CurrentViewIndex = 11;
                     break;
                     #endregion
                     #region 菜单5
                 case "info":
                     ajson = new IPRModifyInfoPage();
                     this.CurrentIsDoOrderPage = false;
+                    CurrentViewIndex = 11;
                     break;
                     #endregion
                 default:
@@ -1101,6 +1104,13 @@ namespace TradeClient.UserInterface
             // those bits, sign-extended, so the comparisons with the int ids work the same on both
             // sizes.
             int wParamInt = IntPtr.Size == 8 ? (int)(((long)wParam) << 32 >> 32) : (int)wParam;
+            // A letter or an arrow pressed in a text or password box is typing in that box, so
+            // it runs no list or order-tab action.
+            if (msg == 0x0100 && (Keyboard.FocusedElement is TextBoxBase || Keyboard.FocusedElement is PasswordBox)
+                && (wParamInt == UP_HOTKEYID || wParamInt == DOWN_HOTKEYID || (wParamInt >= A_HOTKEYID && wParamInt <= Z_HOTKEYID)))
+            {
+                return IntPtr.Zero;
+            }
             try
             {
                 if (wParamInt == ENTER_HOTKEYID)
@@ -1245,9 +1255,9 @@ namespace TradeClient.UserInterface
                     {
                         return IntPtr.Zero;
                     }
-                    // Up and Down move the list selection only on the quote view (index 0) and
-                    // only while no K-line page exists. AppDataCenter.KLineCtrl is set to null
-                    // whenever the quote list is shown again.
+                    // Up and Down move the selection of the list shown only on the quote view
+                    // (index 0) and only while no K-line page exists. AppDataCenter.KLineCtrl is
+                    // set to null whenever a quote list is shown again.
                     if (this.CurrentViewIndex != 0)//必须为商品按项页面
                     {
                         return IntPtr.Zero;
@@ -1256,9 +1266,9 @@ namespace TradeClient.UserInterface
                     {
                         return IntPtr.Zero;
                     }
-                    if (this.WareQuotListView.MarketTabControl != null && this.WareQuotListView.MarketTabControl.SelectedItem != null)
+                    if (this.QuotListPageShown.MarketTabControl != null && this.QuotListPageShown.MarketTabControl.SelectedItem != null)
                     {
-                        DataGrid dataGrid = ((this.WareQuotListView.MarketTabControl.SelectedItem as TabItem).Content as WareQuotListControl)
+                        DataGrid dataGrid = ((this.QuotListPageShown.MarketTabControl.SelectedItem as TabItem).Content as WareQuotListControl)
                                              .WareQuotDataGrid;
                         if (dataGrid.SelectedIndex > 0)
                         {
@@ -1285,9 +1295,9 @@ namespace TradeClient.UserInterface
                     {
                         return IntPtr.Zero;
                     }
-                            if (this.WareQuotListView.MarketTabControl != null && this.WareQuotListView.MarketTabControl.SelectedItem != null)
+                            if (this.QuotListPageShown.MarketTabControl != null && this.QuotListPageShown.MarketTabControl.SelectedItem != null)
                             {
-                                DataGrid dataGrid = ((this.WareQuotListView.MarketTabControl.SelectedItem as TabItem).Content as WareQuotListControl)
+                                DataGrid dataGrid = ((this.QuotListPageShown.MarketTabControl.SelectedItem as TabItem).Content as WareQuotListControl)
                                                      .WareQuotDataGrid;
                                 // Adds one to the index without an upper bound check. The saved
                                 // index follows whatever value the grid keeps.
@@ -1342,9 +1352,9 @@ namespace TradeClient.UserInterface
             }
             else if (CurrentViewIndex == 0)
             {
-                if (this.WareQuotListView.MarketTabControl != null && this.WareQuotListView.MarketTabControl.SelectedItem != null)
+                if (this.QuotListPageShown.MarketTabControl != null && this.QuotListPageShown.MarketTabControl.SelectedItem != null)
                 {
-                    DataGrid dataGrid = ((this.WareQuotListView.MarketTabControl.SelectedItem as TabItem).Content as WareQuotListControl)
+                    DataGrid dataGrid = ((this.QuotListPageShown.MarketTabControl.SelectedItem as TabItem).Content as WareQuotListControl)
                                          .WareQuotDataGrid;
                     // The saved list index is restored only when the grid already has a row past
                     // the first one. With index 0 or -1 the grid keeps its current selection.

@@ -116,6 +116,7 @@ namespace TradeClient.UserInterface
                     serviceInfoItem.Status = "超时";
                 }
             }
+            p.Dispose();
         }
 
         

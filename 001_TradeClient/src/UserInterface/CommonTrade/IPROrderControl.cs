@@ -382,8 +382,9 @@ namespace TradeClient.UserInterface.CommonTrade
 
                     if (CurrentWare != null)
                     {
-                        // The market buy quantity query uses the first bid price.
-                        int buyPrice = (int)IPRUtil.GetPriceFormValue(CurrentWare.M_nBidPrice1);
+                        // The market buy quantity query uses the first offer price, the price
+                        // CheckInput gives a market buy.
+                        int buyPrice = (int)IPRUtil.GetPriceFormValue(CurrentWare.M_nOfferPrice1);
                         CoreQuotControl.GetInstance.SelectCurrentWareQuantity(CurrentWare.M_cWare, buyPrice);
                     }
                     break;
@@ -873,21 +874,23 @@ namespace TradeClient.UserInterface.CommonTrade
             {
                 CreateConfirmWindowFromOrder();
                 // The handler goes onto a window just created by CreateConfirmWindowFromOrder, so
-                // handlers from earlier clicks are not attached to it. It reads the prepareOrder
-                // field at the moment of confirmation.
+                // handlers from earlier clicks are not attached to it. It sends the copy of the
+                // request that the window shows, with the lot of that request's ware, whatever
+                // later fills prepareOrder or changes the current ware.
+                TC_ORDER_REQ order = prepareOrder;
                 this.ConfirmWindow.onConfirmAction += (isConfirm) =>
                 {
                     if (isConfirm)
                     {
                         //股票的成交数量要乘以指定的数量
-                        QC_INIT_WARE_ANSW.Ware ware = AppDataCenter.SharedInstance.GetWareByWareId(this.CurrentWare.M_cWare);
+                        QC_INIT_WARE_ANSW.Ware ware = AppDataCenter.SharedInstance.GetWareByWareId(IPRUtil.StringFromCharArray(order.m_cWare));
                         // Quantity is entered in lots and sent in units: with 3 entered and
                         // m_nQuantityHand 100, the request carries 300. The conversion happens
                         // only on confirmation, after the confirm window has shown the lot count.
-                        // CheckInput reloads m_nQuotity from the text box on every click, so
-                        // repeated submissions do not compound.
-                        prepareOrder.m_nQuotity = prepareOrder.m_nQuotity * ware.m_nQuantityHand;
-                        CoreOrderControl.GetInstance.DoOrder(prepareOrder, false);
+                        // The copy is taken on every click, so repeated submissions do not
+                        // compound.
+                        order.m_nQuotity = order.m_nQuotity * ware.m_nQuantityHand;
+                        CoreOrderControl.GetInstance.DoOrder(order, false);
                     }
                 };
                 ConfirmWindow.Topmost = true;
@@ -906,15 +909,16 @@ namespace TradeClient.UserInterface.CommonTrade
             if (CheckInput())
             {
                 CreateConfirmWindowFromOrder();
+                TC_ORDER_REQ order = prepareOrder;
                 this.ConfirmWindow.onConfirmAction += (isConfirm) =>
                 {
                     if (isConfirm)
                     {
                         //股票的成交数量要乘以指定的数量
-                        QC_INIT_WARE_ANSW.Ware ware = AppDataCenter.SharedInstance.GetWareByWareId(this.CurrentWare.M_cWare);
+                        QC_INIT_WARE_ANSW.Ware ware = AppDataCenter.SharedInstance.GetWareByWareId(IPRUtil.StringFromCharArray(order.m_cWare));
                         // Same lot-to-unit conversion as for a limit buy.
-                        prepareOrder.m_nQuotity = prepareOrder.m_nQuotity * ware.m_nQuantityHand;
-                        CoreOrderControl.GetInstance.DoOrder(prepareOrder, false);
+                        order.m_nQuotity = order.m_nQuotity * ware.m_nQuantityHand;
+                        CoreOrderControl.GetInstance.DoOrder(order, false);
                     }
                 };
                 ConfirmWindow.Topmost = true;
@@ -933,15 +937,16 @@ namespace TradeClient.UserInterface.CommonTrade
             if (CheckInput())
             {
                 CreateConfirmWindowFromOrder();
+                TC_ORDER_REQ order = prepareOrder;
                 this.ConfirmWindow.onConfirmAction += (isConfirm) =>
                 {
                     if (isConfirm)
                     {
                         //股票的成交数量要乘以指定的数量
-                        QC_INIT_WARE_ANSW.Ware ware = AppDataCenter.SharedInstance.GetWareByWareId(this.CurrentWare.M_cWare);
+                        QC_INIT_WARE_ANSW.Ware ware = AppDataCenter.SharedInstance.GetWareByWareId(IPRUtil.StringFromCharArray(order.m_cWare));
                         // Same lot-to-unit conversion as for a limit buy.
-                        prepareOrder.m_nQuotity = prepareOrder.m_nQuotity * ware.m_nQuantityHand;
-                        CoreOrderControl.GetInstance.DoOrder(prepareOrder, false);
+                        order.m_nQuotity = order.m_nQuotity * ware.m_nQuantityHand;
+                        CoreOrderControl.GetInstance.DoOrder(order, false);
                     }
                 };
                 ConfirmWindow.Topmost = true;
@@ -959,15 +964,16 @@ namespace TradeClient.UserInterface.CommonTrade
             if (CheckInput())
             {
                 CreateConfirmWindowFromOrder();
+                TC_ORDER_REQ order = prepareOrder;
                 this.ConfirmWindow.onConfirmAction += (isConfirm) =>
                 {
                     if (isConfirm)
                     {
                         //股票的成交数量要乘以指定的数量
-                        QC_INIT_WARE_ANSW.Ware ware = AppDataCenter.SharedInstance.GetWareByWareId(this.CurrentWare.M_cWare);
+                        QC_INIT_WARE_ANSW.Ware ware = AppDataCenter.SharedInstance.GetWareByWareId(IPRUtil.StringFromCharArray(order.m_cWare));
                         // Same lot-to-unit conversion as for a limit buy.
-                        prepareOrder.m_nQuotity = prepareOrder.m_nQuotity * ware.m_nQuantityHand;
-                        CoreOrderControl.GetInstance.DoOrder(prepareOrder, false);
+                        order.m_nQuotity = order.m_nQuotity * ware.m_nQuantityHand;
+                        CoreOrderControl.GetInstance.DoOrder(order, false);
                     }
                 };
                 ConfirmWindow.Topmost = true;

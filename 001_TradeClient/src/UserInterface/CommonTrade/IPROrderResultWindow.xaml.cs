@@ -27,15 +27,25 @@ namespace TradeClient.UserInterface.CommonTrade
             messageBox.titleLabel.Content = title;
             messageBox.msgLabel.Content = msg;
             messageBox.Owner = IPRMainWindow.SharedInstance;
-            // The main window keeps this as its open order-result pop-up until the confirm button
-            // clears the reference.
+            // The main window keeps this as its open order-result pop-up until it closes, unless a
+            // newer pop-up has taken its place.
             IPRMainWindow.SharedInstance.retHandleOrderWin = messageBox;
+            messageBox.Closed += (sender, e) =>
+            {
+                if (IPRMainWindow.SharedInstance.retHandleOrderWin == messageBox)
+                {
+                    IPRMainWindow.SharedInstance.retHandleOrderWin = null;
+                }
+            };
             messageBox.Show();
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            IPRMainWindow.SharedInstance.retHandleOrderWin = null;
+            if (IPRMainWindow.SharedInstance.retHandleOrderWin == this)
+            {
+                IPRMainWindow.SharedInstance.retHandleOrderWin = null;
+            }
             this.Close();
         }
 
@@ -49,7 +59,7 @@ namespace TradeClient.UserInterface.CommonTrade
         {
             if(e.Key == Key.Return)
             {
-                // Enter takes the same path as the button, so the reference is cleared here too.
+                // Enter takes the same path as the button.
                 Button_Click(null, null);
             }
         }

@@ -228,6 +228,9 @@ namespace TradeClient.UserInterface.KLine
             kLineView.RequestHistoryDataDelegate += new INBKLineView.RequestHistoryDataHandler(RequestHistoryDataDelegate);
             kLineView.DrawLabelDelegate += new INBKLineView.DrawLabelHandler(DrawLabelDelegate);
 
+            // Loaded has subscribed DrawAction already; it is taken off first so that one click
+            // runs it once.
+            DrawToolBar.DrawUtilToolBarDelegate -= new PELVONOR.Views.Custom.DrawUtilToolBar.DrawUtilToolBarHandler(DrawAction);
             DrawToolBar.DrawUtilToolBarDelegate += new PELVONOR.Views.Custom.DrawUtilToolBar.DrawUtilToolBarHandler(DrawAction);
             TimeSpanSelectBar.TimeSpanSelectedDelegate += new PELVONOR.Views.Custom.TimeSpanToolBar.ToolBarSelectedTimeSpanHandler(TimeSpanSelectAction);
 

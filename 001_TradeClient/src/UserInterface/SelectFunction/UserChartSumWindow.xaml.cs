@@ -142,12 +142,10 @@ namespace TradeClient.UserInterface.SelectFunction
                         foreach (var item in contacts)
                         {
                             ContNum = ContNum + item.M_nContNum;
-                            // Each amount is scaled by 1000 and parsed back as a long so the
-                            // totals add as integers. An amount with more than three decimals, or
-                            // a product printed in exponent form, makes long.Parse throw, and the
-                            // catch then reports the whole query as failed.
-                            Brokerage = Brokerage + (long.Parse((double.Parse(item.M_nBrokerage) * 1000).ToString()));
-                            DealMoney = DealMoney + (long.Parse((double.Parse(item.M_nDealMoney) * 1000).ToString()));
+                            // Each amount is shown with two decimals; it is scaled by 1000 as a
+                            // decimal, exactly, so the totals add as integers.
+                            Brokerage = Brokerage + (long)(decimal.Parse(item.M_nBrokerage) * 1000);
+                            DealMoney = DealMoney + (long)(decimal.Parse(item.M_nDealMoney) * 1000);
                         }
                         dataAccountWare.M_nBrokerage = Brokerage.ToString();
                         dataAccountWare.M_nContNum = ContNum;

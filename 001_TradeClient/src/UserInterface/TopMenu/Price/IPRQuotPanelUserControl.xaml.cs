@@ -47,12 +47,12 @@ namespace TradeClient.UserInterface.TopMenu.Price
                 string tag = (sender as Path).Tag.ToString();
                 int index = wareSourceList.IndexOf(AppDataCenter.SharedInstance.MainWindow.CurrentWare);
                 // Both arrows wrap: with 5 products, Pre from index 0 goes to 4 and Next from 4
-                // goes to 0. If the current product is not listed, IndexOf gives -1 and Next lands
-                // on index 0.
+                // goes to 0. If the current product is not listed, IndexOf gives -1: Next lands on
+                // index 0 and Pre on the last one.
                 if (tag == "Pre")
                 {
                     --index;
-                    if (index == -1)
+                    if (index < 0)
                     {
                         index = wareSourceList.Count - 1;
                     }
