@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 using PELVONORCipher;
 using TradeClient.Model;
 using TradeClient.Utils;
@@ -79,6 +80,47 @@ namespace TradeClient.Tests
         {
             Assert.Equal(0, CoreWareModel.FlatCount(100, 60, 50));
             Assert.Equal(15, CoreWareModel.FlatCount(100, 60, 25));
+        }
+
+        [Fact]
+        public void TextLongerThanOneBlockIsEncryptedBlockByBlock()
+        {
+            string text = "a password longer than one block";
+            Assert.Equal(Convert.FromBase64String(INBAES.EncryptToBase64String(text)), EncryptUtils.EncryptWithString(text));
+        }
+
+        [Fact]
+        public void TripleDesBytesDecryptToThePlainBytes()
+        {
+            byte[] key = Encoding.ASCII.GetBytes("0123456789abcdefghijklmn");
+            byte[] iv = Encoding.ASCII.GetBytes("12345678");
+            byte[] plain = Encoding.UTF8.GetBytes("quote and order data");
+            Assert.Equal(plain, EncryptUtils.FromTripleDESDecrypt(EncryptUtils.ToTripleDESEncrypt(plain, key, iv), key, iv));
+        }
+
+        [Fact]
+        public void TheWaitTimesOutWhenRestartedWhileTheLastCountdownStops()
+        {
+            // As RequestWaitLoading and HandlerResultWaitLoading: a reply cancels the countdown and the next request starts one at once.
+            int timeout = IPRConfig.TIMEOUT;
+            IPRConfig.TIMEOUT = 0;
+            try
+            {
+                TimeOutBgWorker timer = TimeOutBgWorker.GetInstance;
+                ManualResetEventSlim timedOut = new ManualResetEventSlim();
+                timer.StartTimoutTimer((sender, e) => { });
+                timer.CancelTimeOutBgWorker();
+                timer.StartTimoutTimer((sender, e) => { if (!e.Cancelled) timedOut.Set(); });
+                Assert.True(timedOut.Wait(10000));
+
+                timedOut.Reset();
+                timer.StartTimoutTimer((sender, e) => { if (!e.Cancelled) timedOut.Set(); });
+                Assert.True(timedOut.Wait(10000));
+            }
+            finally
+            {
+                IPRConfig.TIMEOUT = timeout;
+            }
         }
     }
 }

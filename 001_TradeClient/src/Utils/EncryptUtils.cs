@@ -379,7 +379,13 @@ namespace TradeClient.Utils
             CryptoStream objCryptoStream = new CryptoStream(ms, objDes3.CreateDecryptor(key, IV), CryptoStreamMode.Read);
 
             byte[] decryptedData = new byte[encryptedDataArray.Length];
-            objCryptoStream.Read(decryptedData, 0, decryptedData.Length);
+            int length = 0;
+            int read;
+            while ((read = objCryptoStream.Read(decryptedData, length, decryptedData.Length - length)) > 0)
+            {
+                length += read;
+            }
+            Array.Resize(ref decryptedData, length);
 
             return decryptedData;
         }
@@ -515,24 +521,29 @@ namespace TradeClient.Utils
         private static byte[] EncryptBlock(string plainText, object key)
         {
             byte[] ss = HexStrToBytes(byteToHexStr(Encoding.Default.GetBytes(plainText)));
-            byte[] block = new byte[16];
+            // The text is zero-padded to whole 16-byte blocks, each encrypted on its own (ECB).
+            byte[] block = new byte[(ss.Length + 15) / 16 * 16];
             Array.ConstrainedCopy(ss, 0, block, 0, ss.Length);
             byte[] roundKeys = ExpandKey(key);
 
-            byte[] state = new byte[16];
-            Array.Copy(block, state, 16);
-            AddRoundKey(state, roundKeys, 0);
-            for (int i = 0; i < 9; i++)
+            for (int offset = 0; offset < block.Length; offset += 16)
             {
+                byte[] state = new byte[16];
+                Array.Copy(block, offset, state, 0, 16);
+                AddRoundKey(state, roundKeys, 0);
+                for (int i = 0; i < 9; i++)
+                {
+                    SubBytes(state);
+                    ShiftRows(state);
+                    MixColumns(state);
+                    AddRoundKey(state, roundKeys, i + 1);
+                }
                 SubBytes(state);
                 ShiftRows(state);
-                MixColumns(state);
-                AddRoundKey(state, roundKeys, i + 1);
+                AddRoundKey(state, roundKeys, 10);
+                Array.Copy(state, 0, block, offset, 16);
             }
-            SubBytes(state);
-            ShiftRows(state);
-            AddRoundKey(state, roundKeys, 10);
-            return state;
+            return block;
         }
 
         public static byte[] EncryptWithString(string plainTxt)

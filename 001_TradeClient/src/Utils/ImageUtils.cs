@@ -30,9 +30,9 @@ namespace TradeClient.Utils
         ///   <returns></returns> 
         public static Bitmap BytesToBitmap(byte[] bytes)
         {
+            // GDI+ reads the stream for as long as the bitmap lives, so it stays open.
             MemoryStream ms = new MemoryStream(bytes);
             Bitmap bmp = new Bitmap(ms);
-            ms.Close();
             return bmp;
         }
 

@@ -48,12 +48,19 @@ namespace TradeClient.Utils
                 timeOutBgWorker.RunWorkerCompleted -= _completedHandler;
             }
 
+            // The cancelled countdown ends on its own worker; the new one counts on a fresh worker.
+            if (timeOutBgWorker.IsBusy)
+            {
+                timeOutBgWorker = new BackgroundWorker();
+            }
+
             if (!timeOutBgWorker.IsBusy)
             {
                 _completedHandler = timeOutBgWorker_RunWorkerCompleted;
                 timeOutBgWorker.RunWorkerCompleted += _completedHandler;
 
                 timeOutBgWorker.WorkerSupportsCancellation = true;
+                timeOutBgWorker.DoWork -= new DoWorkEventHandler(timeOutBgWorker_DoWork);
                 timeOutBgWorker.DoWork += new DoWorkEventHandler(timeOutBgWorker_DoWork);
                 timeOutBgWorker.RunWorkerAsync();
             }
@@ -61,17 +68,18 @@ namespace TradeClient.Utils
 
         public void timeOutBgWorker_DoWork(object sender, DoWorkEventArgs e)
         {
+            BackgroundWorker worker = (BackgroundWorker)sender;
             int second = 0;
             while (!e.Cancel)
             {
-                if (timeOutBgWorker.CancellationPending)
+                if (worker.CancellationPending)
                 {
                     e.Cancel = true;
                     return;
                 }
                 if (second > IPRConfig.TIMEOUT)
                 {
-                    timeOutBgWorker.CancelAsync();
+                    worker.CancelAsync();
                     return;
                 }
                 second++;

@@ -16,9 +16,6 @@ namespace TradeClient.Utils.UploadHelper
         // 上传完成通知
         public delegate void OnSuccessEventHandle(string result, byte[] temp);
         public event OnSuccessEventHandle OnSuccessed;
-        private static string UploadUrl;
-        private static UploadFile UploadFile_;
-        private static NameValueCollection UploadForm;
 
         private static HttpUploadHelper instance = null;
 
@@ -140,20 +137,17 @@ namespace TradeClient.Utils.UploadHelper
         public string UploadFileOnThread(string url, UploadFile file, NameValueCollection form)
         {
             OnSuccessed = null;
-            UploadUrl = url;
-            UploadFile_ = file;
-            UploadForm = form;
 
-            System.Threading.Thread thd = new System.Threading.Thread(new System.Threading.ThreadStart(Work));
+            System.Threading.Thread thd = new System.Threading.Thread(() => Work(url, file, form));
             thd.Start();
             return "";
         }
 
-        private void Work()
+        private void Work(string url, UploadFile file, NameValueCollection form)
         {
             try
             {
-                this.UploadFile(UploadHelper.HttpUploadHelper.UploadUrl, UploadHelper.HttpUploadHelper.UploadFile_, UploadHelper.HttpUploadHelper.UploadForm);
+                this.UploadFile(url, file, form);
             }
             catch (Exception e)
             {

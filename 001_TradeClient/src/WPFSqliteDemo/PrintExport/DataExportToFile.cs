@@ -241,7 +241,7 @@ namespace WPFSqliteDemo.PrintExport
                     {
                         sheetRowCount++;
                         //当为合并行且只有一列时
-                        if (tRow.Cells.Count == 1 && colSpan > 0)
+                        if (tRow.Cells.Count == 1 && colSpan > 0 && sheetRowCount <= 65535)
                         {
                             sheet.AddMergedRegion(new CellRangeAddress(sheetRowCount, sheetRowCount, 0, colSpan - 1));
                             TableCell tableCell = tRow.Cells.ElementAt(0);
@@ -266,10 +266,10 @@ namespace WPFSqliteDemo.PrintExport
                             rowHead.GetCell(0).CellStyle = headStyle;
                             break;
                         }
-                        else if (firstOutTitleTime == 0 || firstOutTitleTime == 65535)
+                        else if (firstOutTitleTime == 0 || sheetRowCount > 65535)
                         {
-                            //当65535时,sheet表数据已经达到最大值了. 必须新起一个sheet
-                            if (firstOutTitleTime != 0)
+                            //超过65535行时,sheet表数据已经达到最大值了. 必须新起一个sheet
+                            if (sheetRowCount > 65535)
                             {
                                 sheet = (HSSFSheet)workbook.CreateSheet();
                                 sheetRowCount = 1;//从第2行开始
