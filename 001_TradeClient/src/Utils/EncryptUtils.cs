@@ -521,8 +521,9 @@ namespace TradeClient.Utils
         private static byte[] EncryptBlock(string plainText, object key)
         {
             byte[] ss = HexStrToBytes(byteToHexStr(Encoding.Default.GetBytes(plainText)));
-            // The text is zero-padded to whole 16-byte blocks, each encrypted on its own (ECB).
-            byte[] block = new byte[(ss.Length + 15) / 16 * 16];
+            // The text is zero-padded to whole 16-byte blocks, at least one, each encrypted on its
+            // own (ECB).
+            byte[] block = new byte[Math.Max(16, (ss.Length + 15) / 16 * 16)];
             Array.ConstrainedCopy(ss, 0, block, 0, ss.Length);
             byte[] roundKeys = ExpandKey(key);
 

@@ -8,7 +8,7 @@ namespace PELVONORCipher
     /// <summary>
     /// The password cipher of the servers: AES-128 in independent 16-byte blocks (ECB) under EncryptUtils.AesKey,
     /// the text in the system code page (Encoding.Default), zero-padded to whole blocks. EncryptWithString is
-    /// EncryptUtils' one-block routine; the other members run the same cipher through the framework's Aes, and
+    /// EncryptUtils' own block routine; the other members run the same cipher through the framework's Aes, and
     /// decrypted text keeps the padding zeros (callers trim them).
     /// </summary>
     public static class INBAES
