@@ -8,7 +8,7 @@ namespace ZenraTra
 {
     public class PELVONORSocket
     {
-        public enum SockSatus
+        public enum SockStatus
         {
             Status_None,
             Status_Connectting,
@@ -44,7 +44,7 @@ namespace ZenraTra
         // 当前Socket数据接收缓存
         public static int BULL_SOCKET_BUFFER_LEN = 1400;
 
-        public SockSatus SocketStatus = SockSatus.Status_None;
+        public SockStatus SocketStatus = SockStatus.Status_None;
 
         // 心跳间隔（秒）
         public int CheckHeartBeatTimeCnt = 10;
@@ -56,7 +56,7 @@ namespace ZenraTra
         private ManualResetEvent connectDone = new ManualResetEvent(false);
         private bool isConnectted = false;
         public object locker = new object();
-        public object locker2 = new object();
+        public object receiveLocker = new object();
         private ByteBuffer recvBuffer = new ByteBuffer();
         private bool stopReceiver = true;
         public byte[] HeartBeatBuff;
@@ -141,7 +141,7 @@ namespace ZenraTra
         {
             try
             {
-                System.Net.IPEndPoint remoteIPE = new IPEndPoint(IPAddress.Parse(this.ipAddress), this.port);
+                IPEndPoint remoteIPE = new IPEndPoint(IPAddress.Parse(this.ipAddress), this.port);
                 theSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 connectDone.Reset();
                 theSocket.Blocking = true;
@@ -201,7 +201,7 @@ namespace ZenraTra
         // 重新连接
         public bool Reconnect()
         {
-            SocketStatus = SockSatus.Status_Connectted;
+            SocketStatus = SockStatus.Status_Connectted;
             recvBuffer.Reset();
             isConnectted = false;
 
@@ -309,7 +309,7 @@ namespace ZenraTra
             {
                 ReConnectting = false;
                 Socket s = (Socket)iasyncResult.AsyncState;
-                if (s.Connected==true)
+                if (s.Connected)
                 {
                     try
                     {
@@ -386,10 +386,10 @@ namespace ZenraTra
                 {
                     if (theSocket.Connected)
                     {
-                        byte[] recbytes1 = new byte[BULL_SOCKET_BUFFER_LEN];
-                        int inumberofbytesreceived = theSocket.Receive(recbytes1);
-                        if (inumberofbytesreceived > 0)
-                            ProcessReceiveData(recbytes1, inumberofbytesreceived);
+                        byte[] received = new byte[BULL_SOCKET_BUFFER_LEN];
+                        int receivedLength = theSocket.Receive(received);
+                        if (receivedLength > 0)
+                            ProcessReceiveData(received, receivedLength);
                         else
                         {
                             Thread.Sleep(1000);
@@ -402,7 +402,7 @@ namespace ZenraTra
                 }
                 catch (Exception ex)
                 {
-                    if (stopReceiver==false)
+                    if (!stopReceiver)
                         break;
                     isConnectted = false;
                     Thread.Sleep(1500);
@@ -413,78 +413,78 @@ namespace ZenraTra
 
         }
 
-        private void ProcessReceiveData(byte[] strRecBuff, int iLength)
+        private void ProcessReceiveData(byte[] received, int receivedLength)
         {
-            lock (locker2)
+            lock (receiveLocker)
             {
-                byte[] strBuffer = new byte[iLength];
-                Array.ConstrainedCopy(strRecBuff, 0, strBuffer, 0, iLength);
-                recvBuffer.WriteBytes(strBuffer);
-                int lengthPerRecv = recvBuffer.GetDataLength();
-                if (lengthPerRecv < 4)
+                byte[] data = new byte[receivedLength];
+                Array.ConstrainedCopy(received, 0, data, 0, receivedLength);
+                recvBuffer.WriteBytes(data);
+                int bufferedLength = recvBuffer.GetDataLength();
+                if (bufferedLength < 4)
                 {
                     return;
                 }
-                int lenPerDay = BitConverter.ToUInt16(recvBuffer.GetBuffer(), 2);
-                if (lenPerDay < 4)
+                int firstPacketLength = BitConverter.ToUInt16(recvBuffer.GetBuffer(), 2);
+                if (firstPacketLength < 4)
                 {
                     recvBuffer.Reset();
                     return;
                 }
-                if (lengthPerRecv == lenPerDay)
+                if (bufferedLength == firstPacketLength)
                 {
-                    byte[] tmpRecv = new byte[lenPerDay];
-                    Array.ConstrainedCopy(recvBuffer.GetBuffer(), 0, tmpRecv, 0, lenPerDay);
+                    byte[] packet = new byte[firstPacketLength];
+                    Array.ConstrainedCopy(recvBuffer.GetBuffer(), 0, packet, 0, firstPacketLength);
 
                     if (this.socketDataArrival != null)
                     {
-                        this.socketDataArrival(tmpRecv);
+                        this.socketDataArrival(packet);
                     }
                     recvBuffer.Reset();
                 }
-                else if (lengthPerRecv > lenPerDay)
+                else if (bufferedLength > firstPacketLength)
                 {
-                    int iCurPos = 0;
+                    int position = 0;
                     do
                     {
                         //截取字节数组
 
-                        if ((lengthPerRecv - iCurPos) < 4)
+                        if ((bufferedLength - position) < 4)
                         {
                             break;
                         }
-                        int lenStr = BitConverter.ToUInt16(recvBuffer.GetBuffer(), iCurPos + 2);
-                        if (lenStr < 4)
+                        int packetLength = BitConverter.ToUInt16(recvBuffer.GetBuffer(), position + 2);
+                        if (packetLength < 4)
                         {
                             recvBuffer.Reset();
                             return;
                         }
-                        if ((lengthPerRecv - iCurPos) < lenStr)
+                        if ((bufferedLength - position) < packetLength)
                         {
                             break;
                         }
                         else
                         {
-                            byte[] tmpRecv = new byte[lenStr];
-                            Array.ConstrainedCopy(recvBuffer.GetBuffer(), iCurPos, tmpRecv, 0, lenStr);
+                            byte[] packet = new byte[packetLength];
+                            Array.ConstrainedCopy(recvBuffer.GetBuffer(), position, packet, 0, packetLength);
                             if (this.socketDataArrival != null)
                             {
-                                this.socketDataArrival(tmpRecv);
+                                this.socketDataArrival(packet);
                             }
 
-                            iCurPos += lenStr;
+                            position += packetLength;
                         }
 
 
-                    } while ((lengthPerRecv - iCurPos) > 0);
+                    } while ((bufferedLength - position) > 0);
 
                     //剩余字节数>0
-                    if ((lengthPerRecv - iCurPos) > 0)
+                    if ((bufferedLength - position) > 0)
                     {
-                        byte[] tmpExtend = new byte[lengthPerRecv - iCurPos];
-                        Array.ConstrainedCopy(recvBuffer.GetBuffer(), iCurPos, tmpExtend, 0, lengthPerRecv - iCurPos);
+                        byte[] rest = new byte[bufferedLength - position];
+                        Array.ConstrainedCopy(recvBuffer.GetBuffer(), position, rest, 0, bufferedLength - position);
                         recvBuffer.Reset();
-                        recvBuffer.WriteBytes(tmpExtend);
+                        recvBuffer.WriteBytes(rest);
                     }
                     else
                     {
