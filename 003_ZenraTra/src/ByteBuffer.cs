@@ -1,6 +1,4 @@
 using System;
-using System.Net.Sockets;
-using System.Collections.Generic;
 
 internal class ByteBuffer
 {
@@ -9,8 +7,6 @@ internal class ByteBuffer
 	private int length;
 
 	private int readPosition;
-
-	private byte[] trimmed;
 
 	public ByteBuffer()
 	{
@@ -42,14 +38,13 @@ internal class ByteBuffer
 
 	public byte[] ToTrimmedArray()
 	{
-		trimmed = new byte[length];
+		byte[] trimmed = new byte[length];
 		Array.Copy(buffer, 0, trimmed, 0, length);
 		return trimmed;
 	}
 
 	public void Reset()
 	{
-		buffer.Initialize();
 		buffer = new byte[1048576];
 		length = 0;
 		readPosition = 0;
@@ -68,24 +63,24 @@ internal class ByteBuffer
 
 	public void WriteUInt16(ushort value)
 	{
-		buffer[length++] = (byte)((value & 0xFF00) >> 8 & 0xFF);
-		buffer[length++] = (byte)(value & 0xFF & 0xFF);
+		buffer[length++] = (byte)(value >> 8);
+		buffer[length++] = (byte)value;
 	}
 
 	public void WriteUInt32(uint value)
 	{
-		buffer[length++] = (byte)((value & 0xFF000000u) >> 24 & 0xFF);
-		buffer[length++] = (byte)((value & 0xFF0000u) >> 16 & 0xFF);
-		buffer[length++] = (byte)((value & 0xFF00u) >> 8 & 0xFF);
-		buffer[length++] = (byte)(value & 0xFFu & 0xFF);
+		buffer[length++] = (byte)(value >> 24);
+		buffer[length++] = (byte)(value >> 16);
+		buffer[length++] = (byte)(value >> 8);
+		buffer[length++] = (byte)value;
 	}
 
 	public void WriteInt64(long value)
 	{
-		buffer[length++] = (byte)((value & 0xFF000000L) >> 24 & 0xFF);
-		buffer[length++] = (byte)((value & 0xFF0000L) >> 16 & 0xFF);
-		buffer[length++] = (byte)((value & 0xFF00L) >> 8 & 0xFF);
-		buffer[length++] = (byte)(value & 0xFFL & 0xFF);
+		buffer[length++] = (byte)(value >> 24);
+		buffer[length++] = (byte)(value >> 16);
+		buffer[length++] = (byte)(value >> 8);
+		buffer[length++] = (byte)value;
 	}
 
 	public byte ReadByte()
@@ -99,7 +94,7 @@ internal class ByteBuffer
 		{
 			return 0;
 		}
-		ushort result = (ushort)((uint)(buffer[readPosition] << 8) | (uint)buffer[readPosition + 1]);
+		ushort result = (ushort)((buffer[readPosition] << 8) | buffer[readPosition + 1]);
 		readPosition += 2;
 		return result;
 	}
