@@ -18,9 +18,9 @@ namespace BellaTix
     private PELVONORGrid m_parentGrid;
 
     public INBMAGrid() { }
-    public INBMAGrid(PELVONORGrid pelvonorGrid_)
+    public INBMAGrid(PELVONORGrid parentGrid)
     {
-      m_parentGrid = pelvonorGrid_;
+      m_parentGrid = parentGrid;
       this.PELVONORViewCtl = m_parentGrid.PELVONORViewCtl;
       m_strIndicatorName = "MA";
       TechBase = 1000;
@@ -37,7 +37,7 @@ namespace BellaTix
     {
       if (m_pos == null)
       {
-        m_pos = new BellaTix.Indicator.PELVONORIndicatorPos();
+        m_pos = new PELVONORIndicatorPos();
       }
       // Position and scale are copied from the view on every draw so the averages follow scrolling
       // and zoom of the parent chart.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Drawing;
+using BellaTix.INBKLine.Views;
 
 namespace MacdIndicatorViews
 {
@@ -8,7 +9,7 @@ namespace MacdIndicatorViews
   /// Panel for MACD: DIF is the short EMA minus the long EMA of the close, DEA smooths DIF, and the
   /// histogram is DIF minus DEA.
   /// </summary>
-  internal class MacdView : BellaTix.INBKLine.Views.PELVONORGrid
+  internal class MacdView : PELVONORGrid
   {
     private Pen yellowPen;///使用系统默认画笔
     private Pen redPen;
@@ -20,31 +21,31 @@ namespace MacdIndicatorViews
     /// </summary>
     private int[] m_params = { 12, 26, 9 };
 
-    public MacdView(BellaTix.INBKLineView a)
+    public MacdView(BellaTix.INBKLineView view)
     {
       yellowPen = new Pen(Color.Yellow);
       redPen = new Pen(Color.Red);
       bluePen = new Pen(Color.Blue);
 
-      PELVONORViewCtl = a;
+      PELVONORViewCtl = view;
 
       m_strIndicatorName = "MACD(" + m_params[0] + "," + m_params[1] + "," + m_params[2] + ")";
       m_strParamName = new string[] { "DIF", "DEA", "MACD" };
       m_iPrecision = 3;
     }
 
-    public override void Draw(Graphics a)
+    public override void Draw(Graphics g)
     {
       //0.1绘背景
       if (IsShowGrid)
       {
-        DrawGrid(a);
+        DrawGrid(g);
       }
       //1.按线段绘
-      DrawIndicator(a);
+      DrawIndicator(g);
     }
 
-    private void DrawIndicator(Graphics a)
+    private void DrawIndicator(Graphics g)
     {
       //2.计算各集
       Calculate();
@@ -60,15 +61,15 @@ namespace MacdIndicatorViews
       GetValueMaxMin((float[])m_data[0], (m_params[1] - 1));
       GetValueMaxMin((float[])m_data[1], (m_params[1] + m_params[2] - 2));
       GetValueMaxMin((float[])m_data[2], (m_params[1] + m_params[2] - 2));
-      DrawCoordinate(a, 2, (int)1000);//按小数点保留n位，写最大值与最小值
+      DrawCoordinate(g, 2, 1000);//按小数点保留n位，写最大值与最小值
       //3.绘制线段
-      DrawLine(a, (float[])m_data[0], m_params[1] - 1, BellaTix.INBKLine.Views.PELVONORGrid.rhColor.clIndicator[0]);
-      DrawLine(a, (float[])m_data[1], m_params[1] + m_params[2] - 2, BellaTix.INBKLine.Views.PELVONORGrid.rhColor.clIndicator[1]);
-      DrawHistogram(a, (float[])m_data[2], m_params[1] + m_params[2] - 2, BellaTix.INBKLine.Views.PELVONORGrid.rhColor.clIncrease, BellaTix.INBKLine.Views.PELVONORGrid.rhColor.clDecrease);
-      DrawUserAnalyTechLines(a);
+      DrawLine(g, (float[])m_data[0], m_params[1] - 1, rhColor.clIndicator[0]);
+      DrawLine(g, (float[])m_data[1], m_params[1] + m_params[2] - 2, rhColor.clIndicator[1]);
+      DrawHistogram(g, (float[])m_data[2], m_params[1] + m_params[2] - 2, rhColor.clIncrease, rhColor.clDecrease);
+      DrawUserAnalyTechLines(g);
     }
 
-    public override void DrawGrid(Graphics a)
+    public override void DrawGrid(Graphics g)
     {
     }
 
@@ -85,9 +86,9 @@ namespace MacdIndicatorViews
         // yields all-zero arrays rather than a null entry.
         m_data.Add(new float[m_kData.Count]);
       }
-      for (int @as = 0; @as < 3; @as++)
+      for (int i = 0; i < 3; i++)
       {
-        if ((m_params[@as] > m_kData.Count) || (m_params[@as] < 1))
+        if ((m_params[i] > m_kData.Count) || (m_params[i] < 1))
         {
           return;
         }
@@ -149,38 +150,37 @@ namespace MacdIndicatorViews
       }
     }//end void Calculate
 
-    private void DrawHistogram(Graphics a, float[] b, int c, Pen e, Pen f)
+    private void DrawHistogram(Graphics g, float[] values, int firstValid, Pen risePen, Pen fallPen)
     {
 
-      if (b == null)
+      if (values == null)
         return;
 
       if (m_max - m_min <= 0 || m_rc.Height - m_iTextH <= 0)
         return;
 
       // Drawing starts at the later of the first visible bar and the first valid value.
-      int de = (m_pos.m_Begin > c ? m_pos.m_Begin : c);
+      int begin = (m_pos.m_Begin > firstValid ? m_pos.m_Begin : firstValid);
       int end = m_pos.m_End;
-      if (de > end)
+      if (begin > end)
         return;
-      float num = m_rc.X + m_pos.m_Ratio / 2f + (de - m_pos.m_Begin) * m_pos.m_Ratio;
-      // num2 is value units per pixel; num3 is the y pixel of the zero line, and each bar runs
-      // from it to its own value.
-      float num2 = (m_max - m_min) / (m_rc.Height - m_iTextH);
-      int num3 = m_rc.Y + m_iTextH + (int)((m_max - 0f) / num2);
+      float x = m_rc.X + m_pos.m_Ratio / 2f + (begin - m_pos.m_Begin) * m_pos.m_Ratio;
+      // Each bar runs from the zero line, zeroY, to its own value.
+      float valuePerPixel = (m_max - m_min) / (m_rc.Height - m_iTextH);
+      int zeroY = m_rc.Y + m_iTextH + (int)((m_max - 0f) / valuePerPixel);
 
-      for (int i = de; i <= end; i++)
+      for (int i = begin; i <= end; i++)
       {
         // Positive bars use the first pen; zero and negative bars use the second.
-        if (b[i] > 0.0)
+        if (values[i] > 0.0)
         {
-          a.DrawLine(e, (int)num, num3, (int)num, m_rc.Y + m_iTextH + (int)((m_max - b[i]) / num2));
+          g.DrawLine(risePen, (int)x, zeroY, (int)x, m_rc.Y + m_iTextH + (int)((m_max - values[i]) / valuePerPixel));
         }
         else
         {
-          a.DrawLine(f, (int)num, num3, (int)num, m_rc.Y + m_iTextH + (int)((m_max - b[i]) / num2));
+          g.DrawLine(fallPen, (int)x, zeroY, (int)x, m_rc.Y + m_iTextH + (int)((m_max - values[i]) / valuePerPixel));
         }
-        num += m_pos.m_Ratio;
+        x += m_pos.m_Ratio;
       }
     }//end void DrawHistogram
   }

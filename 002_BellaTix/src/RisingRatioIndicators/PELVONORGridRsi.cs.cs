@@ -2,19 +2,20 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.Linq;
+using BellaTix.INBKLine.Views;
 
 namespace RisingRatioIndicators
 {
   /// <summary>
   /// Plots the percentage of rising closes within the last N bars.
   /// </summary>
-  internal class RisingRatioView : BellaTix.INBKLine.Views.PELVONORGrid
+  internal class RisingRatioView : PELVONORGrid
   {
     private int[] m_periods = { 12, 24 };
 
-    public RisingRatioView(BellaTix.INBKLineView a)
+    public RisingRatioView(BellaTix.INBKLineView view)
     {
-      PELVONORViewCtl = a;
+      PELVONORViewCtl = view;
       m_strIndicatorName = "RSI";
       int count = m_periods.Count();
 
@@ -27,7 +28,7 @@ namespace RisingRatioIndicators
       m_iPrecision = 2;
     }
 
-    public override void Draw(Graphics a)
+    public override void Draw(Graphics g)
     {
       if (m_kData == null)
       {
@@ -43,17 +44,17 @@ namespace RisingRatioIndicators
         GetValueMaxMin((float[])m_data[i], m_periods[i]);
       }
       //
-      DrawCoordinate(a, 2, 1);//按小数点保留n位，写最大值与最小值
+      DrawCoordinate(g, 2, 1);//按小数点保留n位，写最大值与最小值
       //2.绘制线段
       for (int i = 0; i < m_periods.Count(); ++i)
       {
-        DrawLine(a, (float[])m_data[i], m_periods[i], BellaTix.INBKLine.Views.PELVONORGrid.rhColor.clIndicator[i]);
+        DrawLine(g, (float[])m_data[i], m_periods[i], rhColor.clIndicator[i]);
       }
       //3.
-      DrawUserAnalyTechLines(a);
+      DrawUserAnalyTechLines(g);
     }
 
-    public override void DrawGrid(Graphics a)
+    public override void DrawGrid(Graphics g)
     {
       //这个指标里没有网格
     }
@@ -78,12 +79,12 @@ namespace RisingRatioIndicators
         if (m_periods[i] <= m_kData.Count() && m_periods[i] > 0)
         {
           m_data[i] = new float[m_kData.Count()];
-          m_rsi((float[])m_data[i], m_periods[i]);
+          Rsi((float[])m_data[i], m_periods[i]);
         }
       }
     }//end void Calculate
 
-    private void m_rsi(float[] rsi, int N)
+    private void Rsi(float[] rsi, int N)
     {
       if (rsi == null)
         return;
@@ -111,6 +112,6 @@ namespace RisingRatioIndicators
           sum--;
       }
     }
-    //end 函数 m_rsi计算
+    //end 函数 Rsi计算
   }
 }

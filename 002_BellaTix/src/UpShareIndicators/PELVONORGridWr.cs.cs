@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Drawing;
+using BellaTix.INBKLine.Views;
 
 
 namespace UpShareIndicators
@@ -7,7 +8,7 @@ namespace UpShareIndicators
   /// <summary>
   /// Plots the rising share of total close movement over 6, 12 and 24 bars.
   /// </summary>
-  internal class UpShareView : BellaTix.INBKLine.Views.PELVONORGrid
+  internal class UpShareView : PELVONORGrid
   {
     private Pen yellowPen;//使用系统默认画笔
     private Pen greenPen;
@@ -15,20 +16,20 @@ namespace UpShareIndicators
 
     private int[] m_periods = { 6, 12, 24 };
 
-    public UpShareView(BellaTix.INBKLineView a)
+    public UpShareView(BellaTix.INBKLineView view)
     {
       yellowPen = new Pen(Color.Yellow);
       greenPen = new Pen(Color.Green);
       bluePen = new Pen(Color.Blue);
 
-      PELVONORViewCtl = a;
+      PELVONORViewCtl = view;
 
       m_strIndicatorName = "MFI(" + m_periods[0] + "," + m_periods[1] + "," + m_periods[2] + ")";
       m_strParamName = new string[] { "MFI1", "MFI2", "MFI3" };
       m_iPrecision = 2;
     }
 
-    public override void Draw(Graphics a)
+    public override void Draw(Graphics g)
     {
       //比较特殊，没有坐标网格
       if (m_kData == null)
@@ -36,10 +37,10 @@ namespace UpShareIndicators
         return;
       }
       //1.按线段绘
-      DrawIndicator(a);
+      DrawIndicator(g);
     }
 
-    private void DrawIndicator(Graphics a)
+    private void DrawIndicator(Graphics g)
     {
       //2.计算各集
       Calculate();
@@ -52,17 +53,17 @@ namespace UpShareIndicators
         GetValueMaxMin((float[])m_data[i], m_periods[i]);
       }
       //
-      DrawCoordinate(a, 2, (int)1);//按小数点保留n位，写最大值与最小值
+      DrawCoordinate(g, 2, 1);//按小数点保留n位，写最大值与最小值
       //3.绘制线段
       for (int i = 0; i < 3; ++i)
       {
-        DrawLine(a, (float[])m_data[i], m_periods[i], BellaTix.INBKLine.Views.PELVONORGrid.rhColor.clIndicator[i]);
+        DrawLine(g, (float[])m_data[i], m_periods[i], rhColor.clIndicator[i]);
       }
       //4.
-      DrawUserAnalyTechLines(a);
+      DrawUserAnalyTechLines(g);
     }
 
-    public override void DrawGrid(Graphics a)
+    public override void DrawGrid(Graphics g)
     {
     }
 
@@ -84,18 +85,18 @@ namespace UpShareIndicators
       }
     }//end void Calculate
 
-    private void MFI(float[] a, int b)
+    private void MFI(float[] values, int period)
     {
       // A period longer than the data, or below 1, leaves that line all zeros.
-      if (b > m_kData.Count || b < 1)
+      if (period > m_kData.Count || period < 1)
         return;
 
       float lc_tot = 0;// 涨 总金额
       float dc_tot = 0;// 跌 总金额
 
-      // The first window holds the b-1 changes up to index b-1; an unchanged close is counted as a
-      // fall of zero.
-      for (int i = 1; i < b; ++i)
+      // The first window holds the period-1 changes up to index period-1; an unchanged close is
+      // counted as a fall of zero.
+      for (int i = 1; i < period; ++i)
       {
         if (m_kData[i].Close > m_kData[i - 1].Close)
         {
@@ -109,18 +110,18 @@ namespace UpShareIndicators
 
       // With no movement the ratio is undefined, so the midpoint 50 is used.
       if (lc_tot + dc_tot == 0)
-        a[b - 1] = 50;
+        values[period - 1] = 50;
       else
-        a[b - 1] = (lc_tot / (lc_tot + dc_tot)) * 100;
+        values[period - 1] = (lc_tot / (lc_tot + dc_tot)) * 100;
 
-      float tmp1 = 0;
-      float tmp2 = 0;
-      for (int i = b; i < m_kData.Count; ++i)
+      float leftRise = 0;
+      float leftFall = 0;
+      for (int i = period; i < m_kData.Count; ++i)
       {
-        // tmp1 and tmp2 hold the change that left the window on the previous step; both are 0 on
-        // the first step, which keeps the window at b-1 changes.
-        lc_tot -= tmp1;
-        dc_tot -= tmp2;
+        // leftRise and leftFall hold the change that left the window on the previous step; both are
+        // 0 on the first step, which keeps the window at period-1 changes.
+        lc_tot -= leftRise;
+        dc_tot -= leftFall;
 
         if (m_kData[i].Close > m_kData[i - 1].Close)
         {
@@ -134,19 +135,19 @@ namespace UpShareIndicators
         if (lc_tot + dc_tot == 0)
         {
           // A flat window repeats the previous value instead of dividing by zero.
-          a[i] = a[i - 1];
+          values[i] = values[i - 1];
         }
         else
         {
-          a[i] = (lc_tot / (lc_tot + dc_tot)) * 100;
+          values[i] = (lc_tot / (lc_tot + dc_tot)) * 100;
         }
 
-        tmp1 = tmp2 = 0;
+        leftRise = leftFall = 0;
         // Records the oldest change in the window so the next step can subtract it.
-        if (m_kData[i - b + 1].Close > m_kData[i - b].Close)
-          tmp1 = (float)(m_kData[i - b + 1].Close - m_kData[i - b].Close);
+        if (m_kData[i - period + 1].Close > m_kData[i - period].Close)
+          leftRise = (float)(m_kData[i - period + 1].Close - m_kData[i - period].Close);
         else
-          tmp2 = (float)(m_kData[i - b].Close - m_kData[i - b + 1].Close);
+          leftFall = (float)(m_kData[i - period].Close - m_kData[i - period + 1].Close);
       }
     }//end void MFI
   }

@@ -78,15 +78,15 @@ namespace BellaTix.Com.PELVONOR.KLine
   {
     private int[] m_periods = { 5, 10 };
 
-    public VolumeView(BellaTix.INBKLineView a)
+    public VolumeView(BellaTix.INBKLineView view)
     {
-      PELVONORViewCtl = a;
+      PELVONORViewCtl = view;
       m_strIndicatorName = "VOL";
       m_strParamName = new string[] { "VOL", "MA5", "MA10" };
       m_iPrecision = 0;
     }
 
-    public override void Draw(Graphics a)
+    public override void Draw(Graphics g)
     {
       if (m_kData == null || m_kData.Count == 0)
       {
@@ -97,7 +97,7 @@ namespace BellaTix.Com.PELVONOR.KLine
       m_max = 0f;
       m_min = 0f;
       GetValueMaxMin(volume, 0);
-      DrawCoordinate(a, 0, 1);
+      DrawCoordinate(g, 0, 1);
       if (m_max <= 0 || m_rc.Height - m_iTextH <= 0)
       {
         return;
@@ -114,24 +114,24 @@ namespace BellaTix.Com.PELVONOR.KLine
         float y = YOf(volume[i]);
         if (trend || half < 1.5f)
         {
-          a.DrawLine(pen, XOf(i), zero, XOf(i), y);
+          g.DrawLine(pen, XOf(i), zero, XOf(i), y);
         }
         else
         {
-          a.DrawRectangle(pen, XOf(i) - half, y, 2 * half, Math.Max(0f, zero - y));
+          g.DrawRectangle(pen, XOf(i) - half, y, 2 * half, Math.Max(0f, zero - y));
         }
       }
       if (!trend)
       {
         for (int k = 0; k < m_periods.Length; k++)
         {
-          DrawLine(a, (float[])m_data[k + 1], m_periods[k] - 1, rhColor.clIndicator[k + 1]);
+          DrawLine(g, (float[])m_data[k + 1], m_periods[k] - 1, rhColor.clIndicator[k + 1]);
         }
       }
-      DrawUserAnalyTechLines(a);
+      DrawUserAnalyTechLines(g);
     }
 
-    public override void DrawGrid(Graphics a)
+    public override void DrawGrid(Graphics g)
     {
     }
 
@@ -155,14 +155,14 @@ namespace BellaTix.Com.PELVONOR.KLine
   {
     private int[] m_params = { 9, 3, 3 };
 
-    public KdjView(BellaTix.INBKLineView a)
+    public KdjView(BellaTix.INBKLineView view)
     {
-      PELVONORViewCtl = a;
+      PELVONORViewCtl = view;
       m_strIndicatorName = "KDJ(" + m_params[0] + "," + m_params[1] + "," + m_params[2] + ")";
       m_strParamName = new string[] { "K", "D", "J" };
     }
 
-    public override void Draw(Graphics a)
+    public override void Draw(Graphics g)
     {
       if (m_kData == null)
       {
@@ -170,10 +170,10 @@ namespace BellaTix.Com.PELVONOR.KLine
       }
       Calculate();
       int first = m_params[0] - 1;
-      DrawIndicatorLines(a, new int[] { first, first, first }, 2, 1);
+      DrawIndicatorLines(g, new int[] { first, first, first }, 2, 1);
     }
 
-    public override void DrawGrid(Graphics a)
+    public override void DrawGrid(Graphics g)
     {
     }
 
@@ -207,14 +207,14 @@ namespace BellaTix.Com.PELVONOR.KLine
   {
     private int[] m_params = { 20, 2 };
 
-    public BollView(BellaTix.INBKLineView a)
+    public BollView(BellaTix.INBKLineView view)
     {
-      PELVONORViewCtl = a;
+      PELVONORViewCtl = view;
       m_strIndicatorName = "BOLL(" + m_params[0] + "," + m_params[1] + ")";
       m_strParamName = new string[] { "MID", "UPPER", "LOWER" };
     }
 
-    public override void Draw(Graphics a)
+    public override void Draw(Graphics g)
     {
       if (m_kData == null)
       {
@@ -222,10 +222,10 @@ namespace BellaTix.Com.PELVONOR.KLine
       }
       Calculate();
       int first = m_params[0] - 1;
-      DrawIndicatorLines(a, new int[] { first, first, first }, 2, 1000);
+      DrawIndicatorLines(g, new int[] { first, first, first }, 2, 1000);
     }
 
-    public override void DrawGrid(Graphics a)
+    public override void DrawGrid(Graphics g)
     {
     }
 
@@ -257,24 +257,24 @@ namespace BellaTix.Com.PELVONOR.KLine
   {
     private int[] m_params = { 12, 6 };
 
-    public PsyView(BellaTix.INBKLineView a)
+    public PsyView(BellaTix.INBKLineView view)
     {
-      PELVONORViewCtl = a;
+      PELVONORViewCtl = view;
       m_strIndicatorName = "PSY(" + m_params[0] + "," + m_params[1] + ")";
       m_strParamName = new string[] { "PSY", "PSYMA" };
     }
 
-    public override void Draw(Graphics a)
+    public override void Draw(Graphics g)
     {
       if (m_kData == null)
       {
         return;
       }
       Calculate();
-      DrawIndicatorLines(a, new int[] { m_params[0], m_params[0] + m_params[1] - 1 }, 2, 1);
+      DrawIndicatorLines(g, new int[] { m_params[0], m_params[0] + m_params[1] - 1 }, 2, 1);
     }
 
-    public override void DrawGrid(Graphics a)
+    public override void DrawGrid(Graphics g)
     {
     }
 
@@ -297,24 +297,24 @@ namespace BellaTix.Com.PELVONOR.KLine
   {
     private int[] m_periods = { 6, 12, 24 };
 
-    public BiasView(BellaTix.INBKLineView a)
+    public BiasView(BellaTix.INBKLineView view)
     {
-      PELVONORViewCtl = a;
+      PELVONORViewCtl = view;
       m_strIndicatorName = "BIAS(" + m_periods[0] + "," + m_periods[1] + "," + m_periods[2] + ")";
       m_strParamName = new string[] { "BIAS1", "BIAS2", "BIAS3" };
     }
 
-    public override void Draw(Graphics a)
+    public override void Draw(Graphics g)
     {
       if (m_kData == null)
       {
         return;
       }
       Calculate();
-      DrawIndicatorLines(a, m_periods.Select(n => n - 1).ToArray(), 2, 1);
+      DrawIndicatorLines(g, m_periods.Select(n => n - 1).ToArray(), 2, 1);
     }
 
-    public override void DrawGrid(Graphics a)
+    public override void DrawGrid(Graphics g)
     {
     }
 
@@ -343,24 +343,24 @@ namespace BellaTix.Com.PELVONOR.KLine
   {
     private int m_period = 26;
 
-    public BrarView(BellaTix.INBKLineView a)
+    public BrarView(BellaTix.INBKLineView view)
     {
-      PELVONORViewCtl = a;
+      PELVONORViewCtl = view;
       m_strIndicatorName = "BRAR(" + m_period + ")";
       m_strParamName = new string[] { "BR", "AR" };
     }
 
-    public override void Draw(Graphics a)
+    public override void Draw(Graphics g)
     {
       if (m_kData == null)
       {
         return;
       }
       Calculate();
-      DrawIndicatorLines(a, new int[] { m_period, m_period - 1 }, 2, 1);
+      DrawIndicatorLines(g, new int[] { m_period, m_period - 1 }, 2, 1);
     }
 
-    public override void DrawGrid(Graphics a)
+    public override void DrawGrid(Graphics g)
     {
     }
 
@@ -399,24 +399,24 @@ namespace BellaTix.Com.PELVONOR.KLine
   {
     private int m_period = 14;
 
-    public CciView(BellaTix.INBKLineView a)
+    public CciView(BellaTix.INBKLineView view)
     {
-      PELVONORViewCtl = a;
+      PELVONORViewCtl = view;
       m_strIndicatorName = "CCI(" + m_period + ")";
       m_strParamName = new string[] { "CCI" };
     }
 
-    public override void Draw(Graphics a)
+    public override void Draw(Graphics g)
     {
       if (m_kData == null)
       {
         return;
       }
       Calculate();
-      DrawIndicatorLines(a, new int[] { m_period - 1 }, 2, 1);
+      DrawIndicatorLines(g, new int[] { m_period - 1 }, 2, 1);
     }
 
-    public override void DrawGrid(Graphics a)
+    public override void DrawGrid(Graphics g)
     {
     }
 
@@ -447,14 +447,14 @@ namespace BellaTix.Com.PELVONOR.KLine
   {
     private int[] m_params = { 14, 6 };
 
-    public DmiView(BellaTix.INBKLineView a)
+    public DmiView(BellaTix.INBKLineView view)
     {
-      PELVONORViewCtl = a;
+      PELVONORViewCtl = view;
       m_strIndicatorName = "DMI(" + m_params[0] + "," + m_params[1] + ")";
       m_strParamName = new string[] { "PDI", "MDI", "ADX", "ADXR" };
     }
 
-    public override void Draw(Graphics a)
+    public override void Draw(Graphics g)
     {
       if (m_kData == null)
       {
@@ -462,10 +462,10 @@ namespace BellaTix.Com.PELVONOR.KLine
       }
       Calculate();
       int first = m_params[0];
-      DrawIndicatorLines(a, new int[] { first, first, first + m_params[1] - 1, first + 2 * m_params[1] - 1 }, 2, 1);
+      DrawIndicatorLines(g, new int[] { first, first, first + m_params[1] - 1, first + 2 * m_params[1] - 1 }, 2, 1);
     }
 
-    public override void DrawGrid(Graphics a)
+    public override void DrawGrid(Graphics g)
     {
     }
 
@@ -506,24 +506,24 @@ namespace BellaTix.Com.PELVONOR.KLine
   {
     private int m_period = 26;
 
-    public CrView(BellaTix.INBKLineView a)
+    public CrView(BellaTix.INBKLineView view)
     {
-      PELVONORViewCtl = a;
+      PELVONORViewCtl = view;
       m_strIndicatorName = "CR(" + m_period + ")";
       m_strParamName = new string[] { "CR" };
     }
 
-    public override void Draw(Graphics a)
+    public override void Draw(Graphics g)
     {
       if (m_kData == null)
       {
         return;
       }
       Calculate();
-      DrawIndicatorLines(a, new int[] { m_period }, 2, 1);
+      DrawIndicatorLines(g, new int[] { m_period }, 2, 1);
     }
 
-    public override void DrawGrid(Graphics a)
+    public override void DrawGrid(Graphics g)
     {
     }
 
@@ -555,25 +555,25 @@ namespace BellaTix.Com.PELVONOR.KLine
   {
     private int[] m_params = { 10, 50, 10 };
 
-    public DmaView(BellaTix.INBKLineView a)
+    public DmaView(BellaTix.INBKLineView view)
     {
-      PELVONORViewCtl = a;
+      PELVONORViewCtl = view;
       m_strIndicatorName = "DMA(" + m_params[0] + "," + m_params[1] + "," + m_params[2] + ")";
       m_strParamName = new string[] { "DIF", "AMA" };
       m_iPrecision = 3;
     }
 
-    public override void Draw(Graphics a)
+    public override void Draw(Graphics g)
     {
       if (m_kData == null)
       {
         return;
       }
       Calculate();
-      DrawIndicatorLines(a, new int[] { m_params[1] - 1, m_params[1] + m_params[2] - 2 }, 2, 1000);
+      DrawIndicatorLines(g, new int[] { m_params[1] - 1, m_params[1] + m_params[2] - 2 }, 2, 1000);
     }
 
-    public override void DrawGrid(Graphics a)
+    public override void DrawGrid(Graphics g)
     {
     }
 
@@ -598,25 +598,25 @@ namespace BellaTix.Com.PELVONOR.KLine
   {
     private int[] m_params = { 12, 9 };
 
-    public TrixView(BellaTix.INBKLineView a)
+    public TrixView(BellaTix.INBKLineView view)
     {
-      PELVONORViewCtl = a;
+      PELVONORViewCtl = view;
       m_strIndicatorName = "TRIX(" + m_params[0] + "," + m_params[1] + ")";
       m_strParamName = new string[] { "TRIX", "MATRIX" };
       m_iPrecision = 3;
     }
 
-    public override void Draw(Graphics a)
+    public override void Draw(Graphics g)
     {
       if (m_kData == null)
       {
         return;
       }
       Calculate();
-      DrawIndicatorLines(a, new int[] { 1, m_params[1] }, 3, 1);
+      DrawIndicatorLines(g, new int[] { 1, m_params[1] }, 3, 1);
     }
 
-    public override void DrawGrid(Graphics a)
+    public override void DrawGrid(Graphics g)
     {
     }
 
