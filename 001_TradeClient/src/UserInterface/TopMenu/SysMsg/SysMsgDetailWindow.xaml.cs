@@ -1,72 +1,85 @@
 using System.Windows;
 using System.Windows.Input;
-using System.Windows.Controls;
-using System.Windows.Navigation;
-using System.Reflection;
 
 namespace TradeClient.UserInterface.TopMenu.SysMsg
 {
-    public partial class F10MsgDetailWindow : Window
+    /// <summary>
+    /// SysMsgDetailWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class SysMsgDetailWindow : Window
     {
-        /// <summary>
-        /// Defaults to an empty string. Use the url constructor or set this field before the window
-        /// loads, because that is when navigation happens.
-        /// </summary>
-        public string Url = "";
+        private SelectSysMsgWindow superWindow;
+         
+        private Model.NewSysMsg systemMsg;
+        
 
-        public F10MsgDetailWindow()
+        public SysMsgDetailWindow()
         {
             InitializeComponent();
         }
-        public F10MsgDetailWindow(string url)
+
+        public SysMsgDetailWindow(SelectSysMsgWindow superWindow, Model.NewSysMsg systemMsg)
         {
             InitializeComponent();
+            // Loaded is hooked here rather than in XAML, so the parameterless constructor never
+            // navigates and never needs systemMsg.
+            this.Loaded += Window_Loaded;
+            this.superWindow = superWindow;
+            this.systemMsg = systemMsg;
 
-            this.Url = url;
-        }
-
-        void Window_Loaded(object sender, RoutedEventArgs e)
-        {
-            WebViewCtrl.LoadCompleted += WebViewCtrl_LoadCompleted;
-            WebViewCtrl.Navigate(Url);
-        }
-
-        public void LoadUrl(string url)
-        {
         }
 
         /// <summary>
-        /// Navigated is wired to this handler in XAML and LoadCompleted is wired again in code, so
-        /// the suppression runs on both events.
+        /// 加载窗口
         /// </summary>
-        void WebViewCtrl_LoadCompleted(object sender, NavigationEventArgs e)
+        private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            this.SuppressScriptErrors((WebBrowser)sender, true);
+          
+            this.Cancel.Click += (A_1, A_2) =>
+            {
+                this.superWindow.Focus();
+                this.Close();
+            };
+
+            this.WebViewCtrl.LoadCompleted += new System.Windows.Navigation.LoadCompletedEventHandler(this.WebViewCtrl_LoadCompleted);
+
+            // The notice id is passed as the query string of the configured detail page.
+            string newUrl = IPRConfig.SYS_MSG_DETAIL_URL + "?id=" + systemMsg.Id;
+
+            this.WebViewCtrl.Navigate(newUrl);
+             
+        }
+
+        private void WebViewCtrl_LoadCompleted(object sender, System.Windows.Navigation.NavigationEventArgs e)
+        {
+            // Runs after each page load, because the underlying browser object may not exist
+            // before the first navigation.
+            SuppressScriptErrors((System.Windows.Controls.WebBrowser)sender, true);
         }
 
         /// <summary>
-        /// Sets the COM browser's Silent flag through the private _axIWebBrowser2 field. It returns
-        /// quietly if that field or its value is null.
+        /// Sets the private COM browser's Silent property by reflection, since WPF's WebBrowser
+        /// does not expose it; if the field or object is missing it does nothing.
         /// </summary>
-        public void SuppressScriptErrors(WebBrowser wb, bool Hide)
+        public void SuppressScriptErrors(System.Windows.Controls.WebBrowser wb, bool Hide)
         {
-            FieldInfo fiComWebBrowser = typeof(WebBrowser).GetField("_axIWebBrowser2", BindingFlags.Instance | BindingFlags.NonPublic);
+            System.Reflection.FieldInfo fiComWebBrowser = typeof(System.Windows.Controls.WebBrowser).GetField("_axIWebBrowser2", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
             if (fiComWebBrowser == null)
                 return;
             object objComWebBrowser = fiComWebBrowser.GetValue(wb);
             if (objComWebBrowser == null)
                 return;
-            objComWebBrowser.GetType().InvokeMember("Silent", BindingFlags.SetProperty, null, objComWebBrowser, new object[] { Hide });
+            objComWebBrowser.GetType().InvokeMember("Silent", System.Reflection.BindingFlags.SetProperty, null, objComWebBrowser, new object[] { Hide });
         }
+
 
         private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            // The window has no title bar, so dragging anywhere with the left button moves it.
+            // The window has no system title bar, so dragging anywhere moves it.
             this.DragMove();
         }
-        private void Close_Win(object sender, RoutedEventArgs e)
-        {
-            this.Close();
-        }
+
+
     }
+
 }
