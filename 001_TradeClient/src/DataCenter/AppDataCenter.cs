@@ -60,7 +60,7 @@ namespace TradeClient.DataCenter
 			1700
 		};
 
-		private static AppDataCenter _sharedObserver;
+		private static AppDataCenter _sharedInstance;
 
 		public string CurrentShowWareId;
 
@@ -103,11 +103,11 @@ namespace TradeClient.DataCenter
 		{
 			get
 			{
-				if (_sharedObserver == null)
+				if (_sharedInstance == null)
 				{
-					_sharedObserver = new AppDataCenter();
+					_sharedInstance = new AppDataCenter();
 				}
-				return _sharedObserver;
+				return _sharedInstance;
 			}
 		}
 
@@ -164,7 +164,6 @@ namespace TradeClient.DataCenter
 
 		public void HandlerSelectQuotData(string data)
 		{
-			List<CoreWareModel> list = new List<CoreWareModel>();
 			try
 			{
 				JObject jObject = JsonConvert.DeserializeObject<JObject>(data);
@@ -194,40 +193,36 @@ namespace TradeClient.DataCenter
 			// Each record sits at a fixed stride after the header: record i starts at header size
 			// + i * record size, and the loop stops early rather than read past the end of a short
 			// buffer.
-			int num = IPRUtil.SizeOfStruct(typeof(QC_WARE_QUOT_ANSW));
-			int num2 =
+			int headerSize = IPRUtil.SizeOfStruct(typeof(QC_WARE_QUOT_ANSW));
+			int quotSize =
 				IPRUtil.SizeOfStruct(typeof(QC_WARE_QUOT_ANSW.WareQuot));
-			QC_WARE_QUOT_ANSW qC_WARE_QUOT_ANSW = (QC_WARE_QUOT_ANSW)IPRUtil
+			QC_WARE_QUOT_ANSW response = (QC_WARE_QUOT_ANSW)IPRUtil
 					.BytesToStruct(data,
 						typeof(QC_WARE_QUOT_ANSW));
 			// The ware id is a 12-byte field at offset 8 within each quote record, read before the
 			// whole record is mapped to a struct.
-			int num3 = 8;
-			for (int i = 0; i < qC_WARE_QUOT_ANSW.m_nCount && (long)num + (long)(i + 1) * num2 <= data.Length; i++)
+			int wareIdOffset = 8;
+			for (int i = 0; i < response.m_nCount && (long)headerSize + (long)(i + 1) * quotSize <= data.Length; i++)
 			{
-				byte[] array = new byte[num2];
-				Array.ConstrainedCopy(data, num + i * num2, array, 0, num2);
-				byte[] array2 = new byte[12];
-				Array.ConstrainedCopy(array, num3, array2, 0, 12);
-				string num4 = IPRUtil.StringFromByteArray(array2);
+				byte[] record = new byte[quotSize];
+				Array.ConstrainedCopy(data, headerSize + i * quotSize, record, 0, quotSize);
+				byte[] wareIdBytes = new byte[12];
+				Array.ConstrainedCopy(record, wareIdOffset, wareIdBytes, 0, 12);
+				string wareId = IPRUtil.StringFromByteArray(wareIdBytes);
 				// Only reports an unknown id through an alert; the quote is stored under that id
 				// whether or not it is a known ware.
-				GetWareByWareId(num4);
-				byte[] array3 = new byte[num2];
-				Array.ConstrainedCopy(array, 0, array3, 0, num2);
-				WareQuotModel value = new WareQuotModel((QC_WARE_QUOT_ANSW.WareQuot)IPRUtil
-						.BytesToStruct(array,
+				GetWareByWareId(wareId);
+				WareQuotModel quot = new WareQuotModel((QC_WARE_QUOT_ANSW.WareQuot)IPRUtil
+						.BytesToStruct(record,
 							typeof(QC_WARE_QUOT_ANSW.WareQuot)));
-				CCLog.Log(num4);
-				SharedInstance.WareQuotDic[num4] = value;
+				CCLog.Log(wareId);
+				SharedInstance.WareQuotDic[wareId] = quot;
 			}
 		}
 
 		public void HandlePushQuotData(string data)
 		{
-			List<CoreWareModel> list = new List<CoreWareModel>();
-			JObject jObject = new JObject();
-			jObject = JsonConvert.DeserializeObject<JObject>(data);
+			JObject jObject = JsonConvert.DeserializeObject<JObject>(data);
 			CoreWareModel1 coreWareModel = new CoreWareModel1();
 			if (jObject.HasValues && jObject.Values().Count() > 0)
 			{
@@ -237,19 +232,18 @@ namespace TradeClient.DataCenter
 					// stopping the rest of the push.
 					try
 					{
-						bool flag = false;
+						bool tickAdded = false;
 						coreWareModel = item.ToString()
 							.JsonToObject<CoreWareModel1>(
 								typeof(CoreWareModel1));
-						// Despite its name, this holds the ware id taken from the JSON item. Items
-						// without one are skipped.
-						string m_nMarket = coreWareModel.M_cWare;
-						if (string.IsNullOrEmpty(m_nMarket))
+						// The ware id taken from the JSON item; items without one are skipped.
+						string wareId = coreWareModel.M_cWare;
+						if (string.IsNullOrEmpty(wareId))
 						{
 							continue;
 						}
 						WareQuotModel wareQuotModel = new WareQuotModel(coreWareModel);
-						WareQuotModel wareQuotByWareId = GetWareQuotByWareId(m_nMarket);
+						WareQuotModel wareQuotByWareId = GetWareQuotByWareId(wareId);
 						// Both quantities in lots: WareQuotModel has divided the pushed volume by the lot.
 						if (wareQuotByWareId != null &&
 								wareQuotModel.m_nContQty >
@@ -258,40 +252,40 @@ namespace TradeClient.DataCenter
 						{
 							WareTickListModel wareTickListModel = GetWareTickListOfWare
 									(
-										m_nMarket);
+										wareId);
 							if (wareTickListModel != null)
 							{
-								QC_WARE_TICK_ANSW.WareTick item2 = default(QC_WARE_TICK_ANSW
+								QC_WARE_TICK_ANSW.WareTick tick = default(QC_WARE_TICK_ANSW
 									.WareTick);
-								item2.m_nCount = 1u;
+								tick.m_nCount = 1u;
 								if (wareQuotModel.m_nContQty >
 								    wareQuotByWareId.m_nContQty)
 								{
-									item2.m_nQuantity =
+									tick.m_nQuantity =
 										(uint)(wareQuotModel.m_nContQty -
 										       wareQuotByWareId
 											       .m_nContQty);
 								}
 								else
 								{
-									item2.m_nQuantity = 2u;
+									tick.m_nQuantity = 2u;
 								}
 								// JSON prices go through a conversion before they are stored as
 								// the tick price, unlike the binary path, which uses the raw
 								// value.
-								item2.m_nLastPrice = IPRUtil.GetPriceFormValue_two
+								tick.m_nLastPrice = IPRUtil.GetPriceFormValue_two
 									(coreWareModel.M_nNewPrice);
-								item2.m_nDate = coreWareModel.M_nDate;
-								item2.m_nTime = coreWareModel.M_nTime;
-								wareTickListModel.Add(item2);
-								flag = true;
+								tick.m_nDate = coreWareModel.M_nDate;
+								tick.m_nTime = coreWareModel.M_nTime;
+								wareTickListModel.Add(tick);
+								tickAdded = true;
 							}
 						}
-						if (SharedInstance.WareQuotDic.Keys.Contains(m_nMarket))
+						if (SharedInstance.WareQuotDic.Keys.Contains(wareId))
 						{
 							WareQuotModel wareQuotModel2 = GetWareQuotByWareId
 								(
-									m_nMarket);
+									wareId);
 							if (wareQuotModel2 != null)
 							{
 								PELVONORDataSourceCenter.SharedInstance.nLastContQty =
@@ -303,7 +297,7 @@ namespace TradeClient.DataCenter
 							PELVONORWareQuot pelvoNorWareQuot = new PELVONORWareQuot();
 							pelvoNorWareQuot.Date = (int)wareQuotModel.m_nDate;
 							pelvoNorWareQuot.Time = (int)wareQuotModel.m_nTime;
-							pelvoNorWareQuot.WareId = m_nMarket;
+							pelvoNorWareQuot.WareId = wareId;
 							pelvoNorWareQuot.NewPrice = (int)wareQuotModel.m_nNewPrice;
 							pelvoNorWareQuot.ContQty = wareQuotModel.m_nContQty;
 							pelvoNorWareQuot.Money = wareQuotModel.m_nMoney;
@@ -315,20 +309,20 @@ namespace TradeClient.DataCenter
 							PELVONORDataSourceCenter.SharedInstance
 								.AppendWareQout(pelvoNorWareQuot, false);
 						}
-						SharedInstance.WareQuotDic[m_nMarket] = wareQuotModel;
-						if (flag)
+						SharedInstance.WareQuotDic[wareId] = wareQuotModel;
+						if (tickAdded)
 						{
-							ReloadAnalysisAndTickControl(m_nMarket);
+							ReloadAnalysisAndTickControl(wareId);
 						}
 						else
 						{
-							ReloadAnalysisControl(m_nMarket);
+							ReloadAnalysisControl(wareId);
 						}
 						CoreWareModel wareModelWithWareId =
-							SharedInstance.GetWareModelWithWareId(m_nMarket);
+							SharedInstance.GetWareModelWithWareId(wareId);
 						if (wareModelWithWareId != null)
 						{
-							wareModelWithWareId.SetCoreWarePropertys(GetWareQuotByWareId(m_nMarket));
+							wareModelWithWareId.SetCoreWarePropertys(GetWareQuotByWareId(wareId));
 						}
 					}
 					catch (Exception)
@@ -340,53 +334,51 @@ namespace TradeClient.DataCenter
 
 		public void HandlePushQuotData(byte[] data)
 		{
-			int num = IPRUtil.SizeOfStruct(typeof(QC_WARE_QUOT_ANSW));
-			int num2 =
+			int headerSize = IPRUtil.SizeOfStruct(typeof(QC_WARE_QUOT_ANSW));
+			int quotSize =
 				IPRUtil.SizeOfStruct(typeof(QC_WARE_QUOT_ANSW.WareQuot));
-			int num4 = IPRUtil.SizeOfStruct(typeof(QC_WARE_QUOT_ANSW.WareIndexQuot));
+			int indexQuotSize = IPRUtil.SizeOfStruct(typeof(QC_WARE_QUOT_ANSW.WareIndexQuot));
 			// Records are laid out at the larger of the plain quote and index quote sizes, so the
 			// stride covers either kind; only the plain quote part is mapped below.
-			int num5 = Math.Max(num2, num4);
-			QC_WARE_QUOT_ANSW qC_WARE_QUOT_ANSW = (QC_WARE_QUOT_ANSW)IPRUtil
+			int recordSize = Math.Max(quotSize, indexQuotSize);
+			QC_WARE_QUOT_ANSW response = (QC_WARE_QUOT_ANSW)IPRUtil
 					.BytesToStruct(data,
 						typeof(QC_WARE_QUOT_ANSW));
-			int num3 = 8;
+			int wareIdOffset = 8;
 			StringBuilder stringBuilder =
 				new StringBuilder("解析行情数据完成 : ");
 			// The count in the header is trusted only as far as the buffer holds whole records; a
 			// truncated push drops its trailing records instead of throwing.
-			for (int i = 0; i < qC_WARE_QUOT_ANSW.m_nCount && (long)num + (long)(i + 1) * num5 <= data.Length; i++)
+			for (int i = 0; i < response.m_nCount && (long)headerSize + (long)(i + 1) * recordSize <= data.Length; i++)
 			{
-				bool flag = false;
-				byte[] array = new byte[num5];
-				Array.ConstrainedCopy(data, num + i * num5, array, 0, num5);
-				byte[] array2 = new byte[12];
-				Array.ConstrainedCopy(array, num3, array2, 0, 12);
-				string text = IPRUtil.StringFromByteArray(array2);
-				CCLog.Log("------------------------------------" + text);
-				GetWareByWareId(text);
-				byte[] array3 = new byte[num2];
-				Array.ConstrainedCopy(array, 0, array3, 0, num2);
-				QC_WARE_QUOT_ANSW.WareQuot wareQuot = (QC_WARE_QUOT_ANSW.WareQuot)IPRUtil.BytesToStruct(array, typeof(QC_WARE_QUOT_ANSW.WareQuot));
+				bool tickAdded = false;
+				byte[] record = new byte[recordSize];
+				Array.ConstrainedCopy(data, headerSize + i * recordSize, record, 0, recordSize);
+				byte[] wareIdBytes = new byte[12];
+				Array.ConstrainedCopy(record, wareIdOffset, wareIdBytes, 0, 12);
+				string wareId = IPRUtil.StringFromByteArray(wareIdBytes);
+				CCLog.Log("------------------------------------" + wareId);
+				GetWareByWareId(wareId);
+				QC_WARE_QUOT_ANSW.WareQuot wareQuot = (QC_WARE_QUOT_ANSW.WareQuot)IPRUtil.BytesToStruct(record, typeof(QC_WARE_QUOT_ANSW.WareQuot));
 				WareQuotModel wareQuotModel = new WareQuotModel(wareQuot);
-				stringBuilder.Append("\n\t 商品:" + text);
-				WareQuotModel wareQuotByWareId = GetWareQuotByWareId(text);
+				stringBuilder.Append("\n\t 商品:" + wareId);
+				WareQuotModel wareQuotByWareId = GetWareQuotByWareId(wareId);
 				// A rise in cumulative traded quantity since the stored quote means new trades
 				// happened; the difference becomes one synthetic tick. For example, a stored count
 				// of 1200 and a pushed count of 1250 add a tick of 50. Both counts are in lots, as
 				// WareQuotModel holds them.
 				if (wareQuotByWareId != null && wareQuotModel.m_nContQty > wareQuotByWareId.m_nContQty)
 				{
-					WareTickListModel wareTickListModel = GetWareTickListOfWare(text);
+					WareTickListModel wareTickListModel = GetWareTickListOfWare(wareId);
 					if (wareTickListModel != null)
 					{
-						QC_WARE_TICK_ANSW.WareTick item = default(QC_WARE_TICK_ANSW
+						QC_WARE_TICK_ANSW.WareTick tick = default(QC_WARE_TICK_ANSW
 							.WareTick);
-						item.m_nCount = 1u;
+						tick.m_nCount = 1u;
 						if (wareQuotModel.m_nContQty >
 						    wareQuotByWareId.m_nContQty)
 						{
-							item.m_nQuantity = (uint)(wareQuotModel
+							tick.m_nQuantity = (uint)(wareQuotModel
 								.m_nContQty -
 							                          wareQuotByWareId
 								                          .m_nContQty);
@@ -396,23 +388,23 @@ namespace TradeClient.DataCenter
 							// Not reached while the outer check requires a strictly larger
 							// quantity; the outer check is what guarantees the subtraction above
 							// cannot wrap the unsigned value.
-							item.m_nQuantity = 2u;
+							tick.m_nQuantity = 2u;
 						}
-						item.m_nLastPrice = wareQuot.m_nNewPrice;
-						item.m_nDate = wareQuot.m_nDate;
-						item.m_nTime = wareQuot.m_nTime;
-						wareTickListModel.Add(item);
-						flag = true;
+						tick.m_nLastPrice = wareQuot.m_nNewPrice;
+						tick.m_nDate = wareQuot.m_nDate;
+						tick.m_nTime = wareQuot.m_nTime;
+						wareTickListModel.Add(tick);
+						tickAdded = true;
 					}
 				}
 				// The previous quote's quantity and money are handed to the chart source before
 				// the new quote is appended, so it can work out increments against them. A ware
 				// seen for the first time is stored but not appended to the chart.
-				if (SharedInstance.WareQuotDic.Keys.Contains(text))
+				if (SharedInstance.WareQuotDic.Keys.Contains(wareId))
 				{
 					WareQuotModel wareQuotModel2 = GetWareQuotByWareId
 						(
-							text);
+							wareId);
 					if (wareQuotModel2 != null)
 					{
 						PELVONORDataSourceCenter.SharedInstance.nLastContQty =
@@ -423,7 +415,7 @@ namespace TradeClient.DataCenter
 					PELVONORWareQuot pelvoNorWareQuot = new PELVONORWareQuot();
 					pelvoNorWareQuot.Date = (int)wareQuotModel.m_nDate;
 					pelvoNorWareQuot.Time = (int)wareQuotModel.m_nTime;
-					pelvoNorWareQuot.WareId = text;
+					pelvoNorWareQuot.WareId = wareId;
 					pelvoNorWareQuot.NewPrice = (int)wareQuotModel.m_nNewPrice;
 					pelvoNorWareQuot.ContQty = wareQuotModel.m_nContQty;
 					pelvoNorWareQuot.Money = wareQuotModel.m_nMoney;
@@ -436,22 +428,22 @@ namespace TradeClient.DataCenter
 				}
 				// The stored quote is replaced only after the tick delta and the chart append have
 				// read the old one; moving this line earlier would make every delta zero.
-				SharedInstance.WareQuotDic[text] = wareQuotModel;
+				SharedInstance.WareQuotDic[wareId] = wareQuotModel;
 				// The tick window and the main tick grid are refreshed only when a tick was added;
 				// otherwise only the chart is redrawn.
-				if (flag)
+				if (tickAdded)
 				{
-					ReloadAnalysisAndTickControl(text);
+					ReloadAnalysisAndTickControl(wareId);
 				}
 				else
 				{
-					ReloadAnalysisControl(text);
+					ReloadAnalysisControl(wareId);
 				}
 				CoreWareModel wareModelWithWareId =
-					SharedInstance.GetWareModelWithWareId(text);
+					SharedInstance.GetWareModelWithWareId(wareId);
 				if (wareModelWithWareId != null)
 				{
-					wareModelWithWareId.SetCoreWarePropertys(GetWareQuotByWareId(text));
+					wareModelWithWareId.SetCoreWarePropertys(GetWareQuotByWareId(wareId));
 				}
 			}
 		}
@@ -462,7 +454,7 @@ namespace TradeClient.DataCenter
 				"行情 STEP4 >>>> 行情分时数据请求{wareId:" + wareId + "|Period:" + period + "}");
 			List<INBKLineItemModel> trend =
 				PELVONORDataSourceCenter.SharedInstance.GetTrend(wareId,
-					(int)period);
+					period);
 			// Twenty or fewer cached bars count as too little, so the current trend and its
 			// history are both requested from the start; otherwise the chart is redrawn from
 			// cache. The start and count arguments are not used; the request always uses offset 0
@@ -488,7 +480,7 @@ namespace TradeClient.DataCenter
 			PELVONORLog.Info(
 				"行情 STEP4 >>>> 行情分时数据请求{wareId:" + wareId + "|Period:" + period + "}");
 			List<INBKLineItemModel> currentDayTrend = PELVONORDataSourceCenter.SharedInstance.GetCurrentDayTrend(wareId,
-				(int)period);
+				period);
 			// A request is sent only when the chart source already returns a list for the current
 			// day, even an empty one.
 			if (currentDayTrend != null)
@@ -501,7 +493,7 @@ namespace TradeClient.DataCenter
 
 		public void HandleQuotWareTrend(string txt)
 		{
-			string text = null;
+			string wareId = null;
 			warelist warelist = new warelist();
 			List<INBKLineItemModel> list = new List<INBKLineItemModel>();
 			if (!string.IsNullOrEmpty(txt))
@@ -510,13 +502,12 @@ namespace TradeClient.DataCenter
 				// The rep field must split on '_' into exactly four parts: part 2 is the ware id
 				// looked up in WaresDic, and part 3 is the period. Any other shape, or an id not in
 				// WaresDic, skips the append but still triggers a redraw, with a null id.
-				string[] array = warelist.rep.Split('_');
-				if (array.Length == 4 && SharedInstance.WaresDic.ContainsKey(array[2]))
+				string[] repParts = warelist.rep.Split('_');
+				if (repParts.Length == 4 && SharedInstance.WaresDic.ContainsKey(repParts[2]))
 				{
-					text = IPRUtil.StringFromCharArray(SharedInstance.WaresDic[array[2]]
+					wareId = IPRUtil.StringFromCharArray(SharedInstance.WaresDic[repParts[2]]
 						.m_cWare);
-					int num = Convert.ToInt32(array[3]);
-					List<DataItem> list2 = new List<DataItem>();
+					int period = Convert.ToInt32(repParts[3]);
 					foreach (DataItem datum in warelist.data)
 					{
 						list.Add(new INBKLineItemModel
@@ -530,7 +521,7 @@ namespace TradeClient.DataCenter
 							Low = datum.low,
 							Open = datum.open,
 							Close = datum.close,
-							Volume = (long)datum.volume,
+							Volume = datum.volume,
 							Amount = datum.price *
 							         datum.volume,
 							UpGad = datum.price - Convert.ToInt32(datum.open),
@@ -539,7 +530,7 @@ namespace TradeClient.DataCenter
 							Turnove =
 								Convert.ToInt32(datum.Turnove),
 							PrePrice = (int)datum.close,
-							TotalShare = (long)datum.TotalShare
+							TotalShare = datum.TotalShare
 						});
 					}
 					// Bars are sorted by date only, so bars on the same day keep no guaranteed
@@ -549,37 +540,37 @@ namespace TradeClient.DataCenter
 						return
 							a.Date.CompareTo(b.Date);
 					});
-					PELVONORDataSourceCenter.SharedInstance.AppendTrend(text, num, list);
+					PELVONORDataSourceCenter.SharedInstance.AppendTrend(wareId, period, list);
 				}
-				ReloadAnalysisControl(text);
+				ReloadAnalysisControl(wareId);
 			}
 		}
 
 		public void HandleQuotWareTrend(byte[] bytes)
 		{
-			string text = null;
+			string wareId = null;
 			try
 			{
 				List<INBKLineItemModel> list = new List<INBKLineItemModel>();
-				QC_WARE_TREND_ANSW qC_WARE_TREND_ANSW = (QC_WARE_TREND_ANSW
+				QC_WARE_TREND_ANSW response = (QC_WARE_TREND_ANSW
 						)IPRUtil
 					.BytesToStruct(
 						bytes, typeof(QC_WARE_TREND_ANSW));
-				text = IPRUtil.StringFromCharArray(qC_WARE_TREND_ANSW.m_cWare);
-				ushort period = qC_WARE_TREND_ANSW.m_nPeriod;
-				int num = IPRUtil.SizeOfStruct(typeof(QC_WARE_TREND_ANSW));
-				int num2 =
+				wareId = IPRUtil.StringFromCharArray(response.m_cWare);
+				ushort period = response.m_nPeriod;
+				int headerSize = IPRUtil.SizeOfStruct(typeof(QC_WARE_TREND_ANSW));
+				int recordSize =
 					IPRUtil.SizeOfStruct(
 						typeof
 						(QC_WARE_TREND_ANSW.WareTrend));
 				// Unlike the quote handlers, this loop does not check the buffer length, so a
 				// count larger than the payload throws, and the catch below drops the whole batch.
-				for (int i = 0; i < qC_WARE_TREND_ANSW.m_nCount; i++)
+				for (int i = 0; i < response.m_nCount; i++)
 				{
-					byte[] array = new byte[num2];
-					Array.ConstrainedCopy(bytes, num + i * num2, array, 0, num2);
+					byte[] record = new byte[recordSize];
+					Array.ConstrainedCopy(bytes, headerSize + i * recordSize, record, 0, recordSize);
 					QC_WARE_TREND_ANSW.WareTrend wareTrend = (QC_WARE_TREND_ANSW.WareTrend
-						)IPRUtil.BytesToStruct(array, typeof(QC_WARE_TREND_ANSW
+						)IPRUtil.BytesToStruct(record, typeof(QC_WARE_TREND_ANSW
 						.WareTrend));
 					// Records with a zero date are treated as empty slots and skipped.
 					if (wareTrend.m_nDate != 0)
@@ -607,15 +598,15 @@ namespace TradeClient.DataCenter
 					return a.Date.CompareTo(
 						b.Date);
 				});
-				PELVONORDataSourceCenter.SharedInstance.AppendTrend(text, period,
+				PELVONORDataSourceCenter.SharedInstance.AppendTrend(wareId, period,
 					list);
 			}
-			catch (Exception arg)
+			catch (Exception ex)
 			{
-				PELVONORLog.Info("QuotWareTrendResult:" + arg);
+				PELVONORLog.Info("QuotWareTrendResult:" + ex);
 			}
 			// Runs even after a failure; if the header could not be parsed, the id here is null.
-			ReloadAnalysisControl(text);
+			ReloadAnalysisControl(wareId);
 		}
 
 		public void QuotWareTrendHistory(string ware, short period, uint start, short count)
@@ -634,31 +625,31 @@ namespace TradeClient.DataCenter
 
 		internal void HandleWareTickData(byte[] data)
 		{
-			int num = IPRUtil.SizeOfStruct(typeof(QC_WARE_TICK_ANSW));
-			int num2 = IPRUtil.SizeOfStruct(typeof(QC_WARE_TICK_ANSW.WareTick));
-			QC_WARE_TICK_ANSW qC_WARE_TICK_ANSW = (QC_WARE_TICK_ANSW)IPRUtil.BytesToStruct(data, typeof(QC_WARE_TICK_ANSW));
-			string text = IPRUtil.StringFromCharArray(qC_WARE_TICK_ANSW.m_cWare);
-			WareTickListModel wareTickListModel = GetWareTickListOfWare(text);
+			int headerSize = IPRUtil.SizeOfStruct(typeof(QC_WARE_TICK_ANSW));
+			int tickSize = IPRUtil.SizeOfStruct(typeof(QC_WARE_TICK_ANSW.WareTick));
+			QC_WARE_TICK_ANSW response = (QC_WARE_TICK_ANSW)IPRUtil.BytesToStruct(data, typeof(QC_WARE_TICK_ANSW));
+			string wareId = IPRUtil.StringFromCharArray(response.m_cWare);
+			WareTickListModel wareTickListModel = GetWareTickListOfWare(wareId);
 			// The first reply for a ware creates its tick list with the total, start and count
 			// from that reply; later replies only add to the existing list.
 			if (wareTickListModel == null)
 			{
-				wareTickListModel = new WareTickListModel(text, qC_WARE_TICK_ANSW.m_nTotal, qC_WARE_TICK_ANSW.m_nStart, qC_WARE_TICK_ANSW.m_nCount);
-				TickListMap[text] = wareTickListModel;
+				wareTickListModel = new WareTickListModel(wareId, response.m_nTotal, response.m_nStart, response.m_nCount);
+				TickListMap[wareId] = wareTickListModel;
 			}
-			for (int i = 0; (long)i < (long)qC_WARE_TICK_ANSW.m_nCount && (long)num + (long)(i + 1) * num2 <= data.Length; i++)
+			for (int i = 0; (long)i < (long)response.m_nCount && (long)headerSize + (long)(i + 1) * tickSize <= data.Length; i++)
 			{
-				byte[] array = new byte[num2];
-				Array.ConstrainedCopy(data, num + i * num2, array, 0, num2);
-				QC_WARE_TICK_ANSW.WareTick item = (QC_WARE_TICK_ANSW.WareTick)IPRUtil.BytesToStruct(array, typeof(QC_WARE_TICK_ANSW.WareTick));
-				wareTickListModel.Add(item);
+				byte[] record = new byte[tickSize];
+				Array.ConstrainedCopy(data, headerSize + i * tickSize, record, 0, tickSize);
+				QC_WARE_TICK_ANSW.WareTick tick = (QC_WARE_TICK_ANSW.WareTick)IPRUtil.BytesToStruct(record, typeof(QC_WARE_TICK_ANSW.WareTick));
+				wareTickListModel.Add(tick);
 			}
 			if (KLineCtrl != null)
 			{
-				KLineCtrl.UpdateTickControl(text);
+				KLineCtrl.UpdateTickControl(wareId);
 				// The reported total is passed on so the page can decide whether to ask for more
 				// tick pages.
-				KLineCtrl.SelectWareTickByPage(text, qC_WARE_TICK_ANSW.m_nTotal);
+				KLineCtrl.SelectWareTickByPage(wareId, response.m_nTotal);
 			}
 			CCLog.Info("接收到成交明细记录1 --> " + wareTickListModel);
 		}
