@@ -54,7 +54,7 @@ namespace TradeClient.NetWork
 
                 // This sets a static value, so every PELVONORSocket in the process gets the 1400-byte
                 // buffer length, not only this one.
-                PELVONORSocket.BULL_SOCKET_BUFFER_LEN = 1400;
+                PELVONORSocket.BULL_SOCKET_BUFFER_LEN = ConstUtil.IPR_SOCKET_BUFFER_LEN;
                 // The heartbeat is chosen by port. A port equal to neither configured port leaves
                 // HeartBeatBuff unset.
                 if (SERVER_PORT == PORT_TRADE)
@@ -77,8 +77,8 @@ namespace TradeClient.NetWork
         {
             //发送心跳  客户端 向 服务器交易核心 发起请求  m_nType = 0x04;
             HEAD head;
-            head.m_nFlag = 126;  // 标准请求包HEAD
-            head.m_nType = 4;
+            head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;  // 标准请求包HEAD
+            head.m_nType = ConstUtil.IPR_IDLE;
             head.m_nLen = (ushort)Marshal.SizeOf(typeof(HEAD));
 
             byte[] datas = IPRUtil.StructToBytes(head);
@@ -90,8 +90,8 @@ namespace TradeClient.NetWork
             // QC:queto-core 行情核心
             //发送行情心跳  客户端 向 服务器行情核心 发起请求  m_nType = 0x04;
             HEAD head;
-            head.m_nFlag = 126;   // 标准请求包HEAD
-            head.m_nType = 4;
+            head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;   // 标准请求包HEAD
+            head.m_nType = ConstUtil.IPR_IDLE;
             head.m_nLen = (ushort)Marshal.SizeOf(typeof(HEAD));
 
             byte[] datas = IPRUtil.StructToBytes(head);
@@ -111,8 +111,8 @@ namespace TradeClient.NetWork
         {
             //发送交易核心 心跳  客户端 向 服务器交易核心 发起请求  m_nType = 0x04;
             HEAD head;
-            head.m_nFlag = 126;
-            head.m_nType = 0x04;
+            head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;
+            head.m_nType = ConstUtil.IPR_IDLE;
             head.m_nLen = (ushort)Marshal.SizeOf(typeof(HEAD));
 
             byte[] datas = IPRUtil.StructToBytes(head);
@@ -250,8 +250,8 @@ namespace TradeClient.NetWork
         public void HeartBeat(TimeSpan span)
         {
             HEAD head;
-            head.m_nFlag = 126;
-            head.m_nType = 0x04;
+            head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;
+            head.m_nType = ConstUtil.IPR_IDLE;
             // The length field is set to the size of TC_IDLE, but only the HEAD bytes are
             // serialized and sent.
             head.m_nLen = (ushort)Marshal.SizeOf(typeof(TC_IDLE));
@@ -296,7 +296,7 @@ namespace TradeClient.NetWork
         public void SendGetQSTime()
         {
             HEAD head;
-            head.m_nFlag = 126;
+            head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;
             head.m_nType = 0x066;   //QC_IDLE   102  
             head.m_nLen = (ushort)Marshal.SizeOf(typeof(HEAD));
             byte[] data = IPRUtil.StructToBytes(head);
@@ -342,7 +342,7 @@ namespace TradeClient.NetWork
         {
             this.tradeLoginType = tradeLoginType;
             TC_LOGIN_REQ req;
-            req.m_Head.m_nFlag = 126;
+            req.m_Head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;
             req.m_Head.m_nType = 0x01;
             req.m_Head.m_nLen = (ushort)Marshal.SizeOf(typeof(TC_LOGIN_REQ));
 
@@ -381,7 +381,7 @@ namespace TradeClient.NetWork
         public void TradeReLogin(string userName, string userPasswd)
         {
             TC_LOGIN_REQ req;
-            req.m_Head.m_nFlag = 126;
+            req.m_Head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;
             req.m_Head.m_nType = 0x01;
             req.m_Head.m_nLen = (ushort)Marshal.SizeOf(typeof(TC_LOGIN_REQ));
 
@@ -420,7 +420,7 @@ namespace TradeClient.NetWork
         public void QuotLogin(String userName, string userPasswd)
         {
             QC_LOGIN_REQ req;
-            req.m_Head.m_nFlag = 126;
+            req.m_Head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;
             req.m_Head.m_nType = 0x01;
             req.m_Head.m_nLen = (ushort)Marshal.SizeOf(typeof(QC_LOGIN_REQ));
 
@@ -534,7 +534,7 @@ namespace TradeClient.NetWork
         public void QueryOrder(long traderId)
         {
             TC_CONTRACT_QUERY_REQ req;
-            req.m_Head.m_nFlag = 126;
+            req.m_Head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;
             req.m_Head.m_nType = 0x08;
             req.m_Head.m_nLen = (ushort)Marshal.SizeOf(typeof(TC_CONTRACT_QUERY_REQ));
 
@@ -590,7 +590,7 @@ namespace TradeClient.NetWork
         public void QueryPageOrder(long traderId, int nOffset, uint pageSize)
         {
             TC_ORDER_PAGE_QUERY_REQ req;
-            req.m_Head.m_nFlag = 126;
+            req.m_Head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;
             req.m_Head.m_nType = 0x5C;
             req.m_Head.m_nLen = (ushort)Marshal.SizeOf(typeof(TC_ORDER_PAGE_QUERY_REQ));
 
@@ -643,7 +643,7 @@ namespace TradeClient.NetWork
         public void QueryContractRecord(long traderId)
         {
             TC_CONTRACT_QUERY_REQ req;
-            req.m_Head.m_nFlag = 126;
+            req.m_Head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;
             req.m_Head.m_nType = 0x09;
             req.m_Head.m_nLen = (ushort)Marshal.SizeOf(typeof(TC_CONTRACT_QUERY_REQ));
 
@@ -696,7 +696,7 @@ namespace TradeClient.NetWork
         public void QueryPageContractRecord(long traderId, int nOffset, uint pageSize)
         {
             TC_CONTRACT_PAGE_QUERY_REQ req;
-            req.m_Head.m_nFlag = 126;
+            req.m_Head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;
             req.m_Head.m_nType = 0x5D;
             req.m_Head.m_nLen = (ushort)Marshal.SizeOf(typeof(TC_CONTRACT_PAGE_QUERY_REQ));
 
@@ -750,7 +750,7 @@ namespace TradeClient.NetWork
         public void QueryPositionRecord(long traderId)
         {
             TC_POSITION_QUERY_REQ req;
-            req.m_Head.m_nFlag = 126;
+            req.m_Head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;
             req.m_Head.m_nType = 0x3B;
             req.m_Head.m_nLen = (ushort)Marshal.SizeOf(typeof(TC_POSITION_QUERY_REQ));
 
@@ -805,7 +805,7 @@ namespace TradeClient.NetWork
         public void QueryCancelRecord(long traderId)
         {
             OM_ORDER_QUERY_REQ req;
-            req.m_Head.m_nFlag = 126;
+            req.m_Head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;
             req.m_Head.m_nType = 0x34;
             req.m_Head.m_nLen = (ushort)Marshal.SizeOf(typeof(OM_ORDER_QUERY_REQ));
 
@@ -865,7 +865,7 @@ namespace TradeClient.NetWork
         public void RequestMoneyRecord(long traderId)
         {
             TC_TRADER_MONEY_REQ req;
-            req.m_Head.m_nFlag = 126;
+            req.m_Head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;
             req.m_Head.m_nType = 0x10;
             req.m_Head.m_nLen = (ushort)Marshal.SizeOf(typeof(TC_TRADER_MONEY_REQ));
 
@@ -906,7 +906,7 @@ namespace TradeClient.NetWork
         public void QuotInitData(uint nDate)
         {
             QC_INIT_DATA_REQ req;
-            req.m_Head.m_nFlag = 126;
+            req.m_Head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;
             req.m_Head.m_nType = 0x0B;
             req.m_Head.m_nLen = (ushort)Marshal.SizeOf(typeof(QC_INIT_DATA_REQ));
             req.m_nDate = nDate;
@@ -994,7 +994,7 @@ namespace TradeClient.NetWork
         public void QuotWareRecord(string[] wares, QC_WARE_QUOT_REQ.QC_QUOT_REQ_TYPE wareType)
         {
             QC_WARE_QUOT_REQ req;
-            req.m_Head.m_nFlag = 126;
+            req.m_Head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;
             req.m_Head.m_nType = 0x0E;
             req.m_nWareType = (ushort)wareType;
             // The count is narrowed to ushort. More than 65535 wares would wrap the count while
@@ -1082,7 +1082,7 @@ namespace TradeClient.NetWork
                 return;
             }
             QC_WARE_TREND_REQ req;
-            req.m_Head.m_nFlag = 126;
+            req.m_Head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;
             req.m_Head.m_nType = 0x0F;
             req.m_Head.m_nLen = (ushort)Marshal.SizeOf(typeof(QC_WARE_TREND_REQ));
 
@@ -1127,7 +1127,7 @@ namespace TradeClient.NetWork
             CCLog.Info("请求History KLine:ware=" + ware + ";period=" + period + ";start=" + start + ";count=" + count);
 
             QC_WARE_TREND_REQ req;
-            req.m_Head.m_nFlag = 126;
+            req.m_Head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;
             req.m_Head.m_nType = 0x11;
             req.m_Head.m_nLen = (ushort)Marshal.SizeOf(typeof(QC_WARE_TREND_REQ));
 
@@ -1173,7 +1173,7 @@ namespace TradeClient.NetWork
                 return;
             }
             QC_WARE_TICK_REQ req;
-            req.m_Head.m_nFlag = 126;
+            req.m_Head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;
             req.m_Head.m_nType = 0x40;
             req.m_Head.m_nLen = (ushort)Marshal.SizeOf(typeof(QC_WARE_TICK_REQ));
 
@@ -1211,7 +1211,7 @@ namespace TradeClient.NetWork
         public void DoOrder(TC_ORDER_REQ order)
         {
             TC_ORDER_REQ req;
-            req.m_Head.m_nFlag = 126;
+            req.m_Head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;
             req.m_Head.m_nType = 0x07;
             req.m_Head.m_nLen = (ushort)Marshal.SizeOf(typeof(TC_ORDER_REQ));
 
@@ -1264,7 +1264,7 @@ namespace TradeClient.NetWork
         internal void SelectWareQuantity(string wareId, int price)
         {
             TC_TRADER_WARE_QUANTITY_QUERY_REQ req;
-            req.m_Head.m_nFlag = 126;
+            req.m_Head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;
             req.m_Head.m_nType = 0x3E;
             req.m_Head.m_nLen = (ushort)Marshal.SizeOf(typeof(TC_TRADER_WARE_QUANTITY_QUERY_REQ));
 
@@ -1303,7 +1303,7 @@ namespace TradeClient.NetWork
         public void SelectOnlineUsers()
         {
             OM_ONLINE_REQ req;
-            req.m_Head.m_nFlag = 126;
+            req.m_Head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;
             req.m_Head.m_nType = 22;
             req.m_Head.m_nLen = (ushort)Marshal.SizeOf(typeof(OM_ONLINE_REQ));
 
@@ -1373,7 +1373,7 @@ namespace TradeClient.NetWork
         public void SimulateRegister()
         {
             TC_SIMULATE_REGISTER_REQ req;
-            req.m_Head.m_nFlag = 126;
+            req.m_Head.m_nFlag = ConstUtil.IPR_PACKET_FLAG;
             req.m_Head.m_nType = 0x30;
             req.m_Head.m_nLen = (ushort)Marshal.SizeOf(typeof(TC_SIMULATE_REGISTER_REQ));
             req.m_cReserve = new char[4];
@@ -1411,7 +1411,7 @@ namespace TradeClient.NetWork
             // full typed struct is only parsed inside that handler, so a new reply type needs both
             // a case here and a handler of its own.
             HEAD pHead = (HEAD)IPRUtil.BytesToStruct(data, typeof(HEAD));
-            if (pHead.m_nType == 0x04)  // HEART BEAT
+            if (pHead.m_nType == ConstUtil.IPR_IDLE)  // HEART BEAT
             {
                 // Trade heartbeat replies carry nothing this client uses, so they are acknowledged
                 // and dropped.
@@ -1461,7 +1461,7 @@ namespace TradeClient.NetWork
                         break;
                     case 0x02:
                     case 0x03:
-                    case 0x04:      // HEART BEAT
+                    case ConstUtil.IPR_IDLE:      // HEART BEAT
                         HandleHeartBeat(pHead, data);
                         break;
                     case 0x07:      // Do Order Answer
@@ -1506,7 +1506,7 @@ namespace TradeClient.NetWork
                     case 0x16:      //在线查询
                         HandleSelectOnlineUsers(data);
                         break;
-                    case 0x2D:
+                    case ConstUtil.IPR_QS_TS_IDLE:
                         HandleQsHeartBeat(pHead,data);
                         break;
                     case 0x30:    //模拟注册响应

@@ -137,7 +137,7 @@ namespace TradeClient.NetWork
         public byte[] GetHeader(byte type, UInt32 packageLength)
         {
             IPRHttpStruct.HEAD head = new IPRHttpStruct.HEAD();
-            head.flag = 0x7e; ;
+            head.flag = ConstUtil.PACKAGE_FLAG;
             head.Type = type;
             head.Length = packageLength;
             head.res = 0;
@@ -474,7 +474,7 @@ namespace TradeClient.NetWork
             // The reply is kept only when the flag is 0x7e and the header length equals the bytes
             // received; a short or padded reply is dropped with a log line only.
             IPRHttpStruct.HEAD responseHead = (IPRHttpStruct.HEAD)IPRUtil.BytesToStruct(data, typeof(IPRHttpStruct.HEAD));
-            if (responseHead.flag == 0x7e && data.Count() == responseHead.Length)
+            if (responseHead.flag == ConstUtil.PACKAGE_FLAG && data.Count() == responseHead.Length)
             {
                 // Drops the 8-byte header: a 58-byte reply leaves 50 compressed bytes.
                 byte[] contentByte = new byte[data.Count() - 8];
