@@ -44,7 +44,7 @@ namespace TradeClient.Controllers
 			{
 			var popupDlg = new MessageDialog(txt);
 
-			popupDlg.Owner = (System.Windows.Window)AppDataCenter.SharedInstance.MainWindow;
+			popupDlg.Owner = AppDataCenter.SharedInstance.MainWindow;
 			popupDlg.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 			popupDlg.Topmost = true;
 			popupDlg.Show();
@@ -64,7 +64,7 @@ namespace TradeClient.Controllers
 			{
 				var popupDlg = new MessageDialog(txt);
 
-				popupDlg.Owner = (System.Windows.Window)AppDataCenter.SharedInstance.MainWindow;
+				popupDlg.Owner = AppDataCenter.SharedInstance.MainWindow;
 				popupDlg.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 				popupDlg.Topmost = true;
 				popupDlg.Show();
@@ -83,11 +83,11 @@ namespace TradeClient.Controllers
             return popMsgBox.IsConfirm;
         }
 
-        internal void ShowPublicMesage(NetWork.IPRCommunication.OM_MESSAGE_REQ flat, string str)
+        internal void ShowPublicMesage(NetWork.IPRCommunication.OM_MESSAGE_REQ message, string messageText)
         {
             SysMessageModel data = new SysMessageModel();
-            data.m_Summary = str;
-            data.m_nMsgType = flat.m_nMsgType;
+            data.m_Summary = messageText;
+            data.m_nMsgType = message.m_nMsgType;
 
             // A pushed message carries its text, not the id of a page: SystemMsgBox shows the text,
             // where SysMsgWindow would open the page of id 0. The box belongs to the main window,
