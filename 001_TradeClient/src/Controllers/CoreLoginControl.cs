@@ -60,10 +60,10 @@ namespace TradeClient.Controllers
         /// Starts a full login: connect to the trade server, then trade login, then quote login,
         /// then market data init, then the main window opens.
         /// </summary>
-        public void CoreTradeLogin(string username, string password, UserInterface.IPRLoginWindow mainWindow)
+        public void CoreTradeLogin(string username, string password, UserInterface.IPRLoginWindow loginWindow)
         {
             loginType = TradeLoginType.Normal;
-            loginWindow = mainWindow;
+            this.loginWindow = loginWindow;
             this.username = username;
             this.password = password;
             // Unsubscribing before subscribing keeps exactly one onConnectedCoreTrade handler on
@@ -331,9 +331,9 @@ namespace TradeClient.Controllers
         /// id passed on in HandleInitMarketDataReq comes from an earlier trade login, or is zero if
         /// none has run.
         /// </summary>
-        public void CoreLoginOnlyQuot(UserInterface.IPRLoginWindow mainWindow)
+        public void CoreLoginOnlyQuot(UserInterface.IPRLoginWindow loginWindow)
         {
-            loginWindow = mainWindow;
+            this.loginWindow = loginWindow;
             IPRRequstManager.SharedQuotRequestManager.onConnected -= new IPRRequstManager.OnConnected(onConnectedCoreQuot);
             IPRRequstManager.SharedQuotRequestManager.onConnected += new IPRRequstManager.OnConnected(onConnectedCoreQuot);
             IPRRequstManager.SharedQuotRequestManager.StartConnectToServer();
