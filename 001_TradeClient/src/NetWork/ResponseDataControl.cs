@@ -19,8 +19,8 @@ namespace TradeClient.NetWork
     {
 
         /// <summary>
-        /// Frame header size in bytes; SendPackage and HandleRequestResult also use the literal 8,
-        /// so all three must change together.
+        /// Frame header size in bytes: SendPackage adds it to the length and HandleRequestResult
+        /// drops it from the reply.
         /// </summary>
         private const int HEAD_LENGTH = 8;
 
@@ -151,7 +151,7 @@ namespace TradeClient.NetWork
             Console.WriteLine("-----json---------" + JsonConvert.SerializeObject(obj));
             byte[] bodyContent = System.Text.Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(obj).ToCharArray());
             // Length counts header plus body: a 120-byte UTF-8 body gives 128.
-            UInt32 packageLength = (UInt32)bodyContent.Count() + 8;
+            UInt32 packageLength = (UInt32)bodyContent.Count() + HEAD_LENGTH;
             byte[] headByte = GetHeader(type, packageLength);
             byte[] requestByte = Combine(headByte, bodyContent);
             SendHttpRequest(requestByte);
@@ -477,10 +477,10 @@ namespace TradeClient.NetWork
             if (responseHead.flag == ConstUtil.PACKAGE_FLAG && data.Count() == responseHead.Length)
             {
                 // Drops the 8-byte header: a 58-byte reply leaves 50 compressed bytes.
-                byte[] contentByte = new byte[data.Count() - 8];
-                for (int i = 8; i < data.Count(); i++)
+                byte[] contentByte = new byte[data.Count() - HEAD_LENGTH];
+                for (int i = HEAD_LENGTH; i < data.Count(); i++)
                 {
-                    contentByte[i - 8] = data[i];
+                    contentByte[i - HEAD_LENGTH] = data[i];
                 }
                 String content = System.Text.Encoding.UTF8.GetString(Decompress(contentByte));
                 // resultData is invoked without a null check, so it must be set before the reply
