@@ -58,18 +58,18 @@ namespace TradeClient.Controllers
        /// Every request sets the same reply callback, and an unknown type sends nothing. The
        /// argument keys must match each case, and the casts throw if a value has another type.
        /// </summary>
-       public  void AllHttpRequest(Dictionary<String, Object> obj, byte type)
+       public  void AllHttpRequest(Dictionary<String, Object> args, byte type)
         {
          
            responseControl.resultData = HandlerAllHttpRequest;
            switch (type)
            {
                case DBServiceControlSwitch.Login:
-                   responseControl.Login((String)obj["username"], (String)obj["password"], 0,type);  
+                   responseControl.Login((String)args["username"], (String)args["password"], 0,type);  
                    break;
                
                case DBServiceControlSwitch.ModifyTraderWindow:
-                   responseControl.UpdateTraderPassword((Int64)obj["traderId"], (String)obj["nickname"], (String)obj["pwd"],(String)obj["oldpwd"],(int)obj["Optype"] ,type);
+                   responseControl.UpdateTraderPassword((Int64)args["traderId"], (String)args["nickname"], (String)args["pwd"],(String)args["oldpwd"],(int)args["Optype"] ,type);
                    break;
 
                case DBServiceControlSwitch.SelectShareInfo:
@@ -77,61 +77,61 @@ namespace TradeClient.Controllers
                    break;
 
                case DBServiceControlSwitch.SelectIssueList:
-                    responseControl.SelectIssueList((Int32)obj["state"],type);
+                    responseControl.SelectIssueList((Int32)args["state"],type);
                    break;
 
                case DBServiceControlSwitch.AddTraderContact:
-                   responseControl.AddPackTraderContact((WarePickup)obj["WarePickup"],type);
+                   responseControl.AddPackTraderContact((WarePickup)args["WarePickup"],type);
                    break;
 
                case DBServiceControlSwitch.SelectWarePickup:
-                   responseControl.SelectWarePickup((ChartCondition)obj["condition"],type);
+                   responseControl.SelectWarePickup((ChartCondition)args["condition"],type);
                    break;
 
                case DBServiceControlSwitch.WarePickupApp:
-                   responseControl.WarePickupApp((WarePickup)obj["WarePickup"], type);
+                   responseControl.WarePickupApp((WarePickup)args["WarePickup"], type);
                    break;
 
                case DBServiceControlSwitch.CheckSystemVersion:
-                   responseControl.CheckSystemVersion((String)obj["version"],(Int64)obj["currentFirmId"], type);
+                   responseControl.CheckSystemVersion((String)args["version"],(Int64)args["currentFirmId"], type);
                    break;
 
                case DBServiceControlSwitch.ShareWareToTrader:
-                   responseControl.ShareWareToTrader((OnlineBuyInitWare)obj["onlineBuyInitWare"], type);
+                   responseControl.ShareWareToTrader((OnlineBuyInitWare)args["onlineBuyInitWare"], type);
                    break;
 
                // This cancel type sends the same request call as ShareWareToTrader, so only the
                // type code tells the replies apart.
                case DBServiceControlSwitch.OnlineBuyCancel_Request:
-                   responseControl.ShareWareToTrader((OnlineBuyInitWare)obj["onlineBuyInitWare"], type);
+                   responseControl.ShareWareToTrader((OnlineBuyInitWare)args["onlineBuyInitWare"], type);
                    break;
 
                case DBServiceControlSwitch.SelectUserChartSum:
-                   responseControl.SelectUserChartSum((ChartCondition)obj["UserChart"], type);
+                   responseControl.SelectUserChartSum((ChartCondition)args["UserChart"], type);
                    break;
 
                case DBServiceControlSwitch.SelectIssueOrPriorApply://委托查询
-                   responseControl.SelectIssueOrPriorApply((ChartCondition)obj["issueOrPriorQuery"], type);
+                   responseControl.SelectIssueOrPriorApply((ChartCondition)args["issueOrPriorQuery"], type);
                    break;
 
                // The type codes 98 and 187 send the issue query, but their replies go to different
                // handlers.
                case 98:
-                   responseControl.SelectIssueOrPriorApply((ChartCondition)obj["issueOrPriorQuery"], type);
+                   responseControl.SelectIssueOrPriorApply((ChartCondition)args["issueOrPriorQuery"], type);
                    break;
 
                case 187:
-                   responseControl.SelectIssueOrPriorApply((ChartCondition)obj["issueOrPriorQuery"], type);
+                   responseControl.SelectIssueOrPriorApply((ChartCondition)args["issueOrPriorQuery"], type);
                    break;
 
                case DBServiceControlSwitch.OnlineBuyCancel://委托查询
-                   responseControl.SelectIssueOrPriorApply((ChartCondition)obj["issueOrPriorQuery"], type);
+                   responseControl.SelectIssueOrPriorApply((ChartCondition)args["issueOrPriorQuery"], type);
                    break;
                case DBServiceControlSwitch.SelectPackageList:
-                   responseControl.SelectPackageList((ChartCondition)obj["condition"], type);
+                   responseControl.SelectPackageList((ChartCondition)args["condition"], type);
                    break;
                case DBServiceControlSwitch.SelectHouseList:
-                   responseControl.SelectHouseList((ChartCondition)obj["condition"], type);
+                   responseControl.SelectHouseList((ChartCondition)args["condition"], type);
                    break;
                case DBServiceControlSwitch.GetUrlService:
                     responseControl.AllHttpReqNoArgs(type);
