@@ -277,10 +277,10 @@ namespace TradeClient.NetWork
         private int HandleQsHeartBeat(HEAD pHead, byte[] data)
         {
             IPRUtil.DoActionInUIThread(() => {
-                TC_IDLE obj = (TC_IDLE)IPRUtil.BytesToStruct(data, typeof(TC_IDLE));
+                TC_IDLE idle = (TC_IDLE)IPRUtil.BytesToStruct(data, typeof(TC_IDLE));
                 // The idle time is taken as m_nTime shifted right by 8 bits. The cast to int
                 // happens before the shift, so a value with the top bit set shifts in as negative.
-                int nTime = (int)obj.m_nTime >> 8;
+                int nTime = (int)idle.m_nTime >> 8;
                 AppDataCenter.SharedInstance.AppendIdleWareQuot(nTime);
 
                 AppDataCenter.SharedInstance.CurrentQSTime = nTime;
@@ -313,10 +313,10 @@ namespace TradeClient.NetWork
         private int HandleGetQsTime(HEAD pHead, byte[] data)
         {
             IPRUtil.DoActionInUIThread(() => {
-                QC_IDLE obj = (QC_IDLE)IPRUtil.BytesToStruct(data, typeof(QC_IDLE));
+                QC_IDLE idle = (QC_IDLE)IPRUtil.BytesToStruct(data, typeof(QC_IDLE));
                 // This uses the same time conversion as the idle heartbeat. Both the 0x2D and 0x66
                 // replies update CurrentQSTime the same way.
-                int nTime = (int)obj.m_nTime >> 8;
+                int nTime = (int)idle.m_nTime >> 8;
                 Console.WriteLine("Get QS Server time !" + nTime);
                 AppDataCenter.SharedInstance.AppendIdleWareQuot(nTime);
 
@@ -366,9 +366,9 @@ namespace TradeClient.NetWork
         private int HandleTradeLogin(byte[] data)
         {
             CCLog.Info("============ 交易核心登录响应 ================");
-            TC_LOGIN_ANSW obj = (TC_LOGIN_ANSW)IPRUtil.BytesToStruct(data, typeof(TC_LOGIN_ANSW));
+            TC_LOGIN_ANSW answer = (TC_LOGIN_ANSW)IPRUtil.BytesToStruct(data, typeof(TC_LOGIN_ANSW));
 
-            CoreLoginControl.SharedLoginControl.HandleCoreTradeLogin(obj);
+            CoreLoginControl.SharedLoginControl.HandleCoreTradeLogin(answer);
             return 0;
         }
 
@@ -403,8 +403,8 @@ namespace TradeClient.NetWork
         private int HandleTradeReLogin(byte[] data)
         {
             CCLog.Info("==========处理重新连接交易核心登录请求了。。。。=============");
-            TC_LOGIN_ANSW obj = (TC_LOGIN_ANSW)IPRUtil.BytesToStruct(data, typeof(TC_LOGIN_ANSW));
-            if (obj.m_nErr == 0)
+            TC_LOGIN_ANSW answer = (TC_LOGIN_ANSW)IPRUtil.BytesToStruct(data, typeof(TC_LOGIN_ANSW));
+            if (answer.m_nErr == 0)
             {
                 CCLog.Info("连接核心交易服务成功！");
             }
@@ -439,7 +439,7 @@ namespace TradeClient.NetWork
         private int HandleQuotLogin(byte[] data)
         {
             CCLog.Info("==========处理行情登录请求了。。。。=============");
-            QC_LOGIN_ANSW obj = (QC_LOGIN_ANSW)IPRUtil.BytesToStruct(data, typeof(QC_LOGIN_ANSW));//返回数据包的解析
+            QC_LOGIN_ANSW answer = (QC_LOGIN_ANSW)IPRUtil.BytesToStruct(data, typeof(QC_LOGIN_ANSW));//返回数据包的解析
             /*int       m_nBeginTime; //行情开始时间 
                int       m_nEndTime;   //行情截止时间 
                int       m_nStepMin;   //统计数据归档周期（30或60分钟） 
@@ -455,7 +455,7 @@ namespace TradeClient.NetWork
             // rule applies, so a truncated package yields only the sections that fit. Sections are
             // appended to TradeSectionList without clearing it, so each login reply adds its
             // sections again.
-            for (int i = 0; i < obj.m_nSectionCount && sizeOfLoginAnsw + (i + 1) * sizeOfSect <= data.Length; i++)
+            for (int i = 0; i < answer.m_nSectionCount && sizeOfLoginAnsw + (i + 1) * sizeOfSect <= data.Length; i++)
             {
                 byte[] _sectBytes = new byte[sizeOfSect];
                 Array.ConstrainedCopy(data, sizeOfLoginAnsw + (i * sizeOfSect), _sectBytes, 0, sizeOfSect);
@@ -477,7 +477,7 @@ namespace TradeClient.NetWork
 
             CCLog.Info(descBuilder.ToString());
 
-            CoreLoginControl.SharedLoginControl.HandleQuotLoginAndInitMaket(obj);
+            CoreLoginControl.SharedLoginControl.HandleQuotLoginAndInitMaket(answer);
             return 0;
         }
 
@@ -498,24 +498,24 @@ namespace TradeClient.NetWork
         private int HandleQuotReLogin(byte[] data)
         {
             CCLog.Info("==========处理重新连接行情登录请求了。。。。=============");
-            QC_LOGIN_ANSW obj = (QC_LOGIN_ANSW)IPRUtil.BytesToStruct(data, typeof(QC_LOGIN_ANSW));
-            if (obj.m_nErr == 0)
+            QC_LOGIN_ANSW answer = (QC_LOGIN_ANSW)IPRUtil.BytesToStruct(data, typeof(QC_LOGIN_ANSW));
+            if (answer.m_nErr == 0)
             {
                 CCLog.Info("重新连接行情服务成功！");
             }
-            else if (obj.m_nErr == 1)
+            else if (answer.m_nErr == 1)
             {
                 CCLog.Info("不支持终端");
             }
-            else if (obj.m_nErr == 2)
+            else if (answer.m_nErr == 2)
             {
                 CCLog.Info("用户名或密码错误");
             }
-            else if (obj.m_nErr == 3)
+            else if (answer.m_nErr == 3)
             {
                 CCLog.Info("超出用户数量限制");
             }
-            else if (obj.m_nErr == 4)
+            else if (answer.m_nErr == 4)
             {
                 CCLog.Info("系统未初始化");
             }
@@ -1327,20 +1327,20 @@ namespace TradeClient.NetWork
         public int HandleRecvMessage(byte[] data)
         {
             CCLog.Info("HandleRecvMessage...");
-            OM_MESSAGE_REQ obj = (OM_MESSAGE_REQ)IPRUtil.BytesToStruct(data, typeof(OM_MESSAGE_REQ));
-            int sizeOfLoginAnsw = (ushort)Marshal.SizeOf(typeof(OM_MESSAGE_REQ));//消息头长度
+            OM_MESSAGE_REQ message = (OM_MESSAGE_REQ)IPRUtil.BytesToStruct(data, typeof(OM_MESSAGE_REQ));
+            int headerSize = (ushort)Marshal.SizeOf(typeof(OM_MESSAGE_REQ));//消息头长度
 
             // The message text is whatever follows the fixed OM_MESSAGE_REQ header. A package no
             // longer than the header yields an empty text rather than a negative copy length.
-            int msgLen = Math.Max(0, data.Length - sizeOfLoginAnsw);
+            int msgLen = Math.Max(0, data.Length - headerSize);
             byte[] _msgbyte = new byte[msgLen];
-            Array.ConstrainedCopy(data, sizeOfLoginAnsw, _msgbyte, 0, msgLen);
+            Array.ConstrainedCopy(data, headerSize, _msgbyte, 0, msgLen);
             try
             {
                 string _msgString = "";
                 // Message types 2 and 3 are decoded with the system default code page. All other
                 // types are decoded as UTF-8.
-                if (obj.m_nMsgType == 2 || obj.m_nMsgType == 3)
+                if (message.m_nMsgType == 2 || message.m_nMsgType == 3)
                 {
                     _msgString = System.Text.Encoding.Default.GetString(_msgbyte);
                 }
@@ -1350,7 +1350,7 @@ namespace TradeClient.NetWork
                 }
                 DRAROVEXHelper.RunOnUIThread(() =>
                 {
-                    IPRApp.SharedInstance.ShowPublicMesage(obj, _msgString);
+                    IPRApp.SharedInstance.ShowPublicMesage(message, _msgString);
                 });
 
             }
@@ -1391,9 +1391,9 @@ namespace TradeClient.NetWork
         public int HandleSimulateRegister(byte[] data)
         {
             CCLog.Info("=================== 响应模拟注册 =======================");
-            OM_SIMULATE_REGISTER_ANSW obj = (OM_SIMULATE_REGISTER_ANSW)IPRUtil.BytesToStruct(data, typeof(OM_SIMULATE_REGISTER_ANSW));
+            OM_SIMULATE_REGISTER_ANSW answer = (OM_SIMULATE_REGISTER_ANSW)IPRUtil.BytesToStruct(data, typeof(OM_SIMULATE_REGISTER_ANSW));
 
-            CoreLoginControl.SharedLoginControl.HandleSimRegister(obj);
+            CoreLoginControl.SharedLoginControl.HandleSimRegister(answer);
             return 0;
         }
         #endregion
