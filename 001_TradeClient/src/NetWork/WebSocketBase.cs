@@ -233,10 +233,10 @@ namespace TradeClient.NetWork
 
         private void onReceive(String data)
         {
-            JObject obj = JsonConvert.DeserializeObject<JObject>(data);
+            JObject jObject = JsonConvert.DeserializeObject<JObject>(data);
             // The message is routed by the name of its first JSON property; any other name is
             // ignored.
-            String key = ((JToken)obj).First.Path;
+            String key = jObject.First.Path;
             CCLog.Info("WEBSocket接收" + key);
             switch (key)
             {
@@ -253,7 +253,7 @@ namespace TradeClient.NetWork
                     {
                             DRAROVEXHelper.RunOnUIThread(() =>
                             {
-                                if (obj.ContainsKey("data"))
+                                if (jObject.ContainsKey("data"))
                                 {
                                     // When the dictionary holds more than one entry, the data is
                                     // treated as a push update; when it is empty or holds one
@@ -262,12 +262,12 @@ namespace TradeClient.NetWork
                                     if (AppDataCenter.SharedInstance.WareQuotDic != null && AppDataCenter.SharedInstance.WareQuotDic.Count > 1)
                                     {
 
-                                        AppDataCenter.SharedInstance.HandlePushQuotData(obj["data"].ToString());
+                                        AppDataCenter.SharedInstance.HandlePushQuotData(jObject["data"].ToString());
 
                                     }
                                     else
                                     {
-                                        AppDataCenter.SharedInstance.HandlerSelectQuotData(obj["data"].ToString());
+                                        AppDataCenter.SharedInstance.HandlerSelectQuotData(jObject["data"].ToString());
 
                                         CoreQuotControl.GetInstance.HandleSelectWaresQuot();
                                     }
