@@ -79,19 +79,19 @@ namespace TradeClient.NetWork
         /// </summary>
         public static byte[] Decompress(byte[] bytes)
         {
-            byte[] re;
+            byte[] inflated;
             try
             {
                 using (MemoryStream destream = new MemoryStream(bytes))
                 {
                     // ToArray still works after the stream is closed, which is why the result is
                     // read after both Close calls.
-                    MemoryStream re1 = new MemoryStream();
-                    ZOutputStream outZStream = new ZOutputStream(re1);
+                    MemoryStream output = new MemoryStream();
+                    ZOutputStream outZStream = new ZOutputStream(output);
                     CopyStream(destream, outZStream);
                     outZStream.Close();
-                    re1.Close();
-                    re = re1.ToArray();
+                    output.Close();
+                    inflated = output.ToArray();
 
 
                 }
@@ -102,7 +102,7 @@ namespace TradeClient.NetWork
                 throw;
             }
 
-            return re;
+            return inflated;
         }
         public static void CopyStream(Stream input, Stream output)
         {
