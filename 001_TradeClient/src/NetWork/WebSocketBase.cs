@@ -24,7 +24,7 @@ namespace TradeClient.NetWork
         private static WebSocketBase _webSocketHelperInstance;
         EventWaitHandle waitHandle = new EventWaitHandle(false, EventResetMode.ManualReset);
         private object lockObj_ = new object();
-        System.Timers.Timer t = new System.Timers.Timer(2000);
+        System.Timers.Timer heartBeatTimer = new System.Timers.Timer(2000);
         // Set by stop() and cleared by StartConnectToServerAsync; while set, a close does not reconnect.
         private volatile bool stopped = false;
         public static WebSocketBase GetInstance()
@@ -113,7 +113,7 @@ namespace TradeClient.NetWork
             }
         }
 
-        private void hk(object sender, EventArgs e)
+        private void SignalWhenAlive(object sender, EventArgs e)
         {
             if (webSocketClient.IsAlive)
             {
