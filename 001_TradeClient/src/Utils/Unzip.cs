@@ -151,11 +151,11 @@ namespace TradeClient.Utils
                         default:
                             throw new Exception("压缩格式不正确。");
                     }
-                    int[] treelittree = HuffmanTree(literalLTree);
-                    int[] treeditree = HuffmanTree(literalDTree);
+                    int[] literalTree = HuffmanTree(literalLTree);
+                    int[] distanceTree = HuffmanTree(literalDTree);
                     while (true)
                     {
-                        int code = GetCode(gzipData, treelittree);
+                        int code = GetCode(gzipData, literalTree);
                         if (code == 0x100)
                         {
                             break;
@@ -180,7 +180,7 @@ namespace TradeClient.Utils
                             {
                                 copyLength += GetBits(gzipData, ExtraLBits[code]);
                             }
-                            code = GetCode(gzipData, treeditree);
+                            code = GetCode(gzipData, distanceTree);
                             if (code >= ExtraDValues.Length)
                             {
                                 throw new Exception("压缩格式不正确。");
@@ -209,7 +209,7 @@ namespace TradeClient.Utils
             return destinationArray;
         }
 
-        private static int GetBits(sbyte[] data, int num)
+        private static int GetBits(sbyte[] data, int bitCount)
         {
             int value = 0;
             int count = 0;
@@ -218,14 +218,14 @@ namespace TradeClient.Utils
                 count = 8 - _bitIndex;
                 value = _bitByte >> _bitIndex;
             }
-            while (count < num)
+            while (count < bitCount)
             {
                 _bitByte = data[_gIndex++] & 0xff;
                 value |= _bitByte << count;
                 count += 8;
             }
-            _bitIndex = (_bitIndex + num) & 7;
-            return (value & ((int)URShift(0xFFFFFFFFL, 0x20 - num)));
+            _bitIndex = (_bitIndex + bitCount) & 7;
+            return (value & ((int)URShift(0xFFFFFFFFL, 0x20 - bitCount)));
         }
 
         private static int GetCode(sbyte[] data, int[] tree)
@@ -237,7 +237,7 @@ namespace TradeClient.Utils
                 {
                     _bitByte = data[_gIndex++] & 0xff;
                 }
-                node = ((_bitByte & (((int)1) << _bitIndex)) == 0) ? tree[node >> MaxBits] : tree[node & 0xffff];
+                node = ((_bitByte & (1 << _bitIndex)) == 0) ? tree[node >> MaxBits] : tree[node & 0xffff];
                 _bitIndex = (_bitIndex + 1) & 7;
             }
             return (node & 0xffff);
@@ -308,7 +308,7 @@ namespace TradeClient.Utils
                     int node = 0;
                     for (int m = length - 1; m >= 0; m--)
                     {
-                        if ((code & (((int)1) << m)) == 0)
+                        if ((code & (1 << m)) == 0)
                         {
                             int left = tree[node] >> MaxBits;
                             if (left == 0)
@@ -345,7 +345,7 @@ namespace TradeClient.Utils
         {
             if (number < 0L)
             {
-                return ((number >> bits) + (((long)2L) << ~bits));
+                return ((number >> bits) + (2L << ~bits));
             }
             return (number >> bits);
         }
