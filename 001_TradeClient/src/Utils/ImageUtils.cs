@@ -44,11 +44,11 @@ namespace TradeClient.Utils
         public static byte[] BitmapImageToBytes(BitmapImage bmp)
         {
             byte[] buff = null;
-            Stream smarket = bmp.StreamSource;
-            smarket.Position = 0;
-            using (BinaryReader br = new BinaryReader(smarket))
+            Stream stream = bmp.StreamSource;
+            stream.Position = 0;
+            using (BinaryReader br = new BinaryReader(stream))
             {
-                buff = br.ReadBytes((int)smarket.Length);
+                buff = br.ReadBytes((int)stream.Length);
             }
             return buff;
         }
@@ -147,10 +147,10 @@ namespace TradeClient.Utils
             Random rand = new Random();
             for (int i = 0; i < checkCode.Length; i++)
             {
-                int cindex = rand.Next(7);
-                Font f = new System.Drawing.Font("Microsoft Sans Serif", newHeight);//字体
-                Brush b = new System.Drawing.SolidBrush(colorSource[cindex]);//字符画笔
-                g.DrawString(checkCode.Substring(i, 1), f, b, i * newHeight, 0, StringFormat.GenericDefault);
+                int colorIndex = rand.Next(7);
+                Font font = new System.Drawing.Font("Microsoft Sans Serif", newHeight);//字体
+                Brush brush = new System.Drawing.SolidBrush(colorSource[colorIndex]);//字符画笔
+                g.DrawString(checkCode.Substring(i, 1), font, brush, i * newHeight, 0, StringFormat.GenericDefault);
             }
             g.DrawRectangle(new Pen(Color.Black, 0), 0, 0, valiCodeBp.Width - 1, valiCodeBp.Height - 1);
             
