@@ -46,11 +46,11 @@ namespace TradeClient.Utils.UploadHelper
         public static string Upload(string url, UploadFile[] files, NameValueCollection form)
         {
 
-             using (Stream ms = Upload((HttpWebRequest)HttpWebRequest.Create(url), files, form).GetResponseStream())
+             using (Stream stream = Upload((HttpWebRequest)HttpWebRequest.Create(url), files, form).GetResponseStream())
              {
-                 using (StreamReader ss = new StreamReader(ms))
+                 using (StreamReader reader = new StreamReader(stream))
                  {
-                     return ss.ReadToEnd();
+                     return reader.ReadToEnd();
                  }
              }
         }
@@ -69,13 +69,13 @@ namespace TradeClient.Utils.UploadHelper
                     parts.Add(part);
                 }
 
-                int n = 0;
+                int fileIndex = 0;
                 foreach (UploadFile file in files)
                 {
                     StreamMimePart part = new StreamMimePart();
                     if (string.IsNullOrEmpty(file.FieldName))
                     {
-                        file.FieldName = "file" + (n++);
+                        file.FieldName = "file" + (fileIndex++);
                     }
 
                     part.Headers["Content-Disposition"] = "form-data; name=\"" + file.FieldName + "\"; filename=\"" + file.FileName + "\"";
@@ -97,7 +97,7 @@ namespace TradeClient.Utils.UploadHelper
 
                 req.ContentLength = length + postfix.Length;
 
-                byte[] boundaryBuffer = new byte[8192];
+                byte[] buffer = new byte[8192];
                 byte[] crlf = Encoding.UTF8.GetBytes("\r\n");
 
                 using (Stream stream = req.GetRequestStream())
@@ -107,8 +107,8 @@ namespace TradeClient.Utils.UploadHelper
                     {
                         stream.Write(part.Header, 0, part.Header.Length);
                         int size;
-                        while ((size = part.Data.Read(boundaryBuffer, 0, boundaryBuffer.Length)) > 0)
-                            stream.Write(boundaryBuffer, 0, size);
+                        while ((size = part.Data.Read(buffer, 0, buffer.Length)) > 0)
+                            stream.Write(buffer, 0, size);
                         part.Data.Dispose();
                         stream.Write(crlf, 0, crlf.Length);
                     }
@@ -138,8 +138,8 @@ namespace TradeClient.Utils.UploadHelper
         {
             OnSuccessed = null;
 
-            System.Threading.Thread thd = new System.Threading.Thread(() => Work(url, file, form));
-            thd.Start();
+            System.Threading.Thread thread = new System.Threading.Thread(() => Work(url, file, form));
+            thread.Start();
             return "";
         }
 
@@ -172,18 +172,18 @@ namespace TradeClient.Utils.UploadHelper
             {
                 HttpWebResponse response = result as HttpWebResponse;
                 byte[] respBytes = new byte[0];
-                using (Stream ms = response.GetResponseStream())
+                using (Stream stream = response.GetResponseStream())
                 {
                     byte[] buffer = new byte[1024];
                     while (true)
                     {
-                        int bytes = ms.Read(buffer, 0, 1024);
+                        int bytes = stream.Read(buffer, 0, 1024);
                         if (bytes <= 0) break;
 
-                        byte[] resp2 = new byte[respBytes.Length + bytes];
-                        Buffer.BlockCopy(respBytes, 0, resp2, 0, respBytes.Length);
-                        Buffer.BlockCopy(buffer, 0, resp2, respBytes.Length, bytes);
-                        respBytes = resp2;
+                        byte[] combined = new byte[respBytes.Length + bytes];
+                        Buffer.BlockCopy(respBytes, 0, combined, 0, respBytes.Length);
+                        Buffer.BlockCopy(buffer, 0, combined, respBytes.Length, bytes);
+                        respBytes = combined;
                     }
                     if (OnSuccessed != null)
                         OnSuccessed(Convert.ToBase64String(respBytes), null);
@@ -212,17 +212,17 @@ namespace TradeClient.Utils.UploadHelper
                     parts.Add(part);
                 }
 
-                StreamMimePart part1 = new StreamMimePart();
+                StreamMimePart filePart = new StreamMimePart();
 
                 if (string.IsNullOrEmpty(file.FieldName))
                 {
                     file.FieldName = "uploadfile";
                 }
 
-                part1.Headers["Content-Disposition"] = "form-data; name=\"" + file.FieldName + "\"; filename=\"" + file.FileName + "\"";
-                part1.Headers["Content-Type"] = file.ContentType;
-                part1.SetStream(file.Data);
-                parts.Add(part1);
+                filePart.Headers["Content-Disposition"] = "form-data; name=\"" + file.FieldName + "\"; filename=\"" + file.FileName + "\"";
+                filePart.Headers["Content-Type"] = file.ContentType;
+                filePart.SetStream(file.Data);
+                parts.Add(filePart);
 
                 string boundary = "----------" + DateTime.Now.Ticks.ToString("x");
                 req.ContentType = "multipart/form-data; boundary=" + boundary;
@@ -237,7 +237,7 @@ namespace TradeClient.Utils.UploadHelper
 
                 req.ContentLength = length + postfix.Length;
 
-                byte[] boundaryBuffer = new byte[8192];
+                byte[] buffer = new byte[8192];
                 byte[] crlf = Encoding.UTF8.GetBytes("\r\n");
 
                 using (Stream stream = req.GetRequestStream())
@@ -247,8 +247,8 @@ namespace TradeClient.Utils.UploadHelper
                     {
                         stream.Write(part.Header, 0, part.Header.Length);
                         int size;
-                        while ((size = part.Data.Read(boundaryBuffer, 0, boundaryBuffer.Length)) > 0)
-                            stream.Write(boundaryBuffer, 0, size);
+                        while ((size = part.Data.Read(buffer, 0, buffer.Length)) > 0)
+                            stream.Write(buffer, 0, size);
                         part.Data.Dispose();
                         stream.Write(crlf, 0, crlf.Length);
                     }
