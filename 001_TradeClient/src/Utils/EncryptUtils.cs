@@ -462,14 +462,13 @@ namespace TradeClient.Utils
 
         private static void RotSubWord(byte[] word, int round)
         {
-            byte num2 = word[0];
+            byte first = word[0];
             word[0] = word[1];
             word[1] = word[2];
             word[2] = word[3];
-            word[3] = num2;
+            word[3] = first;
             SubBytes(word);
-            int index = 0;
-            word[index] = (byte)(word[index] ^ Rcon[round]);
+            word[0] = (byte)(word[0] ^ Rcon[round]);
         }
 
         private static void XorWord(byte[] word, System.Collections.Generic.List<byte> expandedKey, int offset)
@@ -500,14 +499,14 @@ namespace TradeClient.Utils
 
         private static void MixColumn(byte[] state, int offset)
         {
-            byte num3 = state[offset];
-            byte num = state[offset + 1];
-            byte num2 = state[offset + 2];
-            byte num4 = state[offset + 3];
-            state[offset] = (byte)(((Mul2[num3] ^ Mul3[num]) ^ num2) ^ num4);
-            state[offset + 1] = (byte)(((Mul2[num] ^ Mul3[num2]) ^ num4) ^ num3);
-            state[offset + 2] = (byte)(((Mul2[num2] ^ Mul3[num4]) ^ num3) ^ num);
-            state[offset + 3] = (byte)(((Mul2[num4] ^ Mul3[num3]) ^ num) ^ num2);
+            byte s0 = state[offset];
+            byte s1 = state[offset + 1];
+            byte s2 = state[offset + 2];
+            byte s3 = state[offset + 3];
+            state[offset] = (byte)(((Mul2[s0] ^ Mul3[s1]) ^ s2) ^ s3);
+            state[offset + 1] = (byte)(((Mul2[s1] ^ Mul3[s2]) ^ s3) ^ s0);
+            state[offset + 2] = (byte)(((Mul2[s2] ^ Mul3[s3]) ^ s0) ^ s1);
+            state[offset + 3] = (byte)(((Mul2[s3] ^ Mul3[s0]) ^ s1) ^ s2);
         }
 
         private static void MixColumns(byte[] state)
