@@ -797,7 +797,7 @@ namespace TradeClient.Model
                     {
                         // The raw price is in thousandths, so 12340 becomes 12.34. Null arrays
                         // read as 0.
-                        return (decimal)m_nBidPrice[0] / 1000;
+                        return (decimal)m_nBidPrice[0] / IPRConfig.WARE_PRICE_HAND;
                     }
                     else
                     {
@@ -1059,7 +1059,7 @@ namespace TradeClient.Model
                      {
                          // The ask price is scaled the same way as M_nBuyPrice: thousandths, with
                          // 0 when there are no levels.
-                         return (decimal)m_nOfferPrice[0] / 1000;
+                         return (decimal)m_nOfferPrice[0] / IPRConfig.WARE_PRICE_HAND;
                      }
                      else
                      {
@@ -1604,10 +1604,10 @@ namespace TradeClient.Model
                 if (_wareQuot != null)
                 {
                     M_cWare = _wareQuot.m_cWare;
-                    M_nPrePrice = IPRUtil.GetShowPriceString(_wareQuot.m_nPrePrice.ToString(), 1000);
-                    M_nOpenPrice = IPRUtil.GetShowPriceString(_wareQuot.m_nOpenPrice.ToString(), 1000);
-                    M_nHighPrice = IPRUtil.GetShowPriceString(_wareQuot.m_nHighPrice.ToString(), 1000);
-                    M_nLowPrice = IPRUtil.GetShowPriceString(_wareQuot.m_nLowPrice.ToString(), 1000);
+                    M_nPrePrice = IPRUtil.GetShowPriceString(_wareQuot.m_nPrePrice.ToString(), IPRConfig.WARE_PRICE_HAND);
+                    M_nOpenPrice = IPRUtil.GetShowPriceString(_wareQuot.m_nOpenPrice.ToString(), IPRConfig.WARE_PRICE_HAND);
+                    M_nHighPrice = IPRUtil.GetShowPriceString(_wareQuot.m_nHighPrice.ToString(), IPRConfig.WARE_PRICE_HAND);
+                    M_nLowPrice = IPRUtil.GetShowPriceString(_wareQuot.m_nLowPrice.ToString(), IPRConfig.WARE_PRICE_HAND);
                     // nPrice has to be set before the colour calls below, because they compare
                     // each price with the previous close it holds.
                     nPrice = _wareQuot.m_nPrePrice;
@@ -1641,10 +1641,10 @@ namespace TradeClient.Model
                 }
 
                 // 移出行情接口，封装在品种信息中
-                m_nMinOrderPrice = (decimal)_wareInfo.m_nMinOrderPrice / 1000;
+                m_nMinOrderPrice = (decimal)_wareInfo.m_nMinOrderPrice / IPRConfig.WARE_PRICE_HAND;
                 M_nMinOrderPrice = IPRUtil.GetShowPriceString(m_nMinOrderPrice.ToString());
 
-                M_nNewPrice = IPRUtil.GetShowPriceString(_wareQuot.m_nNewPrice.ToString(), 1000);
+                M_nNewPrice = IPRUtil.GetShowPriceString(_wareQuot.m_nNewPrice.ToString(), IPRConfig.WARE_PRICE_HAND);
                 M_nNewPriceTextColor = SetPropertyTextColor(nPrice, _wareQuot.m_nNewPrice); ;
 
                 // 除以2，历史遗留问题（API取的总手数为买卖加起来的）

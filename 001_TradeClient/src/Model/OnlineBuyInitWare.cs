@@ -277,7 +277,7 @@ namespace TradeClient.Model
         {
             get
             {
-                return IPRUtil.GetShowPriceString(this.m_nContPrice, 1000);
+                return IPRUtil.GetShowPriceString(this.m_nContPrice, IPRConfig.WARE_PRICE_HAND);
             }
             set { this.m_nContPrice = value; }
         }
@@ -554,7 +554,7 @@ namespace TradeClient.Model
         {
             get
             {
-                return IPRUtil.GetShowPriceString(this.Issueprice.ToString(), 1000);
+                return IPRUtil.GetShowPriceString(this.Issueprice.ToString(), IPRConfig.WARE_PRICE_HAND);
             }
         }
 
@@ -692,7 +692,7 @@ namespace TradeClient.Model
         {
             get
             {
-                return IPRUtil.GetShowPriceString(this.First_day_price.ToString(), 1000);
+                return IPRUtil.GetShowPriceString(this.First_day_price.ToString(), IPRConfig.WARE_PRICE_HAND);
             }
         }
 
@@ -880,7 +880,7 @@ namespace TradeClient.Model
         {
             get
             {
-                return IPRUtil.GetShowPriceString(this.Prior_price.ToString(), 1000);
+                return IPRUtil.GetShowPriceString(this.Prior_price.ToString(), IPRConfig.WARE_PRICE_HAND);
             }
         }
 
@@ -984,7 +984,7 @@ namespace TradeClient.Model
         {
             get
             {
-                return IPRUtil.GetShowPriceString(this.Contprice.ToString(), 1000);
+                return IPRUtil.GetShowPriceString(this.Contprice.ToString(), IPRConfig.WARE_PRICE_HAND);
             }
         }
 
