@@ -13,7 +13,7 @@ namespace TradeClient.Model
         /// <summary>
         /// Keeps the raw server order that this row was built from.
         /// </summary>
-        private IPRCommunication.OM_CANCELLATION_QUERY_ANSW.COrder item;
+        private IPRCommunication.OM_CANCELLATION_QUERY_ANSW.COrder order;
         public string M_nDate { get; set; }          // 委托日期
         public string M_nSerialNo { get; set; }      // 委托序号 
         public string M_cWareID { get; set; }   // 品种代码
@@ -67,7 +67,7 @@ namespace TradeClient.Model
         public string M_cWareName { get; set; }
         public CancelOrderModel(IPRCommunication.OM_CANCELLATION_QUERY_ANSW.COrder corder) 
         {
-            item = corder;
+            order = corder;
             M_nDate = IPRUtil.UInt32DateToYYYYMMDDFromUInt32(corder.m_nDate);
             // The serial number is zero-padded to six digits, so 42 shows as "000042".
             M_nSerialNo = corder.m_nSerialNo.ToString("D6");

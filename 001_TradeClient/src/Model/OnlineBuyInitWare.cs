@@ -44,11 +44,11 @@ namespace TradeClient.Model
                     // "正常" rather than showing a raw id.
                     if (AppDataCenter.SharedInstance.ActivityList != null)
                     {
-                        foreach (ActivityInfo ainfo in AppDataCenter.SharedInstance.ActivityList)
+                        foreach (ActivityInfo activity in AppDataCenter.SharedInstance.ActivityList)
                         {
-                            if (ainfo.Id == Activityid)
+                            if (activity.Id == Activityid)
                             {
-                                return ainfo.ActiveName;
+                                return activity.ActiveName;
                             }
                         }
                     }

@@ -11,35 +11,35 @@ namespace TradeClient.Model
     /// </summary>
     public class QuotWareRecordSender
     {
-        private QC_WARE_QUOT_REQ _sender;
-        public QuotWareRecordSender(QC_WARE_QUOT_REQ sender)
+        private QC_WARE_QUOT_REQ _request;
+        public QuotWareRecordSender(QC_WARE_QUOT_REQ request)
         {
-            _sender = sender;
+            _request = request;
         }
 
         public int SizeOfHead()
         {
-            return IPRUtil.SizeOfStruct(_sender.m_Head);
+            return IPRUtil.SizeOfStruct(_request.m_Head);
         }
 
         public int SizeOfData()
         {
             // Each ware code takes exactly 12 bytes. m_pData must hold at least m_nCount × 12
             // UTF-8 bytes, or the block copy throws.
-            return _sender.m_nCount * 12;//_nCount个12字节长
+            return _request.m_nCount * 12;//_nCount个12字节长
         }
 
         public int SizeOfStruct()
         {
             int sizeBytes = 0;
             sizeBytes += SizeOfHead();
-            sizeBytes += IPRUtil.SizeBytesOfType(_sender.m_nCount);//_nCount自身的大小
-            sizeBytes += IPRUtil.SizeBytesOfType(_sender.m_nWareType);//_nWareType自身大小
+            sizeBytes += IPRUtil.SizeBytesOfType(_request.m_nCount);//_nCount自身的大小
+            sizeBytes += IPRUtil.SizeBytesOfType(_request.m_nWareType);//_nWareType自身大小
             sizeBytes += SizeOfData();
 
             // Writing the total length into the header here means the header must be serialized
             // after this call. GetStructBytes relies on that by sizing the buffer first.
-            _sender.m_Head.m_nLen = (ushort)sizeBytes;
+            _request.m_Head.m_nLen = (ushort)sizeBytes;
 
             return sizeBytes;
         }
@@ -51,14 +51,14 @@ namespace TradeClient.Model
             int index = 0;
 
             //拷贝数据
-            Buffer.BlockCopy(IPRUtil.StructToBytes(_sender.m_Head), 0, body, index, this.SizeOfHead());
+            Buffer.BlockCopy(IPRUtil.StructToBytes(_request.m_Head), 0, body, index, this.SizeOfHead());
             index += this.SizeOfHead();
 
             // The ware type is written before the count. The sizes are summed in the other order,
             // which gives the same total.
-            index = IPRUtil.CopyNumberToBytes(_sender.m_nWareType, body, index);
-            index = IPRUtil.CopyNumberToBytes(_sender.m_nCount, body, index);
-            Buffer.BlockCopy(System.Text.Encoding.UTF8.GetBytes(_sender.m_pData), 0, body, index, this.SizeOfData());
+            index = IPRUtil.CopyNumberToBytes(_request.m_nWareType, body, index);
+            index = IPRUtil.CopyNumberToBytes(_request.m_nCount, body, index);
+            Buffer.BlockCopy(System.Text.Encoding.UTF8.GetBytes(_request.m_pData), 0, body, index, this.SizeOfData());
 
             return body;
         }
