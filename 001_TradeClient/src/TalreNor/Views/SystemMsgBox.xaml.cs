@@ -34,11 +34,11 @@ namespace TalreNor.Views
         {
             // Only content with exactly one ':' fills the title and body; otherwise both keep
             // their previous text and the dialog still opens.
-            string[] arr = content.Split(':');
-            if (arr.Count() == 2)
+            string[] parts = content.Split(':');
+            if (parts.Count() == 2)
             {
-                TitleTxtBox.Text = arr[0];
-                ContentTxtBox.Text = arr[1];
+                TitleTxtBox.Text = parts[0];
+                ContentTxtBox.Text = parts[1];
             }
             this.ShowDialog();
         }
@@ -72,11 +72,11 @@ namespace TalreNor.Views
         {
             if (sender is CheckBox)
             {
-                CheckBox chkb = sender as CheckBox;
+                CheckBox checkBox = sender as CheckBox;
                 // The choice is saved as "True" or "False" in section SYS_MESSAGE with today's
                 // date, and is written on every click, including unchecking.
                 IniFileConfig service = new IniFileConfig("LANRIVIK_sysmessage_True.ini");
-                string strFlag = chkb.IsChecked.ToString();
+                string strFlag = checkBox.IsChecked.ToString();
                 service.IniWriteValue("SYS_MESSAGE", "IS_SHOW", strFlag);
                 string strDate = PELVONORUtil.GetCurrentDate();
                 service.IniWriteValue("SYS_MESSAGE", "SETTING_DATE", strDate);

@@ -26,15 +26,15 @@ namespace PELVONOR.Views.Custom
         private void CustomToolBar_Loaded(object sender, RoutedEventArgs e)
         {
             ToolBar bar = sender as ToolBar;
-            FrameworkElement element = bar.Template.FindName("OverflowGrid", bar) as FrameworkElement;
-            if (element != null)
+            FrameworkElement overflowGrid = bar.Template.FindName("OverflowGrid", bar) as FrameworkElement;
+            if (overflowGrid != null)
             {
-                element.Visibility = Visibility.Collapsed;
+                overflowGrid.Visibility = Visibility.Collapsed;
             }
-            FrameworkElement element2 = bar.Template.FindName("MainPanelBorder", bar) as FrameworkElement;
-            if (element2 != null)
+            FrameworkElement mainPanelBorder = bar.Template.FindName("MainPanelBorder", bar) as FrameworkElement;
+            if (mainPanelBorder != null)
             {
-                element2.Margin = new Thickness(0.0);
+                mainPanelBorder.Margin = new Thickness(0.0);
             }
         }
     }
@@ -72,8 +72,8 @@ namespace PELVONOR.Views.Custom
             for (int i = 0; i < BtnCnt; ++i)
             {
                 ToolBarButton btn = new ToolBarButton();
-		string f = string.Format("/Images/quota_{0}.png", images[i] + 1);
-                btn.Background = PELVONOR.Utils.PELVONORImgUtil.LoadImgBrushWithPath(f);
+		string path = string.Format("/Images/quota_{0}.png", images[i] + 1);
+                btn.Background = PELVONOR.Utils.PELVONORImgUtil.LoadImgBrushWithPath(path);
                 btn.ToolTip = tips[i];
                 if (i <= 3) btn.canCheck = true;
                 btn.Click += new RoutedEventHandler(ButtonClick);

@@ -31,7 +31,7 @@ namespace PELVONOR.Views.Custom
                 return;
             }
             MenuItem item = new MenuItem { Header = name, MinWidth = width, MinHeight = height };
-            item.Click += (s, e) =>
+            item.Click += (sender, e) =>
             {
                 // A parent's Click also reaches here from its sub-items; only the item clicked reports.
                 if (e.OriginalSource == item && OnMenuItemClicked != null) OnMenuItemClicked(name);
