@@ -73,10 +73,10 @@ namespace DRAROVEX.CustomControl
 
         public BusyIndicator()
         {
-            this.Loaded += new RoutedEventHandler(ControlBusyDecorator_Loaded);
+            this.Loaded += new RoutedEventHandler(BusyIndicator_Loaded);
         }
 
-        void ControlBusyDecorator_Loaded(object sender, RoutedEventArgs e)
+        void BusyIndicator_Loaded(object sender, RoutedEventArgs e)
         {
             var elem = this.Parent;
 
@@ -96,15 +96,15 @@ namespace DRAROVEX.CustomControl
             AdornerLayer layer = AdornerLayer.GetAdornerLayer(this);
             if (layer != null)
             {
-                Panel p = this.Parent as Panel;
-                adorner = new BusyAdorner(p);
+                Panel panel = this.Parent as Panel;
+                adorner = new BusyAdorner(panel);
                 adorner.SetMessage(Text);
                 // Passes the adorner's cancel on through the indicator's own Cancel, keeping the
                 // adorner as the sender.
-                adorner.Cancel += (s1, e1) => {
+                adorner.Cancel += (sender, e) => {
                     if (this.Cancel != null)
                     {
-                        this.Cancel(s1, e1);
+                        this.Cancel(sender, e);
                     }
                 };
                 layer.Add(adorner);
@@ -137,15 +137,15 @@ namespace DRAROVEX.CustomControl
 
         public static void OnIsBusyPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            BusyIndicator b = d as BusyIndicator;
+            BusyIndicator indicator = d as BusyIndicator;
             bool isBusy = (bool)(e.NewValue);
             if (isBusy)
             {
-                b.ShowAdorner();
+                indicator.ShowAdorner();
             }
             else
             {
-                b.HideAdorner();
+                indicator.HideAdorner();
             }
         }
 
@@ -161,11 +161,11 @@ namespace DRAROVEX.CustomControl
         /// </summary>
         public static void OnTextPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            BusyIndicator b = d as BusyIndicator;
+            BusyIndicator indicator = d as BusyIndicator;
             string text = e.NewValue as string;
-            if (b.adorner != null)
+            if (indicator.adorner != null)
             {
-                b.adorner.SetMessage(text);
+                indicator.adorner.SetMessage(text);
             }
         }
 

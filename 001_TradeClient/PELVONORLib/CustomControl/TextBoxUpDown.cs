@@ -87,13 +87,13 @@ namespace DRAROVEX.CustomControl
         /// <summary>
         /// Represents the handler for Value's PropertyChangedCallback.
         /// </summary>
-        /// <param name="obj">Element with changed property.</param>
+        /// <param name="element">Element with changed property.</param>
         /// <param name="args">Incapsulates old and new value of the changed property.</param>
-        private static void OnValueChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+        private static void OnValueChanged(DependencyObject element, DependencyPropertyChangedEventArgs args)
         {
             // Raises automation, then the routed ValueChanged event, then refreshes the displayed
             // text, always with the coerced value.
-            TextBoxUpDown owner = (TextBoxUpDown)obj;
+            TextBoxUpDown owner = (TextBoxUpDown)element;
             decimal oldValue = (decimal)args.OldValue;
             decimal newValue = (decimal)args.NewValue;
 
@@ -376,8 +376,7 @@ namespace DRAROVEX.CustomControl
             m_NumberFormatInfo.NumberDecimalDigits = DecimalPlaces;
             // The "f" format with NumberDecimalDigits pads or trims to DecimalPlaces, so 3 with 2
             // places shows as "3.00".
-            string f = Value.ToString("f", m_NumberFormatInfo);
-            ValueString = f;
+            ValueString = Value.ToString("f", m_NumberFormatInfo);
 
             // Overwrites any text the user typed that was not yet parsed.
             textBox.Text = ValueString;
@@ -531,18 +530,17 @@ namespace DRAROVEX.CustomControl
         {
             string text = textBox.Text;
 
-            decimal v;
+            decimal parsed;
             // Parses with the same number format the text is shown in; text that fails to parse
             // leaves Value and the text box unchanged.
-            if (decimal.TryParse(text, NumberStyles.Number, m_NumberFormatInfo, out v))
+            if (decimal.TryParse(text, NumberStyles.Number, m_NumberFormatInfo, out parsed))
             {
                 // The coerced Value is formatted below, so out-of-range input shows the clamped
                 // number that Value holds.
-                Value = v;
+                Value = parsed;
 
                 m_NumberFormatInfo.NumberDecimalDigits = DecimalPlaces;
-                string f = Value.ToString("f", m_NumberFormatInfo);
-                ValueString = f;
+                ValueString = Value.ToString("f", m_NumberFormatInfo);
                 textBox.Text = ValueString;
             }
         }
