@@ -128,18 +128,18 @@ namespace WPFSqliteDemo.PrintExport
                 flowDoc.Blocks.Add(tablepages);
 
                 Table table = new Table() { Style = borderedTable };
-                TableRowGroup rg = new TableRowGroup() { Name = "tableRowGroup" };
-                TableRow tr1 = new TableRow() { FontWeight = FontWeights.Bold, Background = Brushes.LightGray };
+                TableRowGroup rowGroup = new TableRowGroup() { Name = "tableRowGroup" };
+                TableRow headerRow = new TableRow() { FontWeight = FontWeights.Bold, Background = Brushes.LightGray };
                 foreach (DataGridColumn dataGridColumn in dataGrid.Columns)
                 {
                     TableCell cell = new TableCell(new Paragraph(new Run(((DataGridTextColumn)dataGridColumn).Header.ToString()))) { Style = borderedCell };
-                    tr1.Cells.Add(cell);
+                    headerRow.Cells.Add(cell);
                 }
-                rg.Rows.Add(tr1);
+                rowGroup.Rows.Add(headerRow);
 
                 for (int i = 0; i < dataGrid.Items.Count; i++)
                 {
-                    TableRow tr2 = new TableRow();
+                    TableRow dataRow = new TableRow();
                     for (int j = 0; j < dataGrid.Columns.Count; j++)
                     {
                         DataGridCell dgCell = GetCell(dataGrid, i, j);
@@ -147,18 +147,18 @@ namespace WPFSqliteDemo.PrintExport
                         {
                             TextBlock content = dgCell.Content as TextBlock;
                             TableCell cell = new TableCell(new Paragraph(new Run(content == null ? "" : content.Text))) { Style = borderedCell };
-                            tr2.Cells.Add(cell);
+                            dataRow.Cells.Add(cell);
                         }
                         else
                         {
                             TableCell cell = new TableCell(new Paragraph(new Run(""))) { Style = borderedCell };
-                            tr2.Cells.Add(cell);
+                            dataRow.Cells.Add(cell);
                         }
                     }
-                    rg.Rows.Add(tr2);
+                    rowGroup.Rows.Add(dataRow);
                 }
 
-                table.RowGroups.Add(rg);
+                table.RowGroups.Add(rowGroup);
                 flowDoc.Blocks.Add(table);
             }
         }
