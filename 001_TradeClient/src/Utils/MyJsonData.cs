@@ -8,50 +8,50 @@ namespace TradeClient.Utils
 {
     internal class MyJsonData : JsonData
     {
-        private static void WriteJson(IJsonWrapper obj, JsonWriter writer)
+        private static void WriteJson(IJsonWrapper value, JsonWriter writer)
         {
-            if (obj == null)
+            if (value == null)
             {
                 writer.Write("");
                 return;
             }
-            if (obj.IsString)
+            if (value.IsString)
             {
-                writer.Write(obj.GetString());
+                writer.Write(value.GetString());
                 return;
             }
-            if (obj.IsBoolean)
+            if (value.IsBoolean)
             {
-                writer.Write(obj.GetBoolean());
+                writer.Write(value.GetBoolean());
                 return;
             }
-            if (obj.IsDouble)
+            if (value.IsDouble)
             {
-                writer.Write(obj.GetDouble());
+                writer.Write(value.GetDouble());
                 return;
             }
-            if (obj.IsInt)
+            if (value.IsInt)
             {
-                writer.Write(obj.GetInt());
+                writer.Write(value.GetInt());
                 return;
             }
-            if (obj.IsLong)
+            if (value.IsLong)
             {
-                writer.Write(obj.GetLong());
+                writer.Write(value.GetLong());
                 return;
             }
-            if (obj.IsArray)
+            if (value.IsArray)
             {
                 writer.WriteArrayStart();
-                foreach (JsonData item in (IList)obj)
+                foreach (JsonData item in (IList)value)
                     WriteJson(item, writer);
                 writer.WriteArrayEnd();
                 return;
             }
-            if (obj.IsObject)
+            if (value.IsObject)
             {
                 writer.WriteObjectStart();
-                foreach (DictionaryEntry entry in (IOrderedDictionary)obj)
+                foreach (DictionaryEntry entry in (IOrderedDictionary)value)
                 {
                     writer.WritePropertyName((string)entry.Key);
                     WriteJson((JsonData)entry.Value, writer);
