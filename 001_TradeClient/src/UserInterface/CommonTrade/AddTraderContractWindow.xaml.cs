@@ -67,7 +67,7 @@ namespace TradeClient.UserInterface.CommonTrade
             string remark = this.RemarkText.Text.Trim();
 
             // The contact is stored under the trader id of the current session.
-            WarePickup traderconmol = new WarePickup()
+            WarePickup contact = new WarePickup()
             {
                 Traderid = DataCenter.AppDataCenter.SharedInstance.TraderId,
                 Username = username,
@@ -90,7 +90,7 @@ namespace TradeClient.UserInterface.CommonTrade
                         this.Close();
                     }
                 }
-            }.AllHttpRequest(new Dictionary<string, Object>() { { "WarePickup", traderconmol } }, 188);
+            }.AllHttpRequest(new Dictionary<string, Object>() { { "WarePickup", contact } }, 188);
         }
     }
 }

@@ -62,8 +62,8 @@ namespace TradeClient.UserInterface.CommonTrade
                         {
                             // Quantities must parse as whole numbers; "-" or decimal text is
                             // dropped without changing the selected quantity.
-                            int num = int.Parse(value);
-                            superWindow.CurrentSelectedNum = num;
+                            int quantity = int.Parse(value);
+                            superWindow.CurrentSelectedNum = quantity;
                         }
                         catch
                         { }

@@ -11,7 +11,6 @@ using LitJson;
 using TradeClient.UserInterface.CommonTrade;
 using TradeClient.UserInterface.SelectFunction;
 using System.Diagnostics.Contracts;
-using WareKeyValue = TradeClient.Model.CoreWareModel;
 
 
 
@@ -50,7 +49,7 @@ namespace TradeClient.UserInterface.CommonTrade
             if (currentModel != null)
             {
                 //切换currentWare
-                WareKeyValue currentWare = AppDataCenter.SharedInstance.GetWareModelWithWareId(currentModel.M_cWareID);
+                CoreWareModel currentWare = AppDataCenter.SharedInstance.GetWareModelWithWareId(currentModel.M_cWareID);
                 AppDataCenter.SharedInstance.MainWindow.CurrentWare = currentWare;
                 //切换当前底部报价内容区域
                 AppDataCenter.SharedInstance.MainWindow.IsDownSectionDown = true;

@@ -105,11 +105,11 @@ namespace TradeClient.UserInterface.CommonTrade
         {
             InitializeComponent();
             // Editing the limit buy price recomputes the buyable counts straight away.
-            entrust_buy_warePrice.onTextChanged += (A_1, A_2) =>
+            entrust_buy_warePrice.onTextChanged += (sender, e) =>
             {
                 UpdateEntrustQuantity();
             };
-            this.Loaded += (A_1, A_2) =>
+            this.Loaded += (sender, e) =>
             {
                 // WPF can raise Loaded more than once, for example when the control is removed
                 // from the visual tree and added back, so UpdateBindingDataSource must be

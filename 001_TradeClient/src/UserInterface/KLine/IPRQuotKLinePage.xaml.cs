@@ -178,7 +178,7 @@ namespace TradeClient.UserInterface.KLine
         /// </summary>
         /// <param name="wareId">商品代码</param>
         /// <param name="period">周期</param>
-        public void ShowWithWareId(string _wareId, short period = 1)
+        public void ShowWithWareId(string wareId, short period = 1)
         {
             if (TradeClient.DataCenter.AppDataCenter.SharedInstance.MainWindow.IsDownSectionDown)//恢复合约下方的详情,图表上方的选项
             {
@@ -196,12 +196,12 @@ namespace TradeClient.UserInterface.KLine
             TradeClient.NetWork.IPRRequstManager.SharedQuotRequestManager.SendGetQSTime();
             BellaTix.DataSource.PELVONORDataSourceCenter.SharedInstance.IsIPR = true;
 
-            WareId = _wareId;
+            WareId = wareId;
 
             // Both lookups go through the shared data center by id; the quote model supplies the
             // view's previous close and last quantity and money.
-            CurrentWare = TradeClient.DataCenter.AppDataCenter.SharedInstance.GetWareModelWithWareId(_wareId);
-            TradeClient.Model.WareQuotModel model = TradeClient.DataCenter.AppDataCenter.SharedInstance.GetWareQuotByWareId(_wareId);
+            CurrentWare = TradeClient.DataCenter.AppDataCenter.SharedInstance.GetWareModelWithWareId(wareId);
+            TradeClient.Model.WareQuotModel model = TradeClient.DataCenter.AppDataCenter.SharedInstance.GetWareQuotByWareId(wareId);
 
             //股票信号界面
             kLineView = new INBKLineView
@@ -210,13 +210,13 @@ namespace TradeClient.UserInterface.KLine
                 HorizontalAlignment = HorizontalAlignment.Stretch,
                 Background = Brushes.Black,
                 TimeSpan = period,
-                WareId = _wareId,
+                WareId = wareId,
                 IsShowPriceLab = false,
                 PreClose = (int)model.m_nPrePrice,
                 LastContQty = model.m_nContQty,
                 LastContMoney = model.m_nMoney,
             };
-            TradeClient.DataCenter.AppDataCenter.SharedInstance.CurrentShowWareId = _wareId;
+            TradeClient.DataCenter.AppDataCenter.SharedInstance.CurrentShowWareId = wareId;
             // The shared data source keeps the same last quantity and money as the view.
             PELVONORDataSourceCenter.SharedInstance.nLastContMoney = model.m_nMoney;
             PELVONORDataSourceCenter.SharedInstance.nLastContQty = model.m_nContQty;
@@ -336,11 +336,11 @@ namespace TradeClient.UserInterface.KLine
             }
 
             //获取最后一根K线的数据
-            List<INBKLineItemModel> List = PELVONORDataSourceCenter.SharedInstance.GetTrend(kLineViewWareId, period);
+            List<INBKLineItemModel> kLineList = PELVONORDataSourceCenter.SharedInstance.GetTrend(kLineViewWareId, period);
             // A null or empty result leaves the lines already shown.
-            if (List != null && List.Count > 0)
+            if (kLineList != null && kLineList.Count > 0)
             {
-                kLineView.KlinesModels = List;
+                kLineView.KlinesModels = kLineList;
             }
         }
 
@@ -550,10 +550,10 @@ namespace TradeClient.UserInterface.KLine
             {
                 wareId = kLineView.ConvertMarketWareId;
             }
-            List<INBKLineItemModel> List = PELVONORDataSourceCenter.SharedInstance.GetTrend(wareId, period);
+            List<INBKLineItemModel> kLineList = PELVONORDataSourceCenter.SharedInstance.GetTrend(wareId, period);
             // History is asked for only when some lines are already loaded and the period is not
             // 0; the start index comes from the view for that period.
-            if (List != null && List.Count > 0 && period != 0)
+            if (kLineList != null && kLineList.Count > 0 && period != 0)
             {
                 uint startIdx = (uint)kLineView.GetStartReqIndex(period);
                 // The view's request count is narrowed to short for the request.

@@ -212,9 +212,9 @@ namespace TradeClient.UserInterface.TopMenu.Price
             {
                 if (MarketTabControl != null && MarketTabControl.Items.Count > 0)
                 {
-                    for(int iii=0; iii< MarketTabControl.Items.Count; iii++)
+                    for(int i=0; i< MarketTabControl.Items.Count; i++)
                     {
-                        TabItem item = (TabItem)MarketTabControl.Items[iii];
+                        TabItem item = (TabItem)MarketTabControl.Items[i];
                         // Only the first tab named "UserFav" is updated; nothing happens if the
                         // tab has not been created yet.
                         if (!string.IsNullOrEmpty(item.Name) && item.Name == "UserFav")

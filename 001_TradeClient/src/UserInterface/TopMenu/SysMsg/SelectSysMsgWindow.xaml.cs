@@ -41,7 +41,7 @@ namespace TradeClient.UserInterface.TopMenu.SysMsg
             // Registered on Loaded rather than in the constructor, so focus returns to the main
             // window whichever way this window is closed; a null superWindow (parameterless
             // constructor) skips it.
-            Closing += (A_1, A_2) =>
+            Closing += (closingSender, closingArgs) =>
             {
                 if (superWindow != null) superWindow.Focus();
             };
@@ -57,14 +57,14 @@ namespace TradeClient.UserInterface.TopMenu.SysMsg
 
             DBServiceControl dbServeice = new DBServiceControl()
             {
-                resultSelectMsgHandler = new ResultJsonStringHandler(json1 =>
+                resultSelectMsgHandler = new ResultJsonStringHandler(jsonString =>
                 {
                     IPRUtil.HandlerResultWaitLoading(busyCtrl);
                     // On a failed reply the grid keeps whatever it showed before.
-                    if (IPRUtil.IsJsonStringSuccess(json1))
+                    if (IPRUtil.IsJsonStringSuccess(jsonString))
                     {
                         // A reply that cannot be parsed gives an empty list rather than null.
-                        SysMsgDataGrid.ItemsSource = IPRUtil.JsonToObject<List<NewSysMsg>>(json1, new List<NewSysMsg>());
+                        SysMsgDataGrid.ItemsSource = IPRUtil.JsonToObject<List<NewSysMsg>>(jsonString, new List<NewSysMsg>());
 
                     }
                 }),
@@ -90,7 +90,7 @@ namespace TradeClient.UserInterface.TopMenu.SysMsg
                 Dictionary<string, RoutedEventHandler> intelProMenu = new Dictionary<string, RoutedEventHandler>();
                  
                 // 信息
-                intelProMenu.Add("系统消息详情", (a, b) =>
+                intelProMenu.Add("系统消息详情", (menuSender, menuArgs) =>
                 {
                     // Only one detail window at a time: it is reopened only when none exists or
                     // the last one has closed; otherwise the open one is brought forward, still

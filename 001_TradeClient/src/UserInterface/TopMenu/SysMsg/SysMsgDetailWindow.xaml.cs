@@ -35,7 +35,7 @@ namespace TradeClient.UserInterface.TopMenu.SysMsg
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
           
-            this.Cancel.Click += (A_1, A_2) =>
+            this.Cancel.Click += (cancelSender, cancelArgs) =>
             {
                 this.superWindow.Focus();
                 this.Close();
