@@ -90,7 +90,7 @@ namespace TradeClient.UserInterface.CommonTrade
                         this.Close();
                     }
                 }
-            }.AllHttpRequest(new Dictionary<string, Object>() { { "WarePickup", contact } }, 188);
+            }.AllHttpRequest(new Dictionary<string, Object>() { { "WarePickup", contact } }, DBServiceControlSwitch.AddTraderContact);
         }
     }
 }

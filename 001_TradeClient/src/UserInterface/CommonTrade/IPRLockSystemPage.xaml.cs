@@ -55,7 +55,7 @@ namespace TradeClient.UserInterface.CommonTrade
             }
 
             // Falls back to the stored ini entry only when no user name is held in memory.
-            IniFileConfig iniFileEntity = new IniFileConfig("LANRIVIK_client_True.ini");
+            IniFileConfig iniFileEntity = new IniFileConfig(IPRConfig.USER_INFO_FILE_NAME);
             //获取账户名+密码
             string name = iniFileEntity.IniReadValue("USER", "NAME");
 

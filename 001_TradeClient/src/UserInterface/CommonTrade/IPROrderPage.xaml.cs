@@ -599,7 +599,7 @@ namespace TradeClient.UserInterface.CommonTrade
 
             var dict = new Dictionary<string, object>() { { "issueOrPriorQuery", condition } };
             // Request code 187 selects the contract query.
-            control.AllHttpRequest(dict, 187); //合约查询
+            control.AllHttpRequest(dict, (byte)TradeType.SelectWarePickComContractService); //合约查询
             
         }
         #endregion
@@ -656,7 +656,7 @@ namespace TradeClient.UserInterface.CommonTrade
 
             var dict = new Dictionary<string, object>() { { "condition", condition } };
             // Request code 189 selects the pickup-slip query.
-            control.AllHttpRequest(dict, 189); //提货单查询
+            control.AllHttpRequest(dict, DBServiceControlSwitch.SelectWarePickup); //提货单查询
         }
 
         private void more_Click(object sender, RoutedEventArgs e)

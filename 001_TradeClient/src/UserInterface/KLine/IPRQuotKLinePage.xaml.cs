@@ -279,7 +279,7 @@ namespace TradeClient.UserInterface.KLine
             }
             reqCount = 1000;
             // First page: 1000 ticks from offset 0, which is why reqCount is set to 1000 above.
-            TradeClient.DataCenter.AppDataCenter.SharedInstance.SelectWareTick(wareId, 1, 0, 1000);
+            TradeClient.DataCenter.AppDataCenter.SharedInstance.SelectWareTick(wareId, 1, 0, IPRConfig.DEAL_DETAIL_REQ_NUM);
         }
 
         /// <summary>
@@ -290,7 +290,7 @@ namespace TradeClient.UserInterface.KLine
         {
             if (reqCount < total)
             {
-                TradeClient.DataCenter.AppDataCenter.SharedInstance.SelectWareTick(wareid, 1, reqCount, 1000);
+                TradeClient.DataCenter.AppDataCenter.SharedInstance.SelectWareTick(wareid, 1, reqCount, IPRConfig.DEAL_DETAIL_REQ_NUM);
                 reqCount += 1000;
             }
         }

@@ -72,7 +72,7 @@ namespace TradeClient.UserInterface.TopMenu.SysMsg
 
             // No request body is sent; 0xb0 selects the notice query whose reply goes to
             // resultSelectMsgHandler.
-            dbServeice.AllHttpRequest(null, 0xb0);
+            dbServeice.AllHttpRequest(null, DBServiceControlSwitch.SelectMsg);
         }
 
         private void SysMsgDataGrid_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
