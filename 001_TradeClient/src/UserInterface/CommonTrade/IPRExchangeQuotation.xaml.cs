@@ -90,9 +90,9 @@ namespace TradeClient.UserInterface.CommonTrade
                     {
                         Label currentLabel = (Label)item;
                         string currentTag = "";
-                        if (((Label)item).Tag != null)
+                        if (currentLabel.Tag != null)
                         {
-                            currentTag = ((Label)item).Tag.ToString();
+                            currentTag = currentLabel.Tag.ToString();
                         }
 
                         if (currentTag == "SelectedPrice" || currentTag == "SelectedNum")

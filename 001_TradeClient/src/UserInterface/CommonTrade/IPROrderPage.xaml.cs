@@ -168,7 +168,7 @@ namespace TradeClient.UserInterface.CommonTrade
                     m_nDate = order.m_nDate,
                     m_nSerialNo = order.M_nSerialNo,
                     m_cWare = order.M_cWareID.CopyToCharArray(0, 12),
-                    m_nPrice = (uint)order.M_nPrice,
+                    m_nPrice = order.M_nPrice,
                     m_nProfitPrice = 0,
                     m_nLossPrice = 0,
                     m_nFloatPrice = 0,
@@ -470,7 +470,7 @@ namespace TradeClient.UserInterface.CommonTrade
                 this.entrust_order_datagrid.EntrustOrderList.Items.Refresh();
                 // Turns the row offset into a 1-based page number, e.g. offset 200 with size 100
                 // gives page 3.
-                this.pageIndexEntrustLabel.Content = (int)(offset / DefultSize + 1);
+                this.pageIndexEntrustLabel.Content = offset / DefultSize + 1;
                 // Ceiling division, e.g. total 250 with size 100 gives 3 pages. A total of 0 gives
                 // 0 pages, so "next page" then reports the last page.
                 int count = total % DefultSize > 0 ? total / DefultSize + 1 : total / DefultSize;
@@ -520,7 +520,7 @@ namespace TradeClient.UserInterface.CommonTrade
                 }
                 this.deal_order_datagrid.OpenOrderList.ItemsSource = this.openOrderList;
                 this.deal_order_datagrid.OpenOrderList.Items.Refresh();
-                this.pageIndexOpenLabel.Content = (int)(offset / DefultSize + 1);
+                this.pageIndexOpenLabel.Content = offset / DefultSize + 1;
                 int count = total % DefultSize > 0 ? total / DefultSize + 1 : total / DefultSize;
                 this.totalCountOpenLabel.Content = string.Format("{0}", count);
             });

@@ -428,8 +428,7 @@ namespace TradeClient.UserInterface.TopMenu.Price
             object selectItem = MarketTabControl.SelectedContent;
             if (selectItem != null && selectItem is WareQuotListControl)
             {
-                var objQuotListControl = selectItem as WareQuotListControl;
-                return objQuotListControl;
+                return selectItem as WareQuotListControl;
             }
             return null;
         }
