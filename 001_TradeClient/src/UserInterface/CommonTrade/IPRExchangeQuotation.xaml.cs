@@ -62,8 +62,8 @@ namespace TradeClient.UserInterface.CommonTrade
                         {
                             // Quantities must parse as whole numbers; "-" or decimal text is
                             // dropped without changing the selected quantity.
-                            int num = int.Parse(value);
-                            superWindow.CurrentSelectedNum = num;
+                            int quantity = int.Parse(value);
+                            superWindow.CurrentSelectedNum = quantity;
                         }
                         catch
                         { }
@@ -90,9 +90,9 @@ namespace TradeClient.UserInterface.CommonTrade
                     {
                         Label currentLabel = (Label)item;
                         string currentTag = "";
-                        if (((Label)item).Tag != null)
+                        if (currentLabel.Tag != null)
                         {
-                            currentTag = ((Label)item).Tag.ToString();
+                            currentTag = currentLabel.Tag.ToString();
                         }
 
                         if (currentTag == "SelectedPrice" || currentTag == "SelectedNum")
