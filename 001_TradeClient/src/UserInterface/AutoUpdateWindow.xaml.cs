@@ -41,9 +41,9 @@ namespace TradeClient.UserInterface
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
             BottomLabel.Content = "版权所有：" + TradeClient.Properties.Resources.MyAppName;
-            this.MouseLeftButtonDown += (A_1, A_2) => { this.DragMove(); };
+            this.MouseLeftButtonDown += (sender, e) => { this.DragMove(); };
 
-            Cancel.Click += (A_0, A_1) =>
+            Cancel.Click += (sender, e) =>
             {
                 if (IPRUtil.IsConfirm("确定退出系统", "提示框"))
                 {

@@ -69,9 +69,9 @@ namespace TradeClient.UserInterface
             this.CheckUpdateLabel.Content = TradeClient.Properties.Resources.MyAppName;
 
             //鼠标事件
-            this.MouseLeftButtonDown += (A_1, A_2) => { this.DragMove(); };
+            this.MouseLeftButtonDown += (sender, e) => { this.DragMove(); };
             //取消按钮
-            this.Cancel.Click += (A_0, A_1) =>
+            this.Cancel.Click += (sender, e) =>
             {
                 if (Utils.IPRUtil.IsConfirm("确定退出系统", "提示框"))
                 {
@@ -84,7 +84,7 @@ namespace TradeClient.UserInterface
             //异步多线程 请求服务端
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += new DoWorkEventHandler(worker_DoWork);
-            worker.RunWorkerCompleted += (A_1, A_2) =>
+            worker.RunWorkerCompleted += (sender, e) =>
             {
                 // The same login window as the server-error path opens, whichever comes first,
                 // unless a new version was found: the update then closes this window itself.
@@ -426,7 +426,7 @@ namespace TradeClient.UserInterface
             {
                 BackgroundWorker worker = new BackgroundWorker();
                 worker.DoWork += new DoWorkEventHandler(worker_DoWork);
-                worker.RunWorkerCompleted += (A_1, A_2) =>
+                worker.RunWorkerCompleted += (sender, e) =>
                 {
                     Utils.IPRUtil.ShowWindow<IPRLoginWindow>(ref loginWindow, IPRLoginWindowClassName, null);
                     this.Close();

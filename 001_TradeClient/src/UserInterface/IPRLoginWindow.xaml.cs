@@ -43,35 +43,35 @@ namespace TradeClient.UserInterface
             InitUserInfo();
             this.username.Focus();
 
-            username.MouseEnter += (A_1, A_2) =>
+            username.MouseEnter += (sender, e) =>
                 {
                     if (Console.CapsLock)
                         username.ToolTip = "大写已开";
                 };
 
-            password.MouseEnter += (A_1, A_2) =>
+            password.MouseEnter += (sender, e) =>
                 {
                     if (Console.CapsLock)
                         password.ToolTip = "大写已开";
                 };
 
-            username.KeyDown += (x, y) =>
+            username.KeyDown += (sender, e) =>
             {
-                if (y.Key == Key.Return)
+                if (e.Key == Key.Return)
                 {
-                    Login_Click(x, y);
+                    Login_Click(sender, e);
                 }
             };
 
-            password.KeyDown += (x, y) =>
+            password.KeyDown += (sender, e) =>
             {
-                if (y.Key == Key.Return)
+                if (e.Key == Key.Return)
                 {
-                    Login_Click(x, y);
+                    Login_Click(sender, e);
                 }
             };
 
-            this.MouseLeftButtonDown += (A_1, A_2) =>
+            this.MouseLeftButtonDown += (sender, e) =>
             {
                 try
                 {
@@ -82,7 +82,7 @@ namespace TradeClient.UserInterface
                 }
             };
 
-            Close.Click += (A_1, A_2) =>
+            Close.Click += (sender, e) =>
             {
                     ExitDialog eD = new ExitDialog();
                     eD.Owner = this;

@@ -56,10 +56,10 @@ namespace TradeClient.UserInterface.CustomViews
 
             // Keeps the border matched to the grid's size, since the grid adds no rows for it to
             // span.
-            this.SizeChanged += delegate(object x, SizeChangedEventArgs y)
+            this.SizeChanged += delegate(object sender, SizeChangedEventArgs e)
             {
-                border.Width = y.NewSize.Width;
-                border.Height = y.NewSize.Height;
+                border.Width = e.NewSize.Width;
+                border.Height = e.NewSize.Height;
             };
         }
 

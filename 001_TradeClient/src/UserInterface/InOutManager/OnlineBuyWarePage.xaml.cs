@@ -63,7 +63,7 @@ namespace TradeClient.UserInterface.InOutManager
             }
             // A new product means a new price, so the quantity and amount are cleared rather than
             // left showing a stale total.
-            this.WareIdCombobox.SelectionChanged += (A_1, A_2) =>
+            this.WareIdCombobox.SelectionChanged += (sender, e) =>
             {
                 info = ((CustomComboBoxItem)this.WareIdCombobox.SelectedItem).Value as OnlineBuyInitWare;
                 this.WareNameText.Text = info.Ware_name;
