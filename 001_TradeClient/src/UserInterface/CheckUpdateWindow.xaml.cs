@@ -202,7 +202,7 @@ namespace TradeClient.UserInterface
             {
                 {"version",localVersion},
                 {"currentFirmId",(long)IPRConfig.CURRENT_UPDATE_FIRMER_ID}
-            }, 90);
+            }, Controllers.DBServiceControlSwitch.CheckSystemVersion);
         }
         /// <summary>
         /// 更新主程序
@@ -294,7 +294,7 @@ namespace TradeClient.UserInterface
                 }
             };
 
-            dbControl.AllHttpRequest(null, 223);
+            dbControl.AllHttpRequest(null, Controllers.DBServiceControlSwitch.GetUrlService);
         }
         /// <summary>
         /// 获取服务器IP列表

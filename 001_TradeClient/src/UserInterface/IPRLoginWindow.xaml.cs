@@ -207,7 +207,7 @@ namespace TradeClient.UserInterface
                CoreLoginControl.SharedLoginControl.CoreTradeLogin(this._username, this._password, this);             
                 }
             };
-            ds.AllHttpRequest(new Dictionary<string, object>() { { "username", this._username }, { "password", this._password } },  2);
+            ds.AllHttpRequest(new Dictionary<string, object>() { { "username", this._username }, { "password", this._password } },  DBServiceControlSwitch.Login);
         }
 
         public void ShowMainWindow(long traderId)
@@ -300,7 +300,7 @@ namespace TradeClient.UserInterface
                     UpdateMainAppExeIfNeeded(localVersion, otaVersion, updateUrl);
                 }
             };
-            ds.AllHttpRequest(new Dictionary<string, object>() { { "version", localVersion },{"currentFirmId",(long)IPRConfig.CURRENT_UPDATE_FIRMER_ID} },  90);
+            ds.AllHttpRequest(new Dictionary<string, object>() { { "version", localVersion },{"currentFirmId",(long)IPRConfig.CURRENT_UPDATE_FIRMER_ID} },  DBServiceControlSwitch.CheckSystemVersion);
         }
 
         private void UpdateMainAppExeIfNeeded(string localVersion, string otaVersion, string updateUrl)

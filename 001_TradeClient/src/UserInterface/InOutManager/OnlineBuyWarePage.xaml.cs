@@ -239,7 +239,7 @@ namespace TradeClient.UserInterface.InOutManager
             bean.Cont_type = 0;
             Dictionary<String, Object> jsonParam = new Dictionary<String, Object>();
             jsonParam.Add("onlineBuyInitWare", bean);
-            _service.AllHttpRequest(jsonParam, 53);
+            _service.AllHttpRequest(jsonParam, DBServiceControlSwitch.ShareWareToTrader);
         }
 
         #region 查询界面
@@ -367,7 +367,7 @@ namespace TradeClient.UserInterface.InOutManager
             };
             Dictionary<string, Object> jsonParam = new Dictionary<string, object>();
             jsonParam.Add("state", 1);
-            s.AllHttpRequest(jsonParam, 68);
+            s.AllHttpRequest(jsonParam, DBServiceControlSwitch.SelectIssueList);
         }
 
         /// <summary>
@@ -436,7 +436,7 @@ namespace TradeClient.UserInterface.InOutManager
                     };
                     Dictionary<String, Object> jsonParam = new Dictionary<String, Object>();
                     jsonParam.Add("onlineBuyInitWare", result);
-                    s.AllHttpRequest(jsonParam, 204);
+                    s.AllHttpRequest(jsonParam, DBServiceControlSwitch.OnlineBuyCancel_Request);
                 }
             }
         }
@@ -473,7 +473,7 @@ namespace TradeClient.UserInterface.InOutManager
                             };
                             Dictionary<String, Object> jsonParam = new Dictionary<String, Object>();
                             jsonParam.Add("onlineBuyInitWare", result);
-                            s.AllHttpRequest(jsonParam, 204);
+                            s.AllHttpRequest(jsonParam, DBServiceControlSwitch.OnlineBuyCancel_Request);
                         }
                     });
                     this.AppDataGrid.ContextMenu = IPRUtil.CreateContextMenu(menuItemDic, true);
@@ -507,7 +507,7 @@ namespace TradeClient.UserInterface.InOutManager
             };
             Dictionary<string, Object> jsonParam1 = new Dictionary<string, object>();
             jsonParam1.Add("issueOrPriorQuery", condition);
-            s.AllHttpRequest(jsonParam1, 114);
+            s.AllHttpRequest(jsonParam1, DBServiceControlSwitch.SelectIssueOrPriorApply);
         }
 
         /// <summary>
@@ -537,7 +537,7 @@ namespace TradeClient.UserInterface.InOutManager
             };
             Dictionary<string, Object> jsonParam1 = new Dictionary<string, object>();
             jsonParam1.Add("issueOrPriorQuery", condition);
-            s.AllHttpRequest(jsonParam1, 116);
+            s.AllHttpRequest(jsonParam1, DBServiceControlSwitch.OnlineBuyCancel);
         }
 
         /// <summary>

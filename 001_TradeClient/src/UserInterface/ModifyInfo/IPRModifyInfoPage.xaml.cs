@@ -334,7 +334,7 @@ namespace TradeClient.UserInterface.ModifyInfo
                         dic.Add("Optype", 1);
                     }
                     
-                    dbServiceControl.AllHttpRequest(dic, 0x20);
+                    dbServiceControl.AllHttpRequest(dic, DBServiceControlSwitch.ModifyTraderWindow);
 
                 }
             }
