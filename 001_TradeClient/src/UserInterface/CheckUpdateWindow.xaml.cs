@@ -414,13 +414,13 @@ namespace TradeClient.UserInterface
         /// Http请求成功
         /// </summary>
         /// <param name="resultData"></param>
-        /// <param name="temp"></param>
-        private void OnRequestSuccess(string resultData, byte[] temp)
+        /// <param name="dataBytes"></param>
+        private void OnRequestSuccess(string resultData, byte[] dataBytes)
         {
-            string str = Encoding.UTF8.GetString(temp).Replace("\n", "");
+            string json = Encoding.UTF8.GetString(dataBytes).Replace("\n", "");
 
-            JsonData resultData2 = JsonMapper.ToObject(str);
-            int CON_STATUS = int.Parse(string.Format("{0}", resultData2["CON_STATUS"]));
+            JsonData jsonData = JsonMapper.ToObject(json);
+            int CON_STATUS = int.Parse(string.Format("{0}", jsonData["CON_STATUS"]));
 
             if (CON_STATUS == 1)
             {

@@ -364,27 +364,27 @@ namespace TradeClient.UserInterface.InOutManager
         /// 数据成功获取
         /// </summary>
         /// <param name="result"></param>
-        internal void DidFinishedRequest(string result, byte[] temp)
+        internal void DidFinishedRequest(string result, byte[] dataBytes)
         {
             // The first 8 bytes are a header, read before decompression. Its Type field tells
             // which request this reply belongs to.
             Byte[] head = new Byte[8];
-            Array.Copy(temp, head, 8);
+            Array.Copy(dataBytes, head, 8);
 
-            DALNOMEXHttpStruct.HEAD head2 = (DALNOMEXHttpStruct.HEAD)DALNOMEXUtil.BytesToStruct(head, typeof(DALNOMEXHttpStruct.HEAD));
+            DALNOMEXHttpStruct.HEAD header = (DALNOMEXHttpStruct.HEAD)DALNOMEXUtil.BytesToStruct(head, typeof(DALNOMEXHttpStruct.HEAD));
 
             // The header is taken from the raw bytes. Only the body goes through decompression and
             // JSON parsing.
-            temp = DALNOMEXUtil.Decompress(temp);
+            dataBytes = DALNOMEXUtil.Decompress(dataBytes);
 
-            String jsonString = DALNOMEXUtil.ParseBodyJsonString(temp);
+            String jsonString = DALNOMEXUtil.ParseBodyJsonString(dataBytes);
             if (DALNOMEXUtil.IsJsonStringSuccess(jsonString))
             {
                 JsonData jd = JsonMapper.ToObject(jsonString);
 
                 // Type 137 is a deposit or withdraw application, 145 is a record query, and 132 is
                 // the sign-state query. Any other type only shows a SuccMsg when one is present.
-                if (head2.Type == 137)
+                if (header.Type == 137)
                 {
                     #region 出入金申请
                     if (jsonString.Contains(@"SuccMsg"))
@@ -393,7 +393,7 @@ namespace TradeClient.UserInterface.InOutManager
                     }
                     #endregion
                 }
-                else if (head2.Type == 145)
+                else if (header.Type == 145)
                 {
                     #region 查看历史出入金
                     // One handler serves both views. The rows replace the shared list, and the
@@ -442,7 +442,7 @@ namespace TradeClient.UserInterface.InOutManager
 
                     #endregion
                 }
-                else if (head2.Type == 132)
+                else if (header.Type == 132)
                 {
                     #region 获取签约账户权限
                     JsonData indoutAccounInfo = JsonMapper.ToObject(jsonString);

@@ -110,10 +110,10 @@ namespace TradeClient.UserInterface.ModifyInfo
                 jsonData["Traderid"] = AppDataCenter.SharedInstance.TraderId;
                 byte[] bytes = IPRUtil.BuildBodyAndAddPrefixWithDataAndType(Encoding.UTF8.GetBytes(jsonData.ToJson()), 165, "TC");
                 PELVONORHttpManager.getHttpManager().startHttpRequest(IPRConfig.HTTP_SERVER_URL,Encoding.Default.GetString(bytes));
-                PELVONORHttpManager.getHttpManager().OnSuccess += (string result, byte[] temp) =>
+                PELVONORHttpManager.getHttpManager().OnSuccess += (string result, byte[] dataBytes) =>
                 {
-                    temp = IPRUtil.Decompress(temp);
-                    string jsonString = IPRUtil.ParseBodyJsonString(temp);
+                    dataBytes = IPRUtil.Decompress(dataBytes);
+                    string jsonString = IPRUtil.ParseBodyJsonString(dataBytes);
                     // The cache and the form stay as they were when the reply does not report
                     // success.
                     if (IPRUtil.IsJsonStringSuccess(jsonString))
@@ -404,10 +404,10 @@ namespace TradeClient.UserInterface.ModifyInfo
             // profile request.
             byte[] bytes = IPRUtil.BuildBodyAndAddPrefixWithDataAndType(Encoding.UTF8.GetBytes(jaStr), 27, "TC");
             PELVONORHttpManager.getHttpManager().startHttpRequest(IPRConfig.HTTP_SERVER_URL,Encoding.Default.GetString(bytes));
-            PELVONORHttpManager.getHttpManager().OnSuccess += (string result, byte[] temp) =>
+            PELVONORHttpManager.getHttpManager().OnSuccess += (string result, byte[] dataBytes) =>
             {
-                temp = IPRUtil.Decompress(temp);
-                string jsonString = IPRUtil.ParseBodyJsonString(temp);
+                dataBytes = IPRUtil.Decompress(dataBytes);
+                string jsonString = IPRUtil.ParseBodyJsonString(dataBytes);
                 if (IPRUtil.IsJsonStringSuccess(jsonString))
                 {
                     // The cache is replaced with the server's reply and the form is refilled from

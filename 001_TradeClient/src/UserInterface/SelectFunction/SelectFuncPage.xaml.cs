@@ -287,16 +287,16 @@ namespace TradeClient.UserInterface.SelectFunction
             // string decoded with Encoding.Default.
             byte[] msg = DALNOMEXUtil.BuildBodyAndAddPrefixWithDataAndType(Encoding.UTF8.GetBytes(msgBody), 43, "TC");
             PELVONORHttpManager.getHttpManager().startHttpRequest(DALNOMEXConfig.HTTP_SERVER_URL, Encoding.Default.GetString(msg));
-            PELVONORHttpManager.getHttpManager().OnSuccess += new PELVONORHttpManager.OnSuccessEventHandle(DidFinishedRegRequest);
+            PELVONORHttpManager.getHttpManager().OnSuccess += new PELVONORHttpManager.OnSuccessEventHandle(DidFinishedHistoryRequest);
         } 
 
-        private void DidFinishedRegRequest(string result, byte[] temp)
+        private void DidFinishedHistoryRequest(string result, byte[] dataBytes)
         {
             // The busy indicator is cleared before the body is parsed, so it is hidden on every
             // path out of this handler, including the error alerts below.
             DALNOMEXUtil.HandlerResultWaitLoading(busyCtrl);
-            temp = DALNOMEXUtil.Decompress(temp);
-            string strMsg = DALNOMEXUtil.ParseBodyJsonString(temp);
+            dataBytes = DALNOMEXUtil.Decompress(dataBytes);
+            string strMsg = DALNOMEXUtil.ParseBodyJsonString(dataBytes);
             // A body that is empty or the literal text "null" counts as a failed request.
             if (PELVONORUtil.IsStringValueNull(strMsg) || strMsg == "null")
             {
