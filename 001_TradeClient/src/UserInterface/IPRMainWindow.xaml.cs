@@ -125,7 +125,7 @@ namespace TradeClient.UserInterface
             InitializeComponent();
             this.Title = Properties.Resources.MyAppName;
             IPRApp.SharedInstance.OwnerWindow = this;
-            InitLeftMenuGrid2();
+            InitLeftMenuGrid();
         }
 
         /// <summary>
@@ -238,7 +238,7 @@ namespace TradeClient.UserInterface
         /// The menu order fixes the child indexes used by the hotkeys. Index 1 is buy (F1), 2 is
         /// sell (F2) and 6 is trade query (F4). Reordering the list breaks those keys.
         /// </summary>
-        private void InitLeftMenuGrid2()
+        private void InitLeftMenuGrid()
         {
             List<MyMenuClass> mylist = new List<MyMenuClass> {
                 new MyMenuClass(){ContentName = "商品申购",TagInfo = "apply",ImageUri = "/Images/left_menu/apply.png"},
@@ -294,14 +294,14 @@ namespace TradeClient.UserInterface
 
         internal void HandlerLeftStackPanel(StackPanel block)
         {
-            Object ajson = null;
+            Object page = null;
             ClearMyStackPanelChildrenBackGround();
             SetMyStackPanelChidlrenStyle(block);
             switch (block.Tag.ToString())
             {
                     #region 菜单1
                 case "apply":
-                    ajson = new OnlineBuyWarePage();
+                    page = new OnlineBuyWarePage();
                     this.CurrentIsDoOrderPage = false;
                     CurrentViewIndex = 1;
                     break;
@@ -332,12 +332,12 @@ namespace TradeClient.UserInterface
                     // grids and the button type, and keeps the page's state.
                     if (!this.CurrentIsDoOrderPage)
                     {
-                        ajson = OrderPage;
+                        page = OrderPage;
                         this.CurrentIsDoOrderPage = true;
                         rightGrid.Children.Clear();
                         Frame frame = new Frame();
                         frame.NavigationUIVisibility = NavigationUIVisibility.Hidden;
-                        frame.Navigate(ajson);
+                        frame.Navigate(page);
                         rightGrid.Children.Add(frame);
                     }
                     // EntrustBuy is only the starting value. Every tag that reaches this switch
@@ -373,21 +373,21 @@ namespace TradeClient.UserInterface
                     #endregion
                     #region 菜单3
                 case "trade":
-                    ajson = new SelectFuncPage();
+                    page = new SelectFuncPage();
                     this.CurrentIsDoOrderPage = false;
                     CurrentViewIndex = 11;
                     break;
                     #endregion
                     #region 菜单4
                 case "takegoods":
-                    ajson = new IPRInOutMoneyPage();
+                    page = new IPRInOutMoneyPage();
                     this.CurrentIsDoOrderPage = false;
                     CurrentViewIndex = 11;
                     break;
                     #endregion
                     #region 菜单5
                 case "info":
-                    ajson = new IPRModifyInfoPage();
+                    page = new IPRModifyInfoPage();
                     this.CurrentIsDoOrderPage = false;
                     CurrentViewIndex = 11;
                     break;
@@ -398,16 +398,16 @@ namespace TradeClient.UserInterface
 
             // Kept so UpdateBottomUserMoneyInfo can push the available funds into the open in/out
             // money or subscription page.
-            this.LeftMenuWindow = ajson;
+            this.LeftMenuWindow = page;
 
             // Order pages have already been navigated above. They are skipped here so the shared
             // page is not reloaded into a second Frame.
-            if ((ajson != null) && (!this.CurrentIsDoOrderPage))
+            if ((page != null) && (!this.CurrentIsDoOrderPage))
             {
                 rightGrid.Children.Clear();
                 Frame f = new Frame();
                 f.NavigationUIVisibility = NavigationUIVisibility.Hidden;
-                f.Navigate(ajson);
+                f.Navigate(page);
                 rightGrid.Children.Add(f);
             }
             PELVONORLog.Info("StackPanel_MouseLeftButtonDown.....CurrentViewIndex + " + CurrentViewIndex);
@@ -415,7 +415,7 @@ namespace TradeClient.UserInterface
 
         /// <summary>
         /// Assumes every menu child is a StackPanel whose second child is the TextBlock, as
-        /// InitLeftMenuGrid2 builds them.
+        /// InitLeftMenuGrid builds them.
         /// </summary>
         private void ClearMyStackPanelChildrenBackGround()
         {
@@ -526,18 +526,18 @@ namespace TradeClient.UserInterface
 			// Startup chain: user info, then supported banks, then announcements. Each step moves
 			// on whether it succeeds or fails, so a failure early on cannot block the later
 			// requests.
-			sbSuccHander = delegate(string a, byte[] b)
+			sbSuccHander = delegate(string retMsg, byte[] dataBytes)
 			{
 				SelectPublishMsg(null, null);
 			};
-			sbFailHander = delegate(string a)
+			sbFailHander = delegate(string failMsg)
 			{
 				SelectPublishMsg(null, null);
 			};
-			SelectUserInfo((string a, byte[] b) =>
+			SelectUserInfo((string retMsg, byte[] dataBytes) =>
 			{
 				SelectSupportBank(sbSuccHander, sbFailHander);
-			}, (string a) =>
+			}, (string failMsg) =>
 			{
 				SelectSupportBank(sbSuccHander, sbFailHander);
 			});
@@ -571,17 +571,17 @@ namespace TradeClient.UserInterface
                 {
                     IsTrendPeriodOfCurrnetPage = false;
                 }
-                object ajson = button.Tag;
+                object tag = button.Tag;
                 button.IsSelected = true;
                 // Buttons whose Tag parses as an int pass that period straight to the K-line page,
                 // in the chart toolbar's codes (minutes; 1500 day, 1600 week, 1700 month). Buttons
                 // without a Tag are handled by name below. A Tag that fails to parse is ignored.
-                if (ajson != null)
+                if (tag != null)
                 {
                     //能直接转换为时间跨度的居多数都走此逻辑
                     try
                     {
-                        int ts = Int32.Parse(ajson.ToString());
+                        int ts = Int32.Parse(tag.ToString());
                         this.ShowKLineOfCurrentSelectedWare(ts);
                     }
                     catch
@@ -817,7 +817,7 @@ namespace TradeClient.UserInterface
                     return;
                 }
 
-                AppDataCenter.SharedInstance.userInfo = (UserInfo)IPRUtil.JsonToObject<UserInfo>(json, typeof(UserInfo));
+                AppDataCenter.SharedInstance.userInfo = IPRUtil.JsonToObject<UserInfo>(json, typeof(UserInfo));
                 if (succHander != null)
                 {
                     succHander(retMsg, contentBytes);
@@ -882,12 +882,12 @@ namespace TradeClient.UserInterface
                         var itemData = respData[i];
                         if (itemData != null && itemData.IsObject)
                         {
-                            list.Add(new CustomComboBoxItem(((LitJson.JsonData)itemData["Bank_name"]).ToString(),
-                                                           ((LitJson.JsonData)itemData["Bank_code"]))
+                            list.Add(new CustomComboBoxItem(itemData["Bank_name"].ToString(),
+                                                           itemData["Bank_code"])
                             {
                                 // Out_max_amount is parsed as Int64. A missing or non-numeric
                                 // value throws inside this callback.
-                                Out_max_amount = Int64.Parse(((LitJson.JsonData)itemData["Out_max_amount"]).ToString())
+                                Out_max_amount = Int64.Parse(itemData["Out_max_amount"].ToString())
                             });
                         }
                     }
@@ -952,7 +952,7 @@ namespace TradeClient.UserInterface
                         {
                             // Id is parsed as UInt32. A negative or non-numeric value throws
                             // inside the callback.
-                            uint id = UInt32.Parse(((LitJson.JsonData)itemData["Id"]).ToString());
+                            uint id = UInt32.Parse(itemData["Id"].ToString());
                             if (id >= maxId)
                             {
                                 maxId = id;
@@ -962,13 +962,13 @@ namespace TradeClient.UserInterface
                     }
                     if (maxJsonData != null && maxJsonData.IsObject)
                     {
-                        SysMessageModel m = new SysMessageModel();
-                        m.m_nMsgType = 1;
-                        m.m_Summary = (string)maxJsonData["Remark"];
-                        m.m_Time = (string)maxJsonData["Theme_time"];
-                        m.m_Title = (String)maxJsonData["Theme"];
-                        m.m_MsgId = maxId;
-                        IPRApp.SharedInstance.ShowSystemPublish(m);
+                        SysMessageModel message = new SysMessageModel();
+                        message.m_nMsgType = 1;
+                        message.m_Summary = (string)maxJsonData["Remark"];
+                        message.m_Time = (string)maxJsonData["Theme_time"];
+                        message.m_Title = (String)maxJsonData["Theme"];
+                        message.m_MsgId = maxId;
+                        IPRApp.SharedInstance.ShowSystemPublish(message);
                     }
                 }
                 if (succHander != null)
@@ -1390,9 +1390,9 @@ namespace TradeClient.UserInterface
             // topmost after Show.
             if (this.CurrentWare != null)
             {
-                string m_url = "http://" + IPRConfig.HTTP_SERVER_IP + ":" + IPRConfig.PORT_HTTP
+                string url = "http://" + IPRConfig.HTTP_SERVER_IP + ":" + IPRConfig.PORT_HTTP
                                + "/app/render_wareinfo?ware_id=" + this.CurrentWare.M_cWare;
-                F10MsgDetailWindow f10MsgDetailWindow = new F10MsgDetailWindow(m_url);
+                F10MsgDetailWindow f10MsgDetailWindow = new F10MsgDetailWindow(url);
                 f10MsgDetailWindow.Owner = this;
                 f10MsgDetailWindow.Show();
                 f10MsgDetailWindow.Topmost = true;
@@ -1440,10 +1440,10 @@ namespace TradeClient.UserInterface
                 {
                     if (IPRUtil.IsConfirm(errMsg + ",确定重启系统？", "提示框"))
                     {
-                        Process p = new Process();
-                        p.StartInfo.FileName = "ValmeRen.exe";
-                        p.StartInfo.Arguments = "";
-                        p.Start();
+                        Process process = new Process();
+                        process.StartInfo.FileName = "ValmeRen.exe";
+                        process.StartInfo.Arguments = "";
+                        process.Start();
                     }
                     Environment.Exit(0);
                 }
@@ -1477,12 +1477,12 @@ namespace TradeClient.UserInterface
         private static void RestartMe()
         {
             string currentExe = Process.GetCurrentProcess().MainModule.FileName;
-            Process p = new Process();
-            p.StartInfo.FileName = currentExe;
+            Process process = new Process();
+            process.StartInfo.FileName = currentExe;
             // The working directory is set to the base directory so that relative paths resolve
             // the same way in the new process.
-            p.StartInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;  //进程工作目录需要改为和以前一样的目录。  
-            p.Start();
+            process.StartInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;  //进程工作目录需要改为和以前一样的目录。  
+            process.Start();
             Process.GetCurrentProcess().Kill();
         }
 
@@ -1527,15 +1527,15 @@ namespace TradeClient.UserInterface
         /// </summary>
         private void UpdateButton_Click(object sender, RoutedEventArgs e)
         {
-            TimeSpan ttt = new TimeSpan(DateTime.Now.Ticks);
-            if (ttt.TotalSeconds - currentTime.TotalSeconds < 2)
+            TimeSpan now = new TimeSpan(DateTime.Now.Ticks);
+            if (now.TotalSeconds - currentTime.TotalSeconds < 2)
             {
-                currentTime = ttt;
+                currentTime = now;
                 IPRApp.SharedInstance.ShowAlert(IPRConfig.REQ_FREQUENT_ERROR);
             }
             else
             {
-                currentTime = ttt;
+                currentTime = now;
                 CoreMoneyControl.GetInstance.SelectMoneyByTraderId(AppDataCenter.SharedInstance.TraderId, null);
             }
         }
@@ -1709,9 +1709,9 @@ namespace TradeClient.UserInterface
         /// Opens the tick detail overlay for the given ware id and draws it from the current
         /// startIdx.
         /// </summary>
-        internal void ShowTickListPanel(string p)
+        internal void ShowTickListPanel(string wareId)
         {
-            this.WareIdNameLabel.Content = AppDataCenter.SharedInstance.GetWareNameByWareId(p) + "(" + p + ")" + "  成交明细";
+            this.WareIdNameLabel.Content = AppDataCenter.SharedInstance.GetWareNameByWareId(wareId) + "(" + wareId + ")" + "  成交明细";
             DealDetailGrid.Visibility = Visibility.Visible;
             this.tickGrid.Visibility = Visibility.Visible;
             this.UpdateTickGridViewData();
