@@ -271,7 +271,7 @@ namespace TradeClient.UserInterface.InOutManager
                 Out_bank2.Items.Clear();
                 In_bank.Items.Clear();
 
-                CustomComboBoxItem in_temp = null;
+                CustomComboBoxItem userBank = null;
 
                 //出金
                 if (AppDataCenter.SharedInstance.SupportBanks != null && AppDataCenter.SharedInstance.SupportBanks.Count > 0)
@@ -284,7 +284,7 @@ namespace TradeClient.UserInterface.InOutManager
                         // refuse to proceed.
                         if (UserInfo.Bank_name != null && item.Value.ToString().Trim().Equals(UserInfo.Bank_name.Trim()))
                         {
-                            in_temp = item;
+                            userBank = item;
                             Out_bank2.Items.Add(item);
                             // Only the first matching bank is taken, because the loop breaks right
                             // after adding it.
@@ -300,9 +300,9 @@ namespace TradeClient.UserInterface.InOutManager
                     }
                 }
 
-                if (in_temp != null)
+                if (userBank != null)
                 {
-                    In_bank.Items.Add(in_temp);
+                    In_bank.Items.Add(userBank);
                     In_bank.SelectedIndex = 0;
                 }
 
@@ -901,10 +901,10 @@ namespace TradeClient.UserInterface.InOutManager
                 return;
             }
             AccountMoneyResult aMoney = result[0];
-            double tTemp = 0;
+            double canUseMoney = 0;
             // If the usable money in the first account entry cannot be parsed, it is treated as
             // insufficient funds.
-            if (!double.TryParse(aMoney.M_nCanUseMoney, out tTemp))
+            if (!double.TryParse(aMoney.M_nCanUseMoney, out canUseMoney))
             {
                 DALNOMEXApp.SharedInstance.ShowAlert("账户资金不足!");
                 return;
@@ -926,7 +926,7 @@ namespace TradeClient.UserInterface.InOutManager
                 }
             }
             // The cap is the usable money of the first account entry, parsed above.
-            if (!String.IsNullOrEmpty(col_req_out_money) && Double.Parse(col_req_out_money) > tTemp)
+            if (!String.IsNullOrEmpty(col_req_out_money) && Double.Parse(col_req_out_money) > canUseMoney)
             {
                 DALNOMEXApp.SharedInstance.ShowAlert("申请金额不能大于账户余额!");
                 return;
@@ -1005,9 +1005,9 @@ namespace TradeClient.UserInterface.InOutManager
                 //仅作用于插入的情况，如果是删除的情况下处理会出现文本顺序错乱
                 if (change[0].AddedLength > 0)
                 {
-                    double num = 0;
+                    double number = 0;
                     //判断是否是数字，包含小数点的,如果不是数字则删除并且停留在原位置，这样看起来就是禁止输入了
-                    if (!double.TryParse(textBox.Text, out num))
+                    if (!double.TryParse(textBox.Text, out number))
                     {
                         textBox.Text = textBox.Text.Remove(offset, change[0].AddedLength);
 
@@ -1068,15 +1068,15 @@ namespace TradeClient.UserInterface.InOutManager
 
         private void selected()
         {
-            object se = this.signInBankCombox.SelectedItem;
-            if (se == null || !(se is CustomComboBoxItem))
+            object selectedItem = this.signInBankCombox.SelectedItem;
+            if (selectedItem == null || !(selectedItem is CustomComboBoxItem))
             {
                 return;
             }
 
             // Only Alipay and WeChat change the form. Picking any other item leaves the labels and
             // panels as they were.
-            string name = se.ToString();
+            string name = selectedItem.ToString();
             if (name.Equals("支付宝"))
             {
                 // Alipay hides account type, branch and pay type, and renames the account and name

@@ -345,8 +345,8 @@ namespace TradeClient.UserInterface.InOutManager
             {
                 IPRUtil.RequestWaitLoading(busyCtrl, "正在加载...");
             }
-            DBServiceControl s = new DBServiceControl();
-            s.resultSelectWareSale = (jsonString) =>
+            DBServiceControl service = new DBServiceControl();
+            service.resultSelectWareSale = (jsonString) =>
             {
                 IPRUtil.HandlerResultWaitLoading(busyCtrl);
                 this.SaleDataGrid.ItemsSource = null;
@@ -367,7 +367,7 @@ namespace TradeClient.UserInterface.InOutManager
             };
             Dictionary<string, Object> jsonParam = new Dictionary<string, object>();
             jsonParam.Add("state", 1);
-            s.AllHttpRequest(jsonParam, DBServiceControlSwitch.SelectIssueList);
+            service.AllHttpRequest(jsonParam, DBServiceControlSwitch.SelectIssueList);
         }
 
         /// <summary>
@@ -395,8 +395,8 @@ namespace TradeClient.UserInterface.InOutManager
             condition.BeginTime = this.StartDate.Text.Trim();
             condition.EndTime = this.EndDate.Text.Trim();
             IPRUtil.RequestWaitLoading(busyCtrl, "正在加载...");
-            DBServiceControl s = new DBServiceControl();
-            s.ResultSelectInitWareListHandler = (jsonString) =>
+            DBServiceControl service = new DBServiceControl();
+            service.ResultSelectInitWareListHandler = (jsonString) =>
             {
                 IPRUtil.HandlerResultWaitLoading(busyCtrl);
                 if (IPRUtil.IsJsonStringSuccess(jsonString))
@@ -408,7 +408,7 @@ namespace TradeClient.UserInterface.InOutManager
             };
             Dictionary<string, Object> jsonParam = new Dictionary<string, object>();
             jsonParam.Add("issueOrPriorQuery", condition);
-            s.AllHttpRequest(jsonParam, 98);
+            service.AllHttpRequest(jsonParam, 98);
         }
 
         /// <summary>
@@ -422,8 +422,8 @@ namespace TradeClient.UserInterface.InOutManager
                 if (result != null && IPRApp.SharedInstance.ShowConfirm("确认撤销?", "提示框"))
                 {
                     IPRUtil.RequestWaitLoading(busyCtrl, "正在加载...");
-                    DBServiceControl s = new DBServiceControl();
-                    s.ResultOnlineBuyCancelHandler = (jsonString) =>
+                    DBServiceControl service = new DBServiceControl();
+                    service.ResultOnlineBuyCancelHandler = (jsonString) =>
                     {
                         IPRUtil.HandlerResultWaitLoading(busyCtrl);
                         ResultStatus status = IPRUtil.JsonToObject<ResultStatus>(jsonString, new ResultStatus());
@@ -436,7 +436,7 @@ namespace TradeClient.UserInterface.InOutManager
                     };
                     Dictionary<String, Object> jsonParam = new Dictionary<String, Object>();
                     jsonParam.Add("onlineBuyInitWare", result);
-                    s.AllHttpRequest(jsonParam, DBServiceControlSwitch.OnlineBuyCancel_Request);
+                    service.AllHttpRequest(jsonParam, DBServiceControlSwitch.OnlineBuyCancel_Request);
                 }
             }
         }
@@ -446,11 +446,11 @@ namespace TradeClient.UserInterface.InOutManager
             // The menu is cleared first, so rows that fail the flag check, or clicks on empty
             // space, get no menu left over from an earlier row.
             this.AppDataGrid.ContextMenu = null;
-            object o = IPRUtil.GetElementFromPoint(sender as ItemsControl, e.GetPosition(sender as ItemsControl));
-            if (o != null)
+            object row = IPRUtil.GetElementFromPoint(sender as ItemsControl, e.GetPosition(sender as ItemsControl));
+            if (row != null)
             {
                 // Selects the row under the pointer so the cancel item acts on that row.
-                this.AppDataGrid.SelectedItem = o;
+                this.AppDataGrid.SelectedItem = row;
                 OnlineBuyInitWare result = this.AppDataGrid.SelectedItem as OnlineBuyInitWare;
                 if (result.Ex_flag < 2)
                 {
@@ -460,8 +460,8 @@ namespace TradeClient.UserInterface.InOutManager
                         if (IPRApp.SharedInstance.ShowConfirm("确认撤销?", "提示框"))
                         {
                             IPRUtil.RequestWaitLoading(busyCtrl, "正在加载...");
-                            DBServiceControl s = new DBServiceControl();
-                            s.ResultOnlineBuyCancelHandler = (jsonString) =>
+                            DBServiceControl service = new DBServiceControl();
+                            service.ResultOnlineBuyCancelHandler = (jsonString) =>
                             {
                                 IPRUtil.HandlerResultWaitLoading(busyCtrl);
                                 ResultStatus status = IPRUtil.JsonToObject<ResultStatus>(jsonString, new ResultStatus());
@@ -473,7 +473,7 @@ namespace TradeClient.UserInterface.InOutManager
                             };
                             Dictionary<String, Object> jsonParam = new Dictionary<String, Object>();
                             jsonParam.Add("onlineBuyInitWare", result);
-                            s.AllHttpRequest(jsonParam, DBServiceControlSwitch.OnlineBuyCancel_Request);
+                            service.AllHttpRequest(jsonParam, DBServiceControlSwitch.OnlineBuyCancel_Request);
                         }
                     });
                     this.AppDataGrid.ContextMenu = IPRUtil.CreateContextMenu(menuItemDic, true);
@@ -494,8 +494,8 @@ namespace TradeClient.UserInterface.InOutManager
             {
                 IPRUtil.RequestWaitLoading(busyCtrl, "正在加载...");
             }
-            DBServiceControl s = new DBServiceControl();
-            s.resultAssginDataHandler = (jsonString) =>
+            DBServiceControl service = new DBServiceControl();
+            service.resultAssginDataHandler = (jsonString) =>
             {
                 IPRUtil.HandlerResultWaitLoading(busyCtrl);
                 if (IPRUtil.IsJsonStringSuccess(jsonString))
@@ -507,7 +507,7 @@ namespace TradeClient.UserInterface.InOutManager
             };
             Dictionary<string, Object> jsonParam1 = new Dictionary<string, object>();
             jsonParam1.Add("issueOrPriorQuery", condition);
-            s.AllHttpRequest(jsonParam1, DBServiceControlSwitch.SelectIssueOrPriorApply);
+            service.AllHttpRequest(jsonParam1, DBServiceControlSwitch.SelectIssueOrPriorApply);
         }
 
         /// <summary>
@@ -524,8 +524,8 @@ namespace TradeClient.UserInterface.InOutManager
             {
                 IPRUtil.RequestWaitLoading(busyCtrl, "正在加载...");
             }
-            DBServiceControl s = new DBServiceControl();
-            s.resultBallotDetailHandler = (jsonString) =>
+            DBServiceControl service = new DBServiceControl();
+            service.resultBallotDetailHandler = (jsonString) =>
             {
                 IPRUtil.HandlerResultWaitLoading(busyCtrl);
                 if (IPRUtil.IsJsonStringSuccess(jsonString))
@@ -537,7 +537,7 @@ namespace TradeClient.UserInterface.InOutManager
             };
             Dictionary<string, Object> jsonParam1 = new Dictionary<string, object>();
             jsonParam1.Add("issueOrPriorQuery", condition);
-            s.AllHttpRequest(jsonParam1, DBServiceControlSwitch.OnlineBuyCancel);
+            service.AllHttpRequest(jsonParam1, DBServiceControlSwitch.OnlineBuyCancel);
         }
 
         /// <summary>

@@ -313,9 +313,9 @@ namespace TradeClient.UserInterface.InOutManager
                 IPRApp.SharedInstance.ShowAlert("请选择库位ID");
                 return false;
             }
-            string num = this.TakeNumText.Text.Trim();
+            string quantity = this.TakeNumText.Text.Trim();
             // Checked first so that the int.Parse calls below get a numeric string.
-            if (!IPRUtil.IsNumber(num))
+            if (!IPRUtil.IsNumber(quantity))
             {
                 IPRApp.SharedInstance.ShowAlert("提货数量必须为数字");
                 return false;
@@ -337,7 +337,7 @@ namespace TradeClient.UserInterface.InOutManager
 
             // The quantity may equal the available amount. For example, with 100 available, 100
             // passes and 120 is rejected.
-            if (int.Parse(num) > maxPosition)
+            if (int.Parse(quantity) > maxPosition)
             { 
                 IPRApp.SharedInstance.ShowAlert("提货数量不能大于可提货量");
                 return false;
@@ -367,7 +367,7 @@ namespace TradeClient.UserInterface.InOutManager
             this.warePickup.Ware_id = wareID;
             this.warePickup.Pack_id = packId;
             this.warePickup.Houseid = houseId;
-            this.warePickup.Quantity = int.Parse(num);
+            this.warePickup.Quantity = int.Parse(quantity);
             // Any state other than AgencyRadio checked gives 0, including when neither radio
             // button is checked.
             this.warePickup.Method = this.AgencyRadio.IsChecked == true ? 1 : 0;
