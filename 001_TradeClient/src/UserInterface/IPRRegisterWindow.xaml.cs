@@ -73,9 +73,9 @@ namespace TradeClient.UserInterface
         /// </summary>
         private void ReqFirmerInfo()
         {
-            var aa = new LitJson.JsonData();
-            aa["Choosed"] = true;
-            string json = aa.ToJson();
+            var request = new LitJson.JsonData();
+            request["Choosed"] = true;
+            string json = request.ToJson();
             // Command 146 with an empty tag fetches the member firm list. The framed bytes are
             // sent as a string decoded with the system default code page.
             byte[] dataBytes = IPRUtil.BuildBodyAndAddPrefixWithDataAndType(Encoding.UTF8.GetBytes(json), 146, "");
@@ -95,7 +95,7 @@ namespace TradeClient.UserInterface
                    // value that later goes into Reg_firmId.
                    for(int i=0;i<infoObject.Count;i++)
                    {
-                        var firmerData = LitJson.JsonMapper.ToObject<FirmModel>(((LitJson.JsonData)infoObject[i]).ToJson());
+                        var firmerData = LitJson.JsonMapper.ToObject<FirmModel>(infoObject[i].ToJson());
                         this.firmerList.Add(firmerData);
                         this.FirmerCombox.Items.Add(new CustomViews.CustomComboBoxItem(firmerData.Username, firmerData.Firmid));
                    }
@@ -117,9 +117,9 @@ namespace TradeClient.UserInterface
         /// </summary>
         private void ReqBankInfo()
         {
-            var aa = new LitJson.JsonData();
-            aa["Choosed"] = true;
-            string json = aa.ToJson();
+            var request = new LitJson.JsonData();
+            request["Choosed"] = true;
+            string json = request.ToJson();
             // Command 75 with an empty tag fetches the bank list.
             byte[] dataBytes = IPRUtil.BuildBodyAndAddPrefixWithDataAndType(Encoding.UTF8.GetBytes(json), 75, "");
             PELVONORHttpManager.getHttpManager().startHttpRequest(IPRConfig.HTTP_SERVER_URL, Encoding.Default.GetString(dataBytes));
@@ -175,9 +175,9 @@ namespace TradeClient.UserInterface
                 return;
             }
             #region 向服务器发送数据
-            var aa = new LitJson.JsonData();            
-            aa["Nickname"] = loginStrigNo;
-            string json = aa.ToJson();
+            var request = new LitJson.JsonData();            
+            request["Nickname"] = loginStrigNo;
+            string json = request.ToJson();
             // Command 30 with the "search" tag asks whether the trimmed login name is already
             // taken. The server's SuccMsg text is shown as the answer.
             byte[] dataBytes = IPRUtil.BuildBodyAndAddPrefixWithDataAndType(Encoding.UTF8.GetBytes(json), 30, "search");
@@ -343,7 +343,7 @@ namespace TradeClient.UserInterface
                 return false;
             }
             string mobleNo = this.Reg_phoneTBX.Text.Trim();
-            string tick = this.Reg_verify_codeTBX.Text.Trim();
+            string verifyCode = this.Reg_verify_codeTBX.Text.Trim();
             // The length must be exactly 11 before the format check, so a wrong length gets its
             // own message.
             if (string.IsNullOrEmpty(mobleNo) || mobleNo.Length != 11)
@@ -360,13 +360,13 @@ namespace TradeClient.UserInterface
             }
             // The verification code must be exactly 6 characters, and the next check requires them
             // to be digits.
-            if (string.IsNullOrEmpty(tick) || tick.Length != 6)
+            if (string.IsNullOrEmpty(verifyCode) || verifyCode.Length != 6)
             {
                 busyCtrl.IsBusy = false;
                 IPRApp.SharedInstance.ShowAlert("请检查验证码长度");
                 return false;
             }
-            if (!ValidatorHelper.IsNumeric(tick))
+            if (!ValidatorHelper.IsNumeric(verifyCode))
             {
                 busyCtrl.IsBusy = false;
                 IPRApp.SharedInstance.ShowAlert("验证码格式错误");

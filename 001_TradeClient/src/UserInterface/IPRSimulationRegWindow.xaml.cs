@@ -58,7 +58,7 @@ namespace TradeClient.UserInterface
                 this.busyCtrl.IsBusy = true;
                 //获取手机验证码
                 CoreLoginControl.SharedLoginControl.SendPhoneVerifyCode(phonenumber,
-                    new PELVONORHttpManager.OnSuccessEventHandle((str, bytes) =>
+                    new PELVONORHttpManager.OnSuccessEventHandle((retMsg, bytes) =>
                     {
                         // The response body is compressed and must be decompressed before the JSON
                         // inside it can be read.
@@ -68,7 +68,7 @@ namespace TradeClient.UserInterface
                         // overlay is cleared before returning so the window stays usable.
                         if(PELVONORUtil.IsStringValueNull(jsonResult)||jsonResult == "null")
                         {
-                            IPRApp.SharedInstance.ShowAlert("获取验证码失败:[" + str + "]");
+                            IPRApp.SharedInstance.ShowAlert("获取验证码失败:[" + retMsg + "]");
                             this.busyCtrl.IsBusy = false;
                             return;
                         }
@@ -90,15 +90,15 @@ namespace TradeClient.UserInterface
                             this.busyCtrl.IsBusy = false;
                         }
 
-                        CCLog.Info(str + " " + jsonResult);
+                        CCLog.Info(retMsg + " " + jsonResult);
                     }),
-                    new PELVONORHttpManager.OnFailedEventHandle((str) =>
+                    new PELVONORHttpManager.OnFailedEventHandle((failMsg) =>
                     {
                         // The failure callback marshals to the UI thread before touching controls.
                         // The success callback does not, so it sets controls directly.
                         IPRUtil.DoActionInUIThread(() =>
                         {
-                            IPRApp.SharedInstance.ShowAlert("获取验证码失败:[" + str + "]");
+                            IPRApp.SharedInstance.ShowAlert("获取验证码失败:[" + failMsg + "]");
                             this.busyCtrl.IsBusy = false;
                         });
                     })
@@ -197,17 +197,17 @@ namespace TradeClient.UserInterface
                 return;
             }
             CoreLoginControl.SharedLoginControl.VerifyPhoneCode(phonenumber, checkInMessageCode,
-                new PELVONORHttpManager.OnSuccessEventHandle((str, bytes) =>
+                new PELVONORHttpManager.OnSuccessEventHandle((retMsg, bytes) =>
                 {
                     bytes = IPRUtil.Decompress(bytes);
                     string jsonResult = IPRUtil.ParseBodyJsonString(bytes);
                     if(PELVONORUtil.IsStringValueNull(jsonResult)||("null" == jsonResult))
                     {
-                        IPRApp.SharedInstance.ShowAlert("验证码校验失败:[" + str + "]");
+                        IPRApp.SharedInstance.ShowAlert("验证码校验失败:[" + retMsg + "]");
                         this.busyCtrl.IsBusy = false;
                         return;
                     }
-                    CCLog.Info(str + " " + jsonResult);
+                    CCLog.Info(retMsg + " " + jsonResult);
                     JsonData jsonData = JsonMapper.ToObject(jsonResult);
                     // On success, the busy overlay is left on because trading-server registration
                     // continues the same progress display.
@@ -222,11 +222,11 @@ namespace TradeClient.UserInterface
                     }
                     this.busyCtrl.IsBusy = false;
                 }),
-                new PELVONORHttpManager.OnFailedEventHandle((str) =>
+                new PELVONORHttpManager.OnFailedEventHandle((failMsg) =>
                 {
                     IPRUtil.DoActionInUIThread(() =>
                     {
-                        IPRApp.SharedInstance.ShowAlert("获取验证码失败:[" + str + "]");
+                        IPRApp.SharedInstance.ShowAlert("获取验证码失败:[" + failMsg + "]");
                         this.busyCtrl.IsBusy = false;
                     });
                 })
