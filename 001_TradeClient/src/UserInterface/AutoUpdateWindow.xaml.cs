@@ -72,7 +72,7 @@ namespace TradeClient.UserInterface
             }
 
             zipFilepath = Path.Combine(tempDirectory, fileName);
-            Task t = new Task(() =>
+            Task task = new Task(() =>
             {
                 try
                 {
@@ -85,7 +85,7 @@ namespace TradeClient.UserInterface
                     Environment.Exit(1);
                 }
             });
-            t.Start();
+            task.Start();
             
         }
 
@@ -113,7 +113,7 @@ namespace TradeClient.UserInterface
             //给进度条设置最大值
             //使用进度条的调度器线程，来执行设置界面的语句
             pgbUpdate.Dispatcher.Invoke(new Action<double>(SetProgressMaximum), respone.ContentLength);
-            ThreadPool.QueueUserWorkItem(new WaitCallback((object obj) =>
+            ThreadPool.QueueUserWorkItem(new WaitCallback((object state) =>
                            {
                            try
                            {
@@ -150,7 +150,7 @@ namespace TradeClient.UserInterface
 
                                //使用线程 , 进行客户端升级
                                //Create a task and supply a user delegate by using a lambda expression.
-                               Task t = new Task(() =>
+                               Task task = new Task(() =>
                                {
                                    try
                                    {
@@ -169,7 +169,7 @@ namespace TradeClient.UserInterface
 
                                });
 
-                               t.Start();
+                               task.Start();
 
                            }
                            catch (Exception ex)
@@ -197,10 +197,10 @@ namespace TradeClient.UserInterface
             LoadPercentLabel.Content = "已下载" + (value / pgbUpdate.Maximum * 100).ToString("0") + "%";
         }
 
-        private void SetLoadPercentLabel(StackPanel aa, StackPanel bb)
+        private void SetLoadPercentLabel(StackPanel hiddenPanel, StackPanel shownPanel)
         {
-            aa.Visibility = Visibility.Collapsed;
-            bb.Visibility = Visibility.Visible;
+            hiddenPanel.Visibility = Visibility.Collapsed;
+            shownPanel.Visibility = Visibility.Visible;
         }
 
         private void UnZipFile()
@@ -208,11 +208,11 @@ namespace TradeClient.UserInterface
             try
             {
                 //从解压缩包中读取
-                using (ZipInputStream s = new ZipInputStream(File.OpenRead(this.zipFilepath)))
+                using (ZipInputStream zipStream = new ZipInputStream(File.OpenRead(this.zipFilepath)))
                 {
                     //每个压缩包里的文件都是以ZipEntry的方式存在的
                     ZipEntry theEntry;
-                    while ((theEntry = s.GetNextEntry()) != null)
+                    while ((theEntry = zipStream.GetNextEntry()) != null)
                     {
                         //创建当前ZipEntry的目录，文件保留其在更新包中的子文件夹
                         string fileName = Path.GetFullPath(Path.Combine(tempDirectory, theEntry.Name));
@@ -236,7 +236,7 @@ namespace TradeClient.UserInterface
                                 byte[] data = new byte[2048];
                                 while (true)
                                 {
-                                    int size = s.Read(data, 0, data.Length);
+                                    int size = zipStream.Read(data, 0, data.Length);
                                     if (size > 0)
                                     {
                                         streamWriter.Write(data, 0, size);
@@ -290,7 +290,7 @@ namespace TradeClient.UserInterface
                         ", filePathList[i]);
                 }
 
-                string str = string.Format(@"     
+                string script = string.Format(@"     
                         @echo off
                         :selfkill
                         attrib -a -r -s -h ""{0}""
@@ -303,7 +303,7 @@ namespace TradeClient.UserInterface
                         start {0}
                         del %0", AppDomain.CurrentDomain.FriendlyName, zipFilepath, copyStr, Directory.GetCurrentDirectory(), removeStr);
 
-                sw.WriteLine(str);
+                sw.WriteLine(script);
             }
 
             //启动拷贝覆盖的批处理文件
