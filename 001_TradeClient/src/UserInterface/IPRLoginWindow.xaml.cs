@@ -84,9 +84,9 @@ namespace TradeClient.UserInterface
 
             Close.Click += (sender, e) =>
             {
-                    ExitDialog eD = new ExitDialog();
-                    eD.Owner = this;
-                    eD.ShowDialog();                
+                    ExitDialog dialog = new ExitDialog();
+                    dialog.Owner = this;
+                    dialog.ShowDialog();                
             };
 
             //代理服务器类别
@@ -97,9 +97,9 @@ namespace TradeClient.UserInterface
         internal void InitUserInfo()
         {
 
-            IniFileConfig cc = new IniFileConfig("LANRIVIK_client_True.ini");
-            string name = cc.IniReadValue("USER", "NAME");
-            string code = cc.IniReadValue("USER", "PAS");
+            IniFileConfig config = new IniFileConfig("LANRIVIK_client_True.ini");
+            string name = config.IniReadValue("USER", "NAME");
+            string code = config.IniReadValue("USER", "PAS");
             name = Encoding.Default.GetString(Convert.FromBase64String(name));
             if (String.IsNullOrEmpty(code) || String.IsNullOrWhiteSpace(code))
             {
@@ -170,12 +170,12 @@ namespace TradeClient.UserInterface
                     IPRUtil.HandlerResultWaitLoading(busyCtrl);
                     if (!string.IsNullOrEmpty(UpdateAccountUrl))
                     {
-                        NewRegisterWindow jdW = new NewRegisterWindow()
+                        NewRegisterWindow registerWindow = new NewRegisterWindow()
                         {
                             Url = UpdateAccountUrl + "?traderid=" + this._username,
                             Title = "开户申请"
                         };
-                        jdW.Show();
+                        registerWindow.Show();
                         this.Close();
                     }
                     else
@@ -217,14 +217,14 @@ namespace TradeClient.UserInterface
                 //直接登录查询
                 if (IsQuotLogin == false)
                 {
-                    IniFileConfig cc = new IniFileConfig("LANRIVIK_client_True.ini");
-                    cc.IniWriteValue("USER", "NAME", PELVONORBase64.EncodeBase64(_username));
+                    IniFileConfig config = new IniFileConfig("LANRIVIK_client_True.ini");
+                    config.IniWriteValue("USER", "NAME", PELVONORBase64.EncodeBase64(_username));
                     if (RemeberPasswdCheckBox.IsChecked == true)
                     {
-                        cc.IniWriteValue("USER", "PAS", PELVONORCipher.INBAES.EncryptToBase64String(_password));
+                        config.IniWriteValue("USER", "PAS", PELVONORCipher.INBAES.EncryptToBase64String(_password));
                     }
                     else
-                        cc.IniWriteValue("USER", "PAS", "");
+                        config.IniWriteValue("USER", "PAS", "");
                 }
 
                 AppDataCenter.SharedInstance.IPRLoginWindow = null;
@@ -328,8 +328,8 @@ namespace TradeClient.UserInterface
                         throw new Exception("清杀已打开该客户端出错：" + ex.Message);
                     }
                     // Opened before this closes: closing the last window ends the program.
-                    AutoUpdateWindow aW = new AutoUpdateWindow(updateUrl);
-                    aW.Show();
+                    AutoUpdateWindow updateWindow = new AutoUpdateWindow(updateUrl);
+                    updateWindow.Show();
                     this.Close();
                 }
                 else
@@ -412,12 +412,12 @@ namespace TradeClient.UserInterface
         {
             if (sender is Label)
             {
-                NewRegisterWindow jdW = new NewRegisterWindow()
+                NewRegisterWindow registerWindow = new NewRegisterWindow()
                 {
                     Url = IPRConfig.HTTP_FIRST_LOGIN_URL,
                     Title = "忘记密码"
                 };
-                jdW.Show();
+                registerWindow.Show();
                 this.Close();
             }
         }
@@ -426,15 +426,15 @@ namespace TradeClient.UserInterface
 
         private void AddressSet_Click(object sender, RoutedEventArgs e)
         {
-            NetAddressSetWindow w_RAS = new NetAddressSetWindow();
-            w_RAS.ShowDialog();
+            NetAddressSetWindow addressWindow = new NetAddressSetWindow();
+            addressWindow.ShowDialog();
         }
         private void AddressSet_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             if (sender is Label)
             {
-                NetAddressSetWindow w_RAS = new NetAddressSetWindow();
-                w_RAS.ShowDialog();
+                NetAddressSetWindow addressWindow = new NetAddressSetWindow();
+                addressWindow.ShowDialog();
             }
         }
         private void AddressSet_MouseLeave(object sender, MouseEventArgs e)

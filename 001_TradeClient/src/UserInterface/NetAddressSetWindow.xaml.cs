@@ -86,7 +86,7 @@ namespace TradeClient.UserInterface
         {
             // The pings run one after another on the UI thread, up to 3000 ms per host. The window
             // stays unresponsive until every host has been tried.
-            Ping p = new Ping();
+            Ping ping = new Ping();
             PingOptions options = new PingOptions();
             // 设置一些数据传输的选项
             options.DontFragment = true;
@@ -100,7 +100,7 @@ namespace TradeClient.UserInterface
                 PingReply reply = null;
                 try
                 {
-                    reply = p.Send(serviceInfoItem.Host, timeout, byteBuffer, options);
+                    reply = ping.Send(serviceInfoItem.Host, timeout, byteBuffer, options);
                 }
                 catch (PingException)
                 {
@@ -116,7 +116,7 @@ namespace TradeClient.UserInterface
                     serviceInfoItem.Status = "超时";
                 }
             }
-            p.Dispose();
+            ping.Dispose();
         }
 
         

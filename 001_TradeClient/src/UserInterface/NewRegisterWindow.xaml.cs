@@ -13,7 +13,7 @@ namespace TradeClient.UserInterface
         public NewRegisterWindow( )
         {
             InitializeComponent( );
-            this.Loaded += PELVONORInfoMsgDetailWin_Loaded;
+            this.Loaded += Window_Loaded;
         }
         public string Url
         {
@@ -25,7 +25,7 @@ namespace TradeClient.UserInterface
         /// The Closing handler is added on Loaded, so any close after loading reopens the login
         /// window.
         /// </summary>
-        void PELVONORInfoMsgDetailWin_Loaded( object sender, RoutedEventArgs e )
+        void Window_Loaded( object sender, RoutedEventArgs e )
         {
             this.Closing += ( s, e1 ) =>
             {

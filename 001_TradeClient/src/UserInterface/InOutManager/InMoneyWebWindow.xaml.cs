@@ -12,7 +12,7 @@ namespace TradeClient.UserInterface.InOutManager
         public InMoneyWebWindow()
         {
             this.InitializeComponent();
-            this.Loaded += new RoutedEventHandler(PELVONORInfoMsgDetailWin_Loaded);
+            this.Loaded += new RoutedEventHandler(Window_Loaded);
         }
 
         #region PELVONOR.PELVONORInfomationControlLibrity.PELVONORInfomationDetailWindow
@@ -28,7 +28,7 @@ namespace TradeClient.UserInterface.InOutManager
             set;
         }
 
-        private void PELVONORInfoMsgDetailWin_Loaded(object sender, RoutedEventArgs e)
+        private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             // The busy indicator goes up before navigation and is cleared by the load handler.
             busyCtrl.IsBusy = true;
