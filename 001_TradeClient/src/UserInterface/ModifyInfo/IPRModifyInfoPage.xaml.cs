@@ -368,14 +368,14 @@ namespace TradeClient.UserInterface.ModifyInfo
 
             // The phone number must be exactly 11 characters after trimming before the format
             // check runs. For example, " 13800000000 " passes this length check.
-            String tempString = Phone_text.Text.Trim();
-            if (String.IsNullOrEmpty(tempString) || tempString.Length != 11)
+            String phone = Phone_text.Text.Trim();
+            if (String.IsNullOrEmpty(phone) || phone.Length != 11)
             {
                 IPRApp.SharedInstance.ShowAlert("请检查手机号长度");
                 return;
             }
 
-            if (!ValidatorHelper.IsMobilePhoneCN(tempString))
+            if (!ValidatorHelper.IsMobilePhoneCN(phone))
             {
                 IPRApp.SharedInstance.ShowAlert("手机号格式错误");
                 return;
@@ -398,11 +398,11 @@ namespace TradeClient.UserInterface.ModifyInfo
             model.Postcode = Postcode_text.Text;
             model.Traderid = AppDataCenter.SharedInstance.TraderId;
              
-            string jaStr = JsonConvert.SerializeObject(model);
+            string json = JsonConvert.SerializeObject(model);
 
             // Message type 27 carries the profile update, and 165 in SelectUserInfo carries the
             // profile request.
-            byte[] bytes = IPRUtil.BuildBodyAndAddPrefixWithDataAndType(Encoding.UTF8.GetBytes(jaStr), 27, "TC");
+            byte[] bytes = IPRUtil.BuildBodyAndAddPrefixWithDataAndType(Encoding.UTF8.GetBytes(json), 27, "TC");
             PELVONORHttpManager.getHttpManager().startHttpRequest(IPRConfig.HTTP_SERVER_URL,Encoding.Default.GetString(bytes));
             PELVONORHttpManager.getHttpManager().OnSuccess += (string result, byte[] dataBytes) =>
             {

@@ -312,7 +312,7 @@ namespace TradeClient.UserInterface.SelectFunction
                 DALNOMEXApp.SharedInstance.ShowAlert("请求失败:[" + errorMessage + "]");
                 return;
             }
-            IList items = (IList)jsonData["OpenOrders"];
+            IList items = jsonData["OpenOrders"];
             int count = items.Count;
             for (int i = 0; i < count; i++)
             {

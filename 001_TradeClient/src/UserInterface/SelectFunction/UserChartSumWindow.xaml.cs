@@ -104,11 +104,11 @@ namespace TradeClient.UserInterface.SelectFunction
                 return;
             }
             IPRUtil.RequestWaitLoading(busyCtrl, "正在加载...");
-            ChartCondition temp = new ChartCondition();
+            ChartCondition condition = new ChartCondition();
             // The query is always scoped to the signed-in trader's id.
-            temp.Deal_num = AppDataCenter.SharedInstance.TraderId;
-            temp.BeginTime = beginTime;
-            temp.EndTime = endTime;
+            condition.Deal_num = AppDataCenter.SharedInstance.TraderId;
+            condition.BeginTime = beginTime;
+            condition.EndTime = endTime;
             DBServiceControl dbServerControl = new DBServiceControl();
             //获取用户报表 回调处理
             dbServerControl.resultSelectUserChartSumHandler = (string jsonString) =>
@@ -182,7 +182,7 @@ namespace TradeClient.UserInterface.SelectFunction
                 }
             };
             Dictionary<String, Object> parameters = new Dictionary<string, object>();
-            parameters.Add("UserChart", temp);
+            parameters.Add("UserChart", condition);
             dbServerControl.AllHttpRequest(parameters, (int)CTPCMD.CMD_SelectUserChartSum);
         }
         #endregion
