@@ -150,15 +150,15 @@ namespace TradeClient.UserInterface.CustomViews
 
             }
 
-            var rl = AppDataCenter.SharedInstance.KLineCtrl.kLineView.TechRecordList;
-            if (rl.Count > 0)
+            var techRecords = AppDataCenter.SharedInstance.KLineCtrl.kLineView.TechRecordList;
+            if (techRecords.Count > 0)
             {
-                foreach (var z in rl)
+                foreach (var record in techRecords)
                 {
-                    var cbox = this.GetCheckBoxWithType(z.Type);
+                    var cbox = this.GetCheckBoxWithType(record.Type);
                     cbox.count++;
 
-                    switch (z.Type)
+                    switch (record.Type)
                     {
                         case INBKLineConstant.TechType.KDJTech:
                             cbox.name = "KDJ指标";
@@ -262,8 +262,8 @@ namespace TradeClient.UserInterface.CustomViews
                     // one. The scan is repeated up to count times so every record of the type
                     // goes. For example, with [A,A] the first pass removes one A and the second
                     // pass removes the other.
-                    int __count = cbox.count;
-                    for (int k = 0; k < __count; k++)
+                    int recordCount = cbox.count;
+                    for (int k = 0; k < recordCount; k++)
                     {
                         for (int i = 0; i < ctrl.DrawingsRecordList.Count; i++)
                         {

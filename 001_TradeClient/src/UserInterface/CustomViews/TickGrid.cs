@@ -122,14 +122,14 @@ namespace TradeClient.UserInterface.CustomViews
                         // The separator sits at the top of the current row's slot. Each separator
                         // pushes later rows down 1 px: row 5 after two separators has a top of 5 *
                         // 23 + 2 = 117.
-                        splitline.Margin = new Thickness(0, (double)(i * RowHight + addlines), 0, 0);
+                        splitline.Margin = new Thickness(0, i * RowHight + addlines, 0, 0);
                         addlines++;
                     }
                     lasttime = tick.m_nTime;
 
                     Label time = new Label()
                     {
-                        Height = 23,
+                        Height = RowHight,
                         HorizontalAlignment = HorizontalAlignment.Left,
                         VerticalAlignment = VerticalAlignment.Top,
                         Foreground = Brushes.White,
@@ -139,12 +139,12 @@ namespace TradeClient.UserInterface.CustomViews
                     };
                     this.Children.Add(time);
                     Grid.SetColumn(time, 0);
-                    time.Margin = new Thickness(0, (double)(i * RowHight + addlines), 0, 0);
+                    time.Margin = new Thickness(0, i * RowHight + addlines, 0, 0);
 
 
                     Label price = new Label()
                     {
-                        Height = 23,
+                        Height = RowHight,
                         HorizontalAlignment = HorizontalAlignment.Right,
                         VerticalAlignment = VerticalAlignment.Top,
                         SnapsToDevicePixels = true,
@@ -155,12 +155,12 @@ namespace TradeClient.UserInterface.CustomViews
                     // e.g. 12.35 gives 12350, and the tick price is rounded to the same two
                     // decimals it is shown with. Prices above it are red, below it green, and
                     // equal ones white.
-                    long pp = (long)Math.Round(IPRUtil.SafeGetDouble(wareMol.M_nPrePrice) * 1000);
-                    if ((tick.m_nLastPrice + 5) / 10 * 10 > pp)
+                    long prePrice = (long)Math.Round(IPRUtil.SafeGetDouble(wareMol.M_nPrePrice) * 1000);
+                    if ((tick.m_nLastPrice + 5) / 10 * 10 > prePrice)
                     {
                         price.Foreground = Brushes.Red;
                     }
-                    else if ((tick.m_nLastPrice + 5) / 10 * 10 < pp)
+                    else if ((tick.m_nLastPrice + 5) / 10 * 10 < prePrice)
                     {
                         price.Foreground = IPRMainWindow.SharedInstance.greenBrush;
                     }
@@ -170,12 +170,12 @@ namespace TradeClient.UserInterface.CustomViews
                     }
                     this.Children.Add(price);
                     Grid.SetColumn(price, 1);
-                    price.Margin = new Thickness(0, (double)(i * RowHight + addlines), 0, 0);
+                    price.Margin = new Thickness(0, i * RowHight + addlines, 0, 0);
 
 
                     Label volumn = new Label()
                     {
-                        Height = 23,
+                        Height = RowHight,
                         HorizontalAlignment = HorizontalAlignment.Right,
                         VerticalAlignment = VerticalAlignment.Top,
                         Foreground = Brushes.Gold,
@@ -185,7 +185,7 @@ namespace TradeClient.UserInterface.CustomViews
                     };
                     this.Children.Add(volumn);
                     Grid.SetColumn(volumn, 2);
-                    volumn.Margin = new Thickness(0, (double)(i * RowHight + addlines), 0, 0);
+                    volumn.Margin = new Thickness(0, i * RowHight + addlines, 0, 0);
 
 
 
