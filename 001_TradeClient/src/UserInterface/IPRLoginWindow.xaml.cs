@@ -278,10 +278,10 @@ namespace TradeClient.UserInterface
                     int firmid = int.Parse(String.Format("{0}", joData["Firmid"]));
 
                     int tradeData = int.Parse(String.Format("{0}", joData["TradeDate"]));//交易日期
-                    int onceDate = int.Parse(String.Format("{0}", joData["Date"]));//服务器当前时间
+                    int serverDate = int.Parse(String.Format("{0}", joData["Date"]));//服务器当前时间
 
                     AppDataCenter.SharedInstance.CurrentTradeDate = tradeData;
-                    AppDataCenter.SharedInstance.CurrentDate = onceDate;
+                    AppDataCenter.SharedInstance.CurrentDate = serverDate;
                     
                     //时间格式"20150107"
                     try

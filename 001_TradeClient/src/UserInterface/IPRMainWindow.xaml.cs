@@ -494,12 +494,12 @@ namespace TradeClient.UserInterface
                 {
                     tradeRowDefinition.Height = new GridLength(IPRConfig.TRADER_GRID_HEIGHT);
                 }
-                IPRLockSystemPage lps = new IPRLockSystemPage(true);
+                IPRLockSystemPage lockPage = new IPRLockSystemPage(true);
                 tradeGrid.Children.Clear();
                 tradeGrid.ColumnDefinitions.Clear();
                 Frame ft = new Frame();
                 ft.NavigationUIVisibility = NavigationUIVisibility.Hidden;
-                ft.Navigate(lps);
+                ft.Navigate(lockPage);
                 tradeGrid.Children.Add(ft);
             };
 
@@ -581,8 +581,8 @@ namespace TradeClient.UserInterface
                     //能直接转换为时间跨度的居多数都走此逻辑
                     try
                     {
-                        int ts = Int32.Parse(tag.ToString());
-                        this.ShowKLineOfCurrentSelectedWare(ts);
+                        int period = Int32.Parse(tag.ToString());
+                        this.ShowKLineOfCurrentSelectedWare(period);
                     }
                     catch
                     {
@@ -1017,12 +1017,12 @@ namespace TradeClient.UserInterface
                 {
                     tradeRowDefinition.Height = new GridLength(IPRConfig.TRADER_GRID_HEIGHT);
                 }
-                IPRLockSystemPage lps = new IPRLockSystemPage(false);
+                IPRLockSystemPage lockPage = new IPRLockSystemPage(false);
                 tradeGrid.Children.Clear();
                 tradeGrid.ColumnDefinitions.Clear();
                 Frame ft = new Frame();
                 ft.NavigationUIVisibility = NavigationUIVisibility.Hidden;
-                ft.Navigate(lps);
+                ft.Navigate(lockPage);
                 tradeGrid.Children.Add(ft);
             }
             else

@@ -362,8 +362,8 @@ namespace TradeClient.UserInterface.SelectFunction
         {
             // The page label holds the PageIndex the server returned, so the next page number is
             // that value plus 1. When it exceeds the computed page count, nothing is requested.
-            int nblineNum = int.Parse(pageIndexLabel.Content.ToString()) + 1;
-            if (nblineNum> int.Parse(totalCountLabel.Content.ToString()))
+            int nextPage = int.Parse(pageIndexLabel.Content.ToString()) + 1;
+            if (nextPage> int.Parse(totalCountLabel.Content.ToString()))
             {
                 return;
             }
@@ -376,7 +376,7 @@ namespace TradeClient.UserInterface.SelectFunction
             {
                 return;
             }
-            httpReqContact(startDate, endDate, nblineNum);
+            httpReqContact(startDate, endDate, nextPage);
         }
     }
 }
