@@ -33,13 +33,13 @@ namespace TradeClient.UserInterface.CustomViews
             // For example, a text width of 100 gives 120 before clamping.
             int padding = 20;
             this.Width = Math.Min(this.MaxWidth, Math.Max(this.MinWidth, formattedText.WidthIncludingTrailingWhitespace + padding));           
-            Rect r1 = this.Document.ContentStart.GetCharacterRect(LogicalDirection.Forward);
-            Rect r2 = this.Document.ContentEnd.GetCharacterRect(LogicalDirection.Forward);
+            Rect startRect = this.Document.ContentStart.GetCharacterRect(LogicalDirection.Forward);
+            Rect endRect = this.Document.ContentEnd.GetCharacterRect(LogicalDirection.Forward);
             // Height runs from the top of the first character to the bottom of the end position.
             // Half of the last line's height is then added as slack, e.g. a 16-high line adds 8.
-            double h = r2.Bottom - r1.Top;
-            double emptyH = r2.Height / 2;
-            this.Height = Math.Min(this.MaxHeight, Math.Max(this.MinHeight, h + emptyH));
+            double contentHeight = endRect.Bottom - startRect.Top;
+            double emptyH = endRect.Height / 2;
+            this.Height = Math.Min(this.MaxHeight, Math.Max(this.MinHeight, contentHeight + emptyH));
         }
 
         /// <summary>

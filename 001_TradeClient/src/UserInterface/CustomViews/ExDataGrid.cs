@@ -23,15 +23,15 @@ namespace TradeClient.UserInterface.CustomViews
 
                 base.OnPreviewKeyDown(e);
             }
-            catch (System.Exception ee)
+            catch (System.Exception ex)
             {
                 // A failed commit is rolled back and its message shown, with any inner message.
                 // The key is still passed to the base class.
                 CancelEdit();
-                string tipMsg = ee.Message;
-                if (ee.InnerException != null)
+                string tipMsg = ex.Message;
+                if (ex.InnerException != null)
                 {
-                    tipMsg += ("\n\n" + ee.InnerException.Message);
+                    tipMsg += ("\n\n" + ex.InnerException.Message);
                 }
                 System.Windows.MessageBox.Show(tipMsg);
                 base.OnPreviewKeyDown(e);

@@ -80,13 +80,13 @@ namespace TradeClient.UserInterface.CustomViews
         {
             if (sender is System.Windows.Controls.CheckBox)
             {
-                System.Windows.Controls.CheckBox checkc = sender as System.Windows.Controls.CheckBox;
+                System.Windows.Controls.CheckBox checkBox = sender as System.Windows.Controls.CheckBox;
                 
                 IniFileConfig SettingConfig = new IniFileConfig("LANRIVIK_sysmessage_True.ini");
                 string sectionName = "SYS_MESSAGE";
                 string keyIsShow = "IS_SHOW";
                 // Nullable bool text, "True" or "False", saved with the date it was set.
-                string isShow = checkc.IsChecked.ToString();
+                string isShow = checkBox.IsChecked.ToString();
                 SettingConfig.IniWriteValue(sectionName, keyIsShow, isShow);
 
                 string keyTime = "SETTING_DATE";
