@@ -69,9 +69,9 @@ namespace TradeClient.UserInterface
             this.CheckUpdateLabel.Content = TradeClient.Properties.Resources.MyAppName;
 
             //鼠标事件
-            this.MouseLeftButtonDown += (A_1, A_2) => { this.DragMove(); };
+            this.MouseLeftButtonDown += (sender, e) => { this.DragMove(); };
             //取消按钮
-            this.Cancel.Click += (A_0, A_1) =>
+            this.Cancel.Click += (sender, e) =>
             {
                 if (Utils.IPRUtil.IsConfirm("确定退出系统", "提示框"))
                 {
@@ -84,7 +84,7 @@ namespace TradeClient.UserInterface
             //异步多线程 请求服务端
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += new DoWorkEventHandler(worker_DoWork);
-            worker.RunWorkerCompleted += (A_1, A_2) =>
+            worker.RunWorkerCompleted += (sender, e) =>
             {
                 // The same login window as the server-error path opens, whichever comes first,
                 // unless a new version was found: the update then closes this window itself.
@@ -202,7 +202,7 @@ namespace TradeClient.UserInterface
             {
                 {"version",localVersion},
                 {"currentFirmId",(long)IPRConfig.CURRENT_UPDATE_FIRMER_ID}
-            }, 90);
+            }, Controllers.DBServiceControlSwitch.CheckSystemVersion);
         }
         /// <summary>
         /// 更新主程序
@@ -294,7 +294,7 @@ namespace TradeClient.UserInterface
                 }
             };
 
-            dbControl.AllHttpRequest(null, 223);
+            dbControl.AllHttpRequest(null, Controllers.DBServiceControlSwitch.GetUrlService);
         }
         /// <summary>
         /// 获取服务器IP列表
@@ -414,19 +414,19 @@ namespace TradeClient.UserInterface
         /// Http请求成功
         /// </summary>
         /// <param name="resultData"></param>
-        /// <param name="temp"></param>
-        private void OnRequestSuccess(string resultData, byte[] temp)
+        /// <param name="dataBytes"></param>
+        private void OnRequestSuccess(string resultData, byte[] dataBytes)
         {
-            string str = Encoding.UTF8.GetString(temp).Replace("\n", "");
+            string json = Encoding.UTF8.GetString(dataBytes).Replace("\n", "");
 
-            JsonData resultData2 = JsonMapper.ToObject(str);
-            int CON_STATUS = int.Parse(string.Format("{0}", resultData2["CON_STATUS"]));
+            JsonData jsonData = JsonMapper.ToObject(json);
+            int CON_STATUS = int.Parse(string.Format("{0}", jsonData["CON_STATUS"]));
 
             if (CON_STATUS == 1)
             {
                 BackgroundWorker worker = new BackgroundWorker();
                 worker.DoWork += new DoWorkEventHandler(worker_DoWork);
-                worker.RunWorkerCompleted += (A_1, A_2) =>
+                worker.RunWorkerCompleted += (sender, e) =>
                 {
                     Utils.IPRUtil.ShowWindow<IPRLoginWindow>(ref loginWindow, IPRLoginWindowClassName, null);
                     this.Close();

@@ -43,35 +43,35 @@ namespace TradeClient.UserInterface
             InitUserInfo();
             this.username.Focus();
 
-            username.MouseEnter += (A_1, A_2) =>
+            username.MouseEnter += (sender, e) =>
                 {
                     if (Console.CapsLock)
                         username.ToolTip = "大写已开";
                 };
 
-            password.MouseEnter += (A_1, A_2) =>
+            password.MouseEnter += (sender, e) =>
                 {
                     if (Console.CapsLock)
                         password.ToolTip = "大写已开";
                 };
 
-            username.KeyDown += (x, y) =>
+            username.KeyDown += (sender, e) =>
             {
-                if (y.Key == Key.Return)
+                if (e.Key == Key.Return)
                 {
-                    Login_Click(x, y);
+                    Login_Click(sender, e);
                 }
             };
 
-            password.KeyDown += (x, y) =>
+            password.KeyDown += (sender, e) =>
             {
-                if (y.Key == Key.Return)
+                if (e.Key == Key.Return)
                 {
-                    Login_Click(x, y);
+                    Login_Click(sender, e);
                 }
             };
 
-            this.MouseLeftButtonDown += (A_1, A_2) =>
+            this.MouseLeftButtonDown += (sender, e) =>
             {
                 try
                 {
@@ -82,11 +82,11 @@ namespace TradeClient.UserInterface
                 }
             };
 
-            Close.Click += (A_1, A_2) =>
+            Close.Click += (sender, e) =>
             {
-                    ExitDialog eD = new ExitDialog();
-                    eD.Owner = this;
-                    eD.ShowDialog();                
+                    ExitDialog dialog = new ExitDialog();
+                    dialog.Owner = this;
+                    dialog.ShowDialog();                
             };
 
             //代理服务器类别
@@ -97,9 +97,9 @@ namespace TradeClient.UserInterface
         internal void InitUserInfo()
         {
 
-            IniFileConfig cc = new IniFileConfig("LANRIVIK_client_True.ini");
-            string name = cc.IniReadValue("USER", "NAME");
-            string code = cc.IniReadValue("USER", "PAS");
+            IniFileConfig config = new IniFileConfig("LANRIVIK_client_True.ini");
+            string name = config.IniReadValue("USER", "NAME");
+            string code = config.IniReadValue("USER", "PAS");
             name = Encoding.Default.GetString(Convert.FromBase64String(name));
             if (String.IsNullOrEmpty(code) || String.IsNullOrWhiteSpace(code))
             {
@@ -170,12 +170,12 @@ namespace TradeClient.UserInterface
                     IPRUtil.HandlerResultWaitLoading(busyCtrl);
                     if (!string.IsNullOrEmpty(UpdateAccountUrl))
                     {
-                        NewRegisterWindow jdW = new NewRegisterWindow()
+                        NewRegisterWindow registerWindow = new NewRegisterWindow()
                         {
                             Url = UpdateAccountUrl + "?traderid=" + this._username,
                             Title = "开户申请"
                         };
-                        jdW.Show();
+                        registerWindow.Show();
                         this.Close();
                     }
                     else
@@ -207,7 +207,7 @@ namespace TradeClient.UserInterface
                CoreLoginControl.SharedLoginControl.CoreTradeLogin(this._username, this._password, this);             
                 }
             };
-            ds.AllHttpRequest(new Dictionary<string, object>() { { "username", this._username }, { "password", this._password } },  2);
+            ds.AllHttpRequest(new Dictionary<string, object>() { { "username", this._username }, { "password", this._password } },  DBServiceControlSwitch.Login);
         }
 
         public void ShowMainWindow(long traderId)
@@ -217,14 +217,14 @@ namespace TradeClient.UserInterface
                 //直接登录查询
                 if (IsQuotLogin == false)
                 {
-                    IniFileConfig cc = new IniFileConfig("LANRIVIK_client_True.ini");
-                    cc.IniWriteValue("USER", "NAME", PELVONORBase64.EncodeBase64(_username));
+                    IniFileConfig config = new IniFileConfig("LANRIVIK_client_True.ini");
+                    config.IniWriteValue("USER", "NAME", PELVONORBase64.EncodeBase64(_username));
                     if (RemeberPasswdCheckBox.IsChecked == true)
                     {
-                        cc.IniWriteValue("USER", "PAS", PELVONORCipher.INBAES.EncryptToBase64String(_password));
+                        config.IniWriteValue("USER", "PAS", PELVONORCipher.INBAES.EncryptToBase64String(_password));
                     }
                     else
-                        cc.IniWriteValue("USER", "PAS", "");
+                        config.IniWriteValue("USER", "PAS", "");
                 }
 
                 AppDataCenter.SharedInstance.IPRLoginWindow = null;
@@ -278,10 +278,10 @@ namespace TradeClient.UserInterface
                     int firmid = int.Parse(String.Format("{0}", joData["Firmid"]));
 
                     int tradeData = int.Parse(String.Format("{0}", joData["TradeDate"]));//交易日期
-                    int onceDate = int.Parse(String.Format("{0}", joData["Date"]));//服务器当前时间
+                    int serverDate = int.Parse(String.Format("{0}", joData["Date"]));//服务器当前时间
 
                     AppDataCenter.SharedInstance.CurrentTradeDate = tradeData;
-                    AppDataCenter.SharedInstance.CurrentDate = onceDate;
+                    AppDataCenter.SharedInstance.CurrentDate = serverDate;
                     
                     //时间格式"20150107"
                     try
@@ -300,7 +300,7 @@ namespace TradeClient.UserInterface
                     UpdateMainAppExeIfNeeded(localVersion, otaVersion, updateUrl);
                 }
             };
-            ds.AllHttpRequest(new Dictionary<string, object>() { { "version", localVersion },{"currentFirmId",(long)IPRConfig.CURRENT_UPDATE_FIRMER_ID} },  90);
+            ds.AllHttpRequest(new Dictionary<string, object>() { { "version", localVersion },{"currentFirmId",(long)IPRConfig.CURRENT_UPDATE_FIRMER_ID} },  DBServiceControlSwitch.CheckSystemVersion);
         }
 
         private void UpdateMainAppExeIfNeeded(string localVersion, string otaVersion, string updateUrl)
@@ -328,8 +328,8 @@ namespace TradeClient.UserInterface
                         throw new Exception("清杀已打开该客户端出错：" + ex.Message);
                     }
                     // Opened before this closes: closing the last window ends the program.
-                    AutoUpdateWindow aW = new AutoUpdateWindow(updateUrl);
-                    aW.Show();
+                    AutoUpdateWindow updateWindow = new AutoUpdateWindow(updateUrl);
+                    updateWindow.Show();
                     this.Close();
                 }
                 else
@@ -412,12 +412,12 @@ namespace TradeClient.UserInterface
         {
             if (sender is Label)
             {
-                NewRegisterWindow jdW = new NewRegisterWindow()
+                NewRegisterWindow registerWindow = new NewRegisterWindow()
                 {
                     Url = IPRConfig.HTTP_FIRST_LOGIN_URL,
                     Title = "忘记密码"
                 };
-                jdW.Show();
+                registerWindow.Show();
                 this.Close();
             }
         }
@@ -426,15 +426,15 @@ namespace TradeClient.UserInterface
 
         private void AddressSet_Click(object sender, RoutedEventArgs e)
         {
-            NetAddressSetWindow w_RAS = new NetAddressSetWindow();
-            w_RAS.ShowDialog();
+            NetAddressSetWindow addressWindow = new NetAddressSetWindow();
+            addressWindow.ShowDialog();
         }
         private void AddressSet_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             if (sender is Label)
             {
-                NetAddressSetWindow w_RAS = new NetAddressSetWindow();
-                w_RAS.ShowDialog();
+                NetAddressSetWindow addressWindow = new NetAddressSetWindow();
+                addressWindow.ShowDialog();
             }
         }
         private void AddressSet_MouseLeave(object sender, MouseEventArgs e)
