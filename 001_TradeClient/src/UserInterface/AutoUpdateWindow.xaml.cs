@@ -41,9 +41,9 @@ namespace TradeClient.UserInterface
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
             BottomLabel.Content = "版权所有：" + TradeClient.Properties.Resources.MyAppName;
-            this.MouseLeftButtonDown += (sender, e) => { this.DragMove(); };
+            this.MouseLeftButtonDown += (dragSender, dragArgs) => { this.DragMove(); };
 
-            Cancel.Click += (sender, e) =>
+            Cancel.Click += (cancelSender, cancelArgs) =>
             {
                 if (IPRUtil.IsConfirm("确定退出系统", "提示框"))
                 {

@@ -43,35 +43,35 @@ namespace TradeClient.UserInterface
             InitUserInfo();
             this.username.Focus();
 
-            username.MouseEnter += (sender, e) =>
+            username.MouseEnter += (enterSender, enterArgs) =>
                 {
                     if (Console.CapsLock)
                         username.ToolTip = "大写已开";
                 };
 
-            password.MouseEnter += (sender, e) =>
+            password.MouseEnter += (enterSender, enterArgs) =>
                 {
                     if (Console.CapsLock)
                         password.ToolTip = "大写已开";
                 };
 
-            username.KeyDown += (sender, e) =>
+            username.KeyDown += (keySender, keyArgs) =>
             {
-                if (e.Key == Key.Return)
+                if (keyArgs.Key == Key.Return)
                 {
-                    Login_Click(sender, e);
+                    Login_Click(keySender, keyArgs);
                 }
             };
 
-            password.KeyDown += (sender, e) =>
+            password.KeyDown += (keySender, keyArgs) =>
             {
-                if (e.Key == Key.Return)
+                if (keyArgs.Key == Key.Return)
                 {
-                    Login_Click(sender, e);
+                    Login_Click(keySender, keyArgs);
                 }
             };
 
-            this.MouseLeftButtonDown += (sender, e) =>
+            this.MouseLeftButtonDown += (dragSender, dragArgs) =>
             {
                 try
                 {
@@ -82,7 +82,7 @@ namespace TradeClient.UserInterface
                 }
             };
 
-            Close.Click += (sender, e) =>
+            Close.Click += (closeSender, closeArgs) =>
             {
                     ExitDialog dialog = new ExitDialog();
                     dialog.Owner = this;

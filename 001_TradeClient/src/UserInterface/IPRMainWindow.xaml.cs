@@ -437,7 +437,7 @@ namespace TradeClient.UserInterface
             Login_user_label.Content = " 客户 " + AppDataCenter.SharedInstance.TraderId + " 登录";
             // Locking shuts down the trade channel and clears the stored password.
             // TradeButton_Click then shows the unlock page, because the password is empty.
-            LockBtn.Click += (sender, e) =>//锁定系统
+            LockBtn.Click += (lockSender, lockArgs) =>//锁定系统
             {
                 this.CurrentViewIndex = 11;
                 IPRRequstManager.SharedTraderRequestManager.TSShutDown();
@@ -452,7 +452,7 @@ namespace TradeClient.UserInterface
                 tradeRowDefinition.Height = new GridLength(IPRConfig.TRADER_GRID_HEIGHT);
             };
 
-            ChartBtn.Click += (sender, e) =>//账户图
+            ChartBtn.Click += (chartSender, chartArgs) =>//账户图
             {
                 this.CurrentViewIndex = 11;
                 if ((userChartSumWindow == null) || (!userChartSumWindow.IsLoaded))
@@ -467,7 +467,7 @@ namespace TradeClient.UserInterface
                 }
             };
 
-            LoginOutBtn.Click += (sender, e) =>//退出系统
+            LoginOutBtn.Click += (logoutSender, logoutArgs) =>//退出系统
             {
                 this.CurrentViewIndex = 11;
 
@@ -479,7 +479,7 @@ namespace TradeClient.UserInterface
             };
 
 
-            LoginTradeButton.Click += (sender, e) =>
+            LoginTradeButton.Click += (loginSender, loginArgs) =>
             {
                 this.CurrentViewIndex = 11;
                 AppDataCenter.SharedInstance.MainWindow.gridSplitter.Visibility = Visibility.Visible;
