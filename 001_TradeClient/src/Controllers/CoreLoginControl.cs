@@ -10,7 +10,6 @@ using TradeClient.UserInterface.ModifyInfo;
 using TradeClient.DataCenter;
 using System.Net.Sockets;
 using LitJson;
-using PELVONORHttpManager = TradeClient.NetWork.HttpManager;
 using TradeClient.UserInterface.CommonTrade;
 
 using PELVONOR.UI;

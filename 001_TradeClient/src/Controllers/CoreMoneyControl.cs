@@ -9,7 +9,6 @@ using System.Net.Sockets;
 using TradeClient.Model;
 using TradeClient.DataCenter;
 using LitJson;
-using PELVONORHttpManager = TradeClient.NetWork.HttpManager;
 
 namespace TradeClient.Controllers
 {

@@ -19,7 +19,7 @@ namespace TradeClient.NetWork
     /// flight and removes every subscriber, so handlers attached before startHttpRequest are
     /// dropped.
     /// </summary>
-    public class HttpManager
+    public class PELVONORHttpManager
     {
         public delegate void OnCanceledEventHandle(string message);
         public delegate void OnFailedEventHandle(string error);
@@ -53,7 +53,7 @@ namespace TradeClient.NetWork
 
         private HttpWebRequest httpWeb_;
         //请求处理类
-        private static HttpManager request_ = null;
+        private static PELVONORHttpManager request_ = null;
         public HttpWebRequest HttpWeb_
         {
             get { return httpWeb_; }
@@ -70,12 +70,12 @@ namespace TradeClient.NetWork
         /// 获取单例
         /// </summary>
         /// <returns></returns>
-        public static HttpManager getHttpManager()
+        public static PELVONORHttpManager getHttpManager()
         {
             // Created on first use and reused for the whole application.
             if (null == request_)
             {
-                request_ = new HttpManager();
+                request_ = new PELVONORHttpManager();
                 return request_;
             }
             return request_;

@@ -30,7 +30,7 @@ namespace TradeClient.NetWork
 
 
         //HTTP管理类 (发送无联接，上下文保持状态信息的数据请求)
-        HttpManager httpManager;
+        PELVONORHttpManager httpManager;
 
         //http请求GoSessionid ，用于关联多次请求
         string gosessionid;
@@ -45,9 +45,9 @@ namespace TradeClient.NetWork
         {
             if (this.httpManager == null)
             {
-                // A manager of its own: HttpManager aborts the request in flight when the next one starts,
+                // A manager of its own: PELVONORHttpManager aborts the request in flight when the next one starts,
                 // so these requests and the controllers' (getHttpManager()) do not cancel each other.
-                this.httpManager = new HttpManager();
+                this.httpManager = new PELVONORHttpManager();
             }
         }
 

@@ -42,7 +42,7 @@ namespace TradeClient.UserInterface
         /// <summary>
         /// Http请求管理对象
         /// </summary>
-        private HttpManager httpManager;
+        private PELVONORHttpManager httpManager;
         /// <summary>
         /// 登录窗口
         /// </summary>

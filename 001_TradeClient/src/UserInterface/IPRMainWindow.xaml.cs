@@ -17,7 +17,6 @@ using TradeClient.UserInterface.InOutManager;
 using TradeClient.UserInterface.CommonTrade;
 using System.ComponentModel;
 using TradeClient.UserInterface.TopMenu.Price;
-using IPRInOutMoneyPage = TradeClient.UserInterface.InOutManager.DALNOMEXInOutMoneyPage;
 using TradeClient.NetWork;
 using TradeClient.Controllers;
 using TradeClient.UserInterface.TopMenu.Settingz;
@@ -32,7 +31,6 @@ using System.Windows.Markup;
 using System.Diagnostics;
 using PELVONOR;
 using PELVONOR.Utils;
-using PELVONORHttpManager = TradeClient.NetWork.HttpManager;
 using TradeClient.UserInterface.TopMenu.SysMsg;
 
 namespace TradeClient.UserInterface
@@ -380,7 +378,7 @@ namespace TradeClient.UserInterface
                     #endregion
                     #region 菜单4
                 case "takegoods":
-                    page = new IPRInOutMoneyPage();
+                    page = new DALNOMEXInOutMoneyPage();
                     this.CurrentIsDoOrderPage = false;
                     CurrentViewIndex = 11;
                     break;
@@ -1509,9 +1507,9 @@ namespace TradeClient.UserInterface
                 this.M_nTotalMarket_label.Content = result.M_nTotalMarket;
                 if (this.LeftMenuWindow != null)
                 {
-                    if (this.LeftMenuWindow is IPRInOutMoneyPage)
+                    if (this.LeftMenuWindow is DALNOMEXInOutMoneyPage)
                     {
-                        (this.LeftMenuWindow as IPRInOutMoneyPage).Out_money_Available2.Text = result.M_nCanUseMoney;
+                        (this.LeftMenuWindow as DALNOMEXInOutMoneyPage).Out_money_Available2.Text = result.M_nCanUseMoney;
                     }
                     else if (this.LeftMenuWindow is OnlineBuyWarePage)
                     {

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Threading;
 using PELVONOR;
-using PELVONORHttpManager = TradeClient.NetWork.HttpManager;
+using TradeClient.NetWork;
 using PELVONOR.UI;
 using PELVONOR.Utils;
 using DRAROVEX.CustomControl;

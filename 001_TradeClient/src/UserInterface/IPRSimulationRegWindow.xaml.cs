@@ -7,7 +7,7 @@ using TradeClient.Controllers;
 using TradeClient.Utils;
 using LitJson;
 using System.Text;
-using PELVONORHttpManager = TradeClient.NetWork.HttpManager;
+using TradeClient.NetWork;
 using PELVONOR.Utils;
 using TradeClient.UserInterface.CustomViews;
 

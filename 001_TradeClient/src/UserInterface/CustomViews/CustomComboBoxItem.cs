@@ -1,7 +1,6 @@
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using TradeClient.Utils;
-using DALNOMEXUtil = TradeClient.Utils.IPRUtil;
 
 namespace TradeClient.UserInterface.CustomViews
 {
@@ -76,6 +75,6 @@ namespace TradeClient.UserInterface.CustomViews
         /// Recomputed from Out_max_amount on every read, so setting Out_max_amount is enough to
         /// change the shown text.
         /// </summary>
-        public string Out_max_amount_Display { get { return DALNOMEXUtil.GetShowPriceString(Out_max_amount.ToString(), 1000); } }
+        public string Out_max_amount_Display { get { return IPRUtil.GetShowPriceString(Out_max_amount.ToString(), 1000); } }
     }
 }

@@ -6,8 +6,6 @@ using TradeClient.DataCenter;
 using TradeClient.Model;
 using TradeClient.NetWork;
 using TradeClient.Utils;
-using DALNOMEXUtil = TradeClient.Utils.IPRUtil;
-using DALNOMEXHttpStruct = TradeClient.NetWork.IPRHttpStruct;
 using TradeClient.UserInterface.CustomViews;
 using System.ComponentModel;
 using System.Windows.Controls;
@@ -15,10 +13,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Text;
 using LitJson;
-using PELVONORHttpManager = TradeClient.NetWork.HttpManager;
-using DALNOMEXApp = TradeClient.Controllers.IPRApp;
-using DALNOMEXMainWindow = TradeClient.UserInterface.IPRMainWindow;
-using DALNOMEXConfig = TradeClient.IPRConfig;
 using System.Windows.Threading;
 using System.Text.RegularExpressions;
 
@@ -210,7 +204,7 @@ namespace TradeClient.UserInterface.InOutManager
             {
                 // Both the success and the failure callback continue to the bank list step, so a
                 // failed lookup still leads on to the sign-state request.
-                DALNOMEXMainWindow.SharedInstance.SelectUserInfo((ret, data) =>
+                IPRMainWindow.SharedInstance.SelectUserInfo((ret, data) =>
                 {
                     this.CheckIsHaveBankListInfoAndUpdate();
                 }, (ret) =>
@@ -234,7 +228,7 @@ namespace TradeClient.UserInterface.InOutManager
             {
                 // Same pattern as the user info step: the chain continues whether or not the bank
                 // list request succeeds.
-                DALNOMEXMainWindow.SharedInstance.SelectSupportBank((ret, data) =>
+                IPRMainWindow.SharedInstance.SelectSupportBank((ret, data) =>
                 {
                     this.UpdateUserInfoAndRequestNewInfo();
                 }, (ret) =>
@@ -371,14 +365,14 @@ namespace TradeClient.UserInterface.InOutManager
             Byte[] head = new Byte[8];
             Array.Copy(dataBytes, head, 8);
 
-            DALNOMEXHttpStruct.HEAD header = (DALNOMEXHttpStruct.HEAD)DALNOMEXUtil.BytesToStruct(head, typeof(DALNOMEXHttpStruct.HEAD));
+            IPRHttpStruct.HEAD header = (IPRHttpStruct.HEAD)IPRUtil.BytesToStruct(head, typeof(IPRHttpStruct.HEAD));
 
             // The header is taken from the raw bytes. Only the body goes through decompression and
             // JSON parsing.
-            dataBytes = DALNOMEXUtil.Decompress(dataBytes);
+            dataBytes = IPRUtil.Decompress(dataBytes);
 
-            String jsonString = DALNOMEXUtil.ParseBodyJsonString(dataBytes);
-            if (DALNOMEXUtil.IsJsonStringSuccess(jsonString))
+            String jsonString = IPRUtil.ParseBodyJsonString(dataBytes);
+            if (IPRUtil.IsJsonStringSuccess(jsonString))
             {
                 JsonData jd = JsonMapper.ToObject(jsonString);
 
@@ -389,7 +383,7 @@ namespace TradeClient.UserInterface.InOutManager
                     #region 出入金申请
                     if (jsonString.Contains(@"SuccMsg"))
                     {
-                        DALNOMEXApp.SharedInstance.ShowAlert(String.Format("{0}", jd["SuccMsg"]));
+                        IPRApp.SharedInstance.ShowAlert(String.Format("{0}", jd["SuccMsg"]));
                     }
                     #endregion
                 }
@@ -410,7 +404,7 @@ namespace TradeClient.UserInterface.InOutManager
                         // withdrawal.
                         model.In_or_out = ((int)item["In_or_out"]) == 0 ? "存款" : "取款";
                         model.Apply_time = String.Format("{0}", item["Serial_time"]);
-                        model.Amount = DALNOMEXUtil.GetShowPriceString(item["Amount"].ToString());
+                        model.Amount = IPRUtil.GetShowPriceString(item["Amount"].ToString());
                         model.Trader = long.Parse(item["Trader"].ToString());
                         model.Bank_name = String.Format("{0}", item["Account_name"]);
                         model.Account_no =String.Format("{0}",  item["Account_no"]);
@@ -464,14 +458,14 @@ namespace TradeClient.UserInterface.InOutManager
                     }
 
                     //用户信息刷新
-                    DALNOMEXMainWindow.SharedInstance.SelectUserInfo((ret, data) => { this.UpdateUserView(); }, null);
+                    IPRMainWindow.SharedInstance.SelectUserInfo((ret, data) => { this.UpdateUserView(); }, null);
                     #endregion
                 }
                 else
                 {
                     if (jsonString.Contains(@"SuccMsg"))
                     {
-                        DALNOMEXApp.SharedInstance.ShowAlert(String.Format("{0}", jd["SuccMsg"]));
+                        IPRApp.SharedInstance.ShowAlert(String.Format("{0}", jd["SuccMsg"]));
                     }
                 }
 
@@ -503,13 +497,13 @@ namespace TradeClient.UserInterface.InOutManager
             string strBeginDate = StartDate.SelectedDate.HasValue ? StartDate.SelectedDate.Value.ToString("yyyy-MM-dd") : "";
             string strEndDate = EndDate.SelectedDate.HasValue ? EndDate.SelectedDate.Value.ToString("yyyy-MM-dd") : "";
             // Both dates are required. If either picker is blank, nothing is sent.
-            if (DALNOMEXUtil.IsStringValueNull(strBeginDate) || DALNOMEXUtil.IsStringValueNull(strEndDate))
+            if (IPRUtil.IsStringValueNull(strBeginDate) || IPRUtil.IsStringValueNull(strEndDate))
             {
-                DALNOMEXApp.SharedInstance.ShowAlert("开始日期和结束日期不能为空!");
+                IPRApp.SharedInstance.ShowAlert("开始日期和结束日期不能为空!");
             }
             else if (strBeginDate.CompareTo(strEndDate) > 0)
             {
-                DALNOMEXApp.SharedInstance.ShowAlert("开始日期不能大于结束日期!");
+                IPRApp.SharedInstance.ShowAlert("开始日期不能大于结束日期!");
             }
             else
             {
@@ -539,7 +533,7 @@ namespace TradeClient.UserInterface.InOutManager
                 // sends nothing, as in Query_Click.
                 if (!StartDate.SelectedDate.HasValue || !EndDate.SelectedDate.HasValue)
                 {
-                    DALNOMEXApp.SharedInstance.ShowAlert("开始日期和结束日期不能为空!");
+                    IPRApp.SharedInstance.ShowAlert("开始日期和结束日期不能为空!");
                     return;
                 }
                 string strBeginDate = StartDate.SelectedDate.Value.ToString("yyyy-MM-dd");
@@ -559,14 +553,14 @@ namespace TradeClient.UserInterface.InOutManager
             Object selectedItem = this.signInBankCombox.SelectedItem;
             if (selectedItem == null || !(selectedItem is CustomComboBoxItem))
             {
-                DALNOMEXApp.SharedInstance.ShowAlert("签约银行信息错误");
+                IPRApp.SharedInstance.ShowAlert("签约银行信息错误");
                 return;
             }
 
             String accoutMsg = this.signInAccount.Content.ToString();
-            if (String.IsNullOrEmpty(accoutMsg) || !DALNOMEXUtil.IsNumber(accoutMsg))
+            if (String.IsNullOrEmpty(accoutMsg) || !IPRUtil.IsNumber(accoutMsg))
             {
-                DALNOMEXApp.SharedInstance.ShowAlert("交易账户信息未正确获取");
+                IPRApp.SharedInstance.ShowAlert("交易账户信息未正确获取");
                 return;
             }
 
@@ -579,15 +573,15 @@ namespace TradeClient.UserInterface.InOutManager
             {
                 if (String.IsNullOrEmpty(bankNo))
                 {
-                    DALNOMEXApp.SharedInstance.ShowAlert("签约" + bankName + "帐号不能为空");
+                    IPRApp.SharedInstance.ShowAlert("签约" + bankName + "帐号不能为空");
                     return;
                 }
             }
             else
             {
-                if (String.IsNullOrEmpty(bankNo) || !DALNOMEXUtil.IsNumber(bankNo))
+                if (String.IsNullOrEmpty(bankNo) || !IPRUtil.IsNumber(bankNo))
                 {
-                    DALNOMEXApp.SharedInstance.ShowAlert("签约银行帐号不能为空且必须为数字");
+                    IPRApp.SharedInstance.ShowAlert("签约银行帐号不能为空且必须为数字");
                     return;
                 }
             }
@@ -627,7 +621,7 @@ namespace TradeClient.UserInterface.InOutManager
             String nickPassword = termPasswdTextBox.Password.Trim();
             if (String.IsNullOrEmpty(nickPassword))
             {
-                DALNOMEXApp.SharedInstance.ShowAlert("请输入资金密码！");
+                IPRApp.SharedInstance.ShowAlert("请输入资金密码！");
                 return;
             }
             //解约请求
@@ -660,23 +654,23 @@ namespace TradeClient.UserInterface.InOutManager
             if (AppDataCenter.SharedInstance.Is_First_Inout)
             {
                 AppDataCenter.SharedInstance.Is_First_Inout = false;
-                DALNOMEXApp.SharedInstance.ShowAlert("尊敬的客户,系统检查到您是第一次出入金,为了您的账户安全，请及时在信息栏修改资金密码");
+                IPRApp.SharedInstance.ShowAlert("尊敬的客户,系统检查到您是第一次出入金,为了您的账户安全，请及时在信息栏修改资金密码");
                 return;
             }
             if (In_bank.SelectedValue == null)
             {
-                DALNOMEXApp.SharedInstance.ShowAlert("请确认入金银行名称!");
+                IPRApp.SharedInstance.ShowAlert("请确认入金银行名称!");
                 return;
             }
             if (In_account.SelectedValue == null)
             {
-                DALNOMEXApp.SharedInstance.ShowAlert("请确认入金银行账号!");
+                IPRApp.SharedInstance.ShowAlert("请确认入金银行账号!");
                 return;
             }
             String col_req_in_money = Req_in_money.Text.Trim();
             if (String.IsNullOrEmpty(col_req_in_money))
             {
-                DALNOMEXApp.SharedInstance.ShowAlert("入金金额请输入正整数或保留两位小数!");
+                IPRApp.SharedInstance.ShowAlert("入金金额请输入正整数或保留两位小数!");
                 return;
             }
 
@@ -686,14 +680,14 @@ namespace TradeClient.UserInterface.InOutManager
                 // pattern but are rejected here.
                 if (!regex.IsMatch(col_req_in_money) || Double.Parse(col_req_in_money) <= 0)
                 {
-                    DALNOMEXApp.SharedInstance.ShowAlert("入金金额请输入正整数或保留两位小数!");
+                    IPRApp.SharedInstance.ShowAlert("入金金额请输入正整数或保留两位小数!");
                     return;
                 }
             }
 
             if (String.IsNullOrEmpty(InNickPasswd.Password.ToString()))
             {
-                DALNOMEXApp.SharedInstance.ShowAlert("请输入资金密码！");
+                IPRApp.SharedInstance.ShowAlert("请输入资金密码！");
                 return;
             }
 
@@ -703,7 +697,7 @@ namespace TradeClient.UserInterface.InOutManager
             // Clicks rejected by earlier checks do not reset the timer.
             if ((currentInTmepSpan.TotalSeconds - this.currentInTime.TotalSeconds) < 10)
             {
-                DALNOMEXApp.SharedInstance.ShowAlert("入金操作太频繁，请10秒后再试");
+                IPRApp.SharedInstance.ShowAlert("入金操作太频繁，请10秒后再试");
                 return;
             }
 
@@ -746,34 +740,34 @@ namespace TradeClient.UserInterface.InOutManager
             jdRequestData["Pay_type"] = pay_type;
 
             String request = jdRequestData.ToJson();
-            byte[] bufferArray = DALNOMEXUtil.BuildBodyAndAddPrefixWithDataAndType(Encoding.UTF8.GetBytes(request), 137, "TC");
+            byte[] bufferArray = IPRUtil.BuildBodyAndAddPrefixWithDataAndType(Encoding.UTF8.GetBytes(request), 137, "TC");
 
             String urlToRequest;
             if (pay_type == 3)
             {
-                urlToRequest = DALNOMEXConfig.HTTP_IN_MONEY_URL;
+                urlToRequest = IPRConfig.HTTP_IN_MONEY_URL;
             }
             else if (pay_type == 7)
             {
-                urlToRequest = DALNOMEXConfig.HTTP_IN_MONEY_URL2;
+                urlToRequest = IPRConfig.HTTP_IN_MONEY_URL2;
             }
             else if (pay_type == 12)
             {
-                urlToRequest = DALNOMEXConfig.HTTP_IN_MONEY_URL3;
+                urlToRequest = IPRConfig.HTTP_IN_MONEY_URL3;
             }
             else
             {
-                DALNOMEXApp.SharedInstance.ShowAlert("暂不支持的支付类型");
+                IPRApp.SharedInstance.ShowAlert("暂不支持的支付类型");
                 return;
             }
 
-            DALNOMEXMainWindow.SharedInstance.busyCtrl.IsBusy = true;
-            DALNOMEXMainWindow.SharedInstance.busyCtrl.Text = "正在交易...";
+            IPRMainWindow.SharedInstance.busyCtrl.IsBusy = true;
+            IPRMainWindow.SharedInstance.busyCtrl.Text = "正在交易...";
 
             PELVONORHttpManager.getHttpManager().startHttpRequest(urlToRequest, Encoding.Default.GetString(bufferArray));
             PELVONORHttpManager.getHttpManager().OnSuccess += (ioRetMsg, ioDataBytes) =>
             {
-                DALNOMEXMainWindow.SharedInstance.busyCtrl.IsBusy = false;
+                IPRMainWindow.SharedInstance.busyCtrl.IsBusy = false;
 
                 try
                 {
@@ -791,12 +785,12 @@ namespace TradeClient.UserInterface.InOutManager
                 {
                     // A reply that is neither an address nor a body containing ErrMsg gives the
                     // user no message.
-                    if (DALNOMEXUtil.ParseBodyJsonString(DALNOMEXUtil.Decompress(ioDataBytes)).Contains(@"ErrMsg"))
+                    if (IPRUtil.ParseBodyJsonString(IPRUtil.Decompress(ioDataBytes)).Contains(@"ErrMsg"))
                     {
-                        string bodyString = DALNOMEXUtil.ParseBodyJsonString(DALNOMEXUtil.Decompress(ioDataBytes));
+                        string bodyString = IPRUtil.ParseBodyJsonString(IPRUtil.Decompress(ioDataBytes));
                         JsonData jsonData = JsonMapper.ToObject(bodyString);
 
-                        DALNOMEXApp.SharedInstance.ShowAlert(String.Format("{0}", jsonData["ErrMsg"]));
+                        IPRApp.SharedInstance.ShowAlert(String.Format("{0}", jsonData["ErrMsg"]));
                     }
                 }
             };
@@ -804,7 +798,7 @@ namespace TradeClient.UserInterface.InOutManager
             // Failures are raised on the network thread.
             PELVONORHttpManager.getHttpManager().OnFailed += (ioErrorMsg) =>
             {
-                DALNOMEXUtil.DoActionInUIThread(() => DALNOMEXMainWindow.SharedInstance.busyCtrl.IsBusy = false);
+                IPRUtil.DoActionInUIThread(() => IPRMainWindow.SharedInstance.busyCtrl.IsBusy = false);
             };
         }
 
@@ -829,17 +823,17 @@ namespace TradeClient.UserInterface.InOutManager
             jdRequestData["Pay_type"] = 3;
 
             String request = jdRequestData.ToJson();
-            byte[] bufferArray = DALNOMEXUtil.BuildBodyAndAddPrefixWithDataAndType(Encoding.UTF8.GetBytes(request), 137, "TC");
+            byte[] bufferArray = IPRUtil.BuildBodyAndAddPrefixWithDataAndType(Encoding.UTF8.GetBytes(request), 137, "TC");
 
-            String urlToRequest = DALNOMEXConfig.HTTP_IN_MONEY_URL;
+            String urlToRequest = IPRConfig.HTTP_IN_MONEY_URL;
 
-            DALNOMEXMainWindow.SharedInstance.busyCtrl.IsBusy = true;
-            DALNOMEXMainWindow.SharedInstance.busyCtrl.Text = "正在交易...";
+            IPRMainWindow.SharedInstance.busyCtrl.IsBusy = true;
+            IPRMainWindow.SharedInstance.busyCtrl.Text = "正在交易...";
 
             PELVONORHttpManager.getHttpManager().startHttpRequest(urlToRequest, Encoding.Default.GetString(bufferArray));
             PELVONORHttpManager.getHttpManager().OnSuccess += (ioRetMsg, ioDataBytes) =>
             {
-                DALNOMEXMainWindow.SharedInstance.busyCtrl.IsBusy = false;
+                IPRMainWindow.SharedInstance.busyCtrl.IsBusy = false;
 
                 try
                 {
@@ -852,12 +846,12 @@ namespace TradeClient.UserInterface.InOutManager
                 }
                 catch
                 {
-                    if (DALNOMEXUtil.ParseBodyJsonString(DALNOMEXUtil.Decompress(ioDataBytes)).Contains(@"ErrMsg"))
+                    if (IPRUtil.ParseBodyJsonString(IPRUtil.Decompress(ioDataBytes)).Contains(@"ErrMsg"))
                     {
-                        string bodyString = DALNOMEXUtil.ParseBodyJsonString(DALNOMEXUtil.Decompress(ioDataBytes));
+                        string bodyString = IPRUtil.ParseBodyJsonString(IPRUtil.Decompress(ioDataBytes));
                         JsonData jsonData = JsonMapper.ToObject(bodyString);
 
-                        DALNOMEXApp.SharedInstance.ShowAlert(String.Format("{0}", jsonData["ErrMsg"]));
+                        IPRApp.SharedInstance.ShowAlert(String.Format("{0}", jsonData["ErrMsg"]));
                     }
                 }
             };
@@ -865,7 +859,7 @@ namespace TradeClient.UserInterface.InOutManager
             // Failures are raised on the network thread.
             PELVONORHttpManager.getHttpManager().OnFailed += (ioErrorMsg) =>
             {
-                DALNOMEXUtil.DoActionInUIThread(() => DALNOMEXMainWindow.SharedInstance.busyCtrl.IsBusy = false);
+                IPRUtil.DoActionInUIThread(() => IPRMainWindow.SharedInstance.busyCtrl.IsBusy = false);
             };
         }
 
@@ -877,7 +871,7 @@ namespace TradeClient.UserInterface.InOutManager
             TimeSpan currentTmepSpan = new TimeSpan(DateTime.Now.Ticks);//获取当前时间。
             if ((currentTmepSpan.TotalSeconds - this.currentTime.TotalSeconds) < 10)
             {
-                DALNOMEXApp.SharedInstance.ShowAlert("操作频繁,出金正在处理中,请稍后再试");
+                IPRApp.SharedInstance.ShowAlert("操作频繁,出金正在处理中,请稍后再试");
                 return;
             }
             this.currentTime = currentTmepSpan;
@@ -885,19 +879,19 @@ namespace TradeClient.UserInterface.InOutManager
             if (AppDataCenter.SharedInstance.Is_First_Inout)
             {
                 AppDataCenter.SharedInstance.Is_First_Inout = false;
-                DALNOMEXApp.SharedInstance.ShowAlert("尊敬的客户,系统检查到您是第一次出入金,为了您的账户安全，请及时在信息栏修改资金密码");
+                IPRApp.SharedInstance.ShowAlert("尊敬的客户,系统检查到您是第一次出入金,为了您的账户安全，请及时在信息栏修改资金密码");
                 return;
             }
             if (Out_bank2.SelectedValue == null)
             {
-                DALNOMEXApp.SharedInstance.ShowAlert("请选择出金银行!");
+                IPRApp.SharedInstance.ShowAlert("请选择出金银行!");
                 return;
             }
 
             List<AccountMoneyResult> result = AppDataCenter.SharedInstance.AccountMoneyList;
             if (result == null || result.Count < 1)
             {
-                DALNOMEXApp.SharedInstance.ShowAlert("账户资金不足!");
+                IPRApp.SharedInstance.ShowAlert("账户资金不足!");
                 return;
             }
             AccountMoneyResult aMoney = result[0];
@@ -906,14 +900,14 @@ namespace TradeClient.UserInterface.InOutManager
             // insufficient funds.
             if (!double.TryParse(aMoney.M_nCanUseMoney, out canUseMoney))
             {
-                DALNOMEXApp.SharedInstance.ShowAlert("账户资金不足!");
+                IPRApp.SharedInstance.ShowAlert("账户资金不足!");
                 return;
             }
 
             String col_req_out_money = Req_out_money2.Text.Trim();
             if (String.IsNullOrEmpty(col_req_out_money))
             {
-                DALNOMEXApp.SharedInstance.ShowAlert("申请金额请输入正整数或保留两位小数!");
+                IPRApp.SharedInstance.ShowAlert("申请金额请输入正整数或保留两位小数!");
                 return;
             }
 
@@ -921,20 +915,20 @@ namespace TradeClient.UserInterface.InOutManager
             {
                 if (!regex.IsMatch(col_req_out_money) || Double.Parse(col_req_out_money) <= 0)
                 {
-                    DALNOMEXApp.SharedInstance.ShowAlert("申请金额请输入正整数或保留两位小数!");
+                    IPRApp.SharedInstance.ShowAlert("申请金额请输入正整数或保留两位小数!");
                     return;
                 }
             }
             // The cap is the usable money of the first account entry, parsed above.
             if (!String.IsNullOrEmpty(col_req_out_money) && Double.Parse(col_req_out_money) > canUseMoney)
             {
-                DALNOMEXApp.SharedInstance.ShowAlert("申请金额不能大于账户余额!");
+                IPRApp.SharedInstance.ShowAlert("申请金额不能大于账户余额!");
                 return;
             }
             String nickPassword = OutNickPasswd2.Password.ToString();
             if (String.IsNullOrEmpty(nickPassword))
             {
-                DALNOMEXApp.SharedInstance.ShowAlert("请输入资金密码！");
+                IPRApp.SharedInstance.ShowAlert("请输入资金密码！");
                 return;
             }
 
@@ -946,21 +940,21 @@ namespace TradeClient.UserInterface.InOutManager
                 AppDataCenter.SharedInstance.userInfo, Out_bank2.SelectedValue, Out_Pay_type.SelectedValue);
 
             String request = jdRequestData.ToJson();
-            byte[] bufferArray = DALNOMEXUtil.BuildBodyAndAddPrefixWithDataAndType(Encoding.UTF8.GetBytes(request), 137, "TC");
+            byte[] bufferArray = IPRUtil.BuildBodyAndAddPrefixWithDataAndType(Encoding.UTF8.GetBytes(request), 137, "TC");
 
-            DALNOMEXUtil.RequestWaitLoading(this.busyCtrl, "正在交易...");
-            PELVONORHttpManager.getHttpManager().startHttpRequest(DALNOMEXConfig.HTTP_OUT_MONEY_URL, Encoding.Default.GetString(bufferArray));
+            IPRUtil.RequestWaitLoading(this.busyCtrl, "正在交易...");
+            PELVONORHttpManager.getHttpManager().startHttpRequest(IPRConfig.HTTP_OUT_MONEY_URL, Encoding.Default.GetString(bufferArray));
             PELVONORHttpManager.getHttpManager().OnSuccess += (ioRetMsg, ioDataBytes) =>
             {
-                DALNOMEXUtil.HandlerResultWaitLoading(this.busyCtrl);
+                IPRUtil.HandlerResultWaitLoading(this.busyCtrl);
                 //处理信息返回刷新账号金额
-                string bodyString = DALNOMEXUtil.ParseBodyJsonString(DALNOMEXUtil.Decompress(ioDataBytes));
-                if (DALNOMEXUtil.IsJsonStringSuccess(bodyString))
+                string bodyString = IPRUtil.ParseBodyJsonString(IPRUtil.Decompress(ioDataBytes));
+                if (IPRUtil.IsJsonStringSuccess(bodyString))
                 {
                     JsonData jd = JsonMapper.ToObject(bodyString);
                     if (bodyString.Contains(@"SuccMsg"))
                     {
-                        DALNOMEXApp.SharedInstance.ShowAlert(string.Format("{0}", jd["SuccMsg"]));
+                        IPRApp.SharedInstance.ShowAlert(string.Format("{0}", jd["SuccMsg"]));
                     }
 
                     // A successful withdrawal refreshes the balance and reloads today's records,
@@ -972,17 +966,17 @@ namespace TradeClient.UserInterface.InOutManager
                 }
                 else if (bodyString.Contains(@"ErrMsg"))
                 {
-                    string bufferString = DALNOMEXUtil.ParseBodyJsonString(DALNOMEXUtil.Decompress(ioDataBytes));
+                    string bufferString = IPRUtil.ParseBodyJsonString(IPRUtil.Decompress(ioDataBytes));
 
                     JsonData jsonData = JsonMapper.ToObject(bufferString);
 
-                    DALNOMEXApp.SharedInstance.ShowAlert(String.Format("{0}", jsonData["ErrMsg"]));
+                    IPRApp.SharedInstance.ShowAlert(String.Format("{0}", jsonData["ErrMsg"]));
                 }
             };
 
             PELVONORHttpManager.getHttpManager().OnFailed += (ioErrorMsg) =>
             {
-                DALNOMEXUtil.HandlerResultWaitLoading(this.busyCtrl);
+                IPRUtil.HandlerResultWaitLoading(this.busyCtrl);
             };
         }
 

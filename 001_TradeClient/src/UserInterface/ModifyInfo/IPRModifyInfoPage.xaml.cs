@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Newtonsoft.Json;
 using LitJson;
-using PELVONORHttpManager = TradeClient.NetWork.HttpManager;
+using TradeClient.NetWork;
 using TradeClient.Model;
 using TradeClient.DataCenter;
 using TradeClient.Utils;

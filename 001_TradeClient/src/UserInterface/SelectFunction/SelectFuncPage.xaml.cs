@@ -8,16 +8,13 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media.Animation;
 using TradeClient.Model;
-using DALNOMEXApp = TradeClient.Controllers.IPRApp;
-using DALNOMEXConfig = TradeClient.IPRConfig;
 using TradeClient.Controllers;
 using TradeClient.UserInterface.CustomViews;
 using TradeClient.DataCenter;
 using TradeClient.Utils;
-using DALNOMEXUtil = TradeClient.Utils.IPRUtil;
 using LitJson;
 using PELVONOR.Utils;
-using PELVONORHttpManager = TradeClient.NetWork.HttpManager;
+using TradeClient.NetWork;
 
 namespace TradeClient.UserInterface.SelectFunction
 {
@@ -91,7 +88,7 @@ namespace TradeClient.UserInterface.SelectFunction
 
             /*查询历史成交不需显示busyCtrl*/
             if (!busyCtrl.IsBusy && !HistoryDeal_Button.Equals(sender)) {
-                DALNOMEXUtil.RequestWaitLoading(busyCtrl, "正在加载...");
+                IPRUtil.RequestWaitLoading(busyCtrl, "正在加载...");
             }
             if (MoneyFen_Button.Equals(sender)) {
                 MoneyFenDataGrid.Visibility = Visibility.Visible;
@@ -131,9 +128,9 @@ namespace TradeClient.UserInterface.SelectFunction
         /* 处理资金数据 */
         public void HandleSelectMoney(List<AccountMoneyResult> list)
         {
-            DALNOMEXUtil.DoBeginInvokeInUIThread(() =>
+            IPRUtil.DoBeginInvokeInUIThread(() =>
             {
-                DALNOMEXUtil.HandlerResultWaitLoading(busyCtrl);
+                IPRUtil.HandlerResultWaitLoading(busyCtrl);
                 // An empty or null result keeps the last funds list shown, so the grid is never
                 // cleared by an empty reply.
                 if (null != list && list.Count > 0) {
@@ -150,9 +147,9 @@ namespace TradeClient.UserInterface.SelectFunction
         /*处理委托单列表数据*/
         internal void HandleEntrustOrderList(List<EntrustOrderResult> entrustList,int total, int offset)
         {
-            DALNOMEXUtil.DoActionInUIThread(() =>
+            IPRUtil.DoActionInUIThread(() =>
             {
-                DALNOMEXUtil.HandlerResultWaitLoading(busyCtrl);
+                IPRUtil.HandlerResultWaitLoading(busyCtrl);
                 this.entrustList =  entrustList;
                 OrderDataGrid.EntrustOrderList.ItemsSource = this.entrustList;
                 OrderDataGrid.EntrustOrderList.Items.Refresh();
@@ -171,7 +168,7 @@ namespace TradeClient.UserInterface.SelectFunction
             // Compares the page numbers shown in the labels. On page 3 of 3, this alerts instead
             // of requesting.
             if (int.Parse(pageIndexEntrustLabel.Content.ToString()) + 1 > int.Parse(totalCountEntrustLabel.Content.ToString())) {
-                DALNOMEXApp.SharedInstance.ShowAlert("已到末页");
+                IPRApp.SharedInstance.ShowAlert("已到末页");
                 return;
             }
             // The offset moves forward one page of rows and is reset to 0 whenever the tab is
@@ -185,9 +182,9 @@ namespace TradeClient.UserInterface.SelectFunction
         }
         internal void HandleOpenOrderListByPage(List<OpenOrderResult> openOrderList,int total, int offset)
         {
-            DALNOMEXUtil.DoActionInUIThread(() =>
+            IPRUtil.DoActionInUIThread(() =>
             {
-                DALNOMEXUtil.HandlerResultWaitLoading(busyCtrl);
+                IPRUtil.HandlerResultWaitLoading(busyCtrl);
                 // An empty or null page leaves the previously shown deals in the grid.
                 if (null != openOrderList && openOrderList.Count > 0) {
                     this.openOrderList = openOrderList;
@@ -204,7 +201,7 @@ namespace TradeClient.UserInterface.SelectFunction
         private void Open_more_Click(object sender, RoutedEventArgs e)
         {
             if (int.Parse(pageIndexOpenLabel.Content.ToString()) + 1 > int.Parse(totalCountOpenLabel.Content.ToString())) {
-                DALNOMEXApp.SharedInstance.ShowAlert("已到末页");
+                IPRApp.SharedInstance.ShowAlert("已到末页");
                 return;
             }
             DefultIdx_OpenOrder += DefultSize;
@@ -213,9 +210,9 @@ namespace TradeClient.UserInterface.SelectFunction
         /*处理撤单数据*/
         internal void HandleCancelOrderList(List<CancelOrderModel> list)
         {
-            DALNOMEXUtil.DoActionInUIThread(() =>
+            IPRUtil.DoActionInUIThread(() =>
             {
-                DALNOMEXUtil.HandlerResultWaitLoading(busyCtrl);
+                IPRUtil.HandlerResultWaitLoading(busyCtrl);
                 cancel_order_datagrid.CancelOrderList.ItemsSource = list;
                 cancel_order_datagrid.CancelOrderList.Items.Refresh();
             });
@@ -223,9 +220,9 @@ namespace TradeClient.UserInterface.SelectFunction
         /*处理持仓单数据*/
         internal void HandlePositionOrderList(List<CPositionModel> positionList)
         {
-            DALNOMEXUtil.DoActionInUIThread(() =>
+            IPRUtil.DoActionInUIThread(() =>
             {
-                DALNOMEXUtil.HandlerResultWaitLoading(busyCtrl);
+                IPRUtil.HandlerResultWaitLoading(busyCtrl);
                 position_order_datagrid.PositionOrderList.ItemsSource = positionList;
                 position_order_datagrid.PositionOrderList.Items.Refresh();
             });
@@ -233,14 +230,14 @@ namespace TradeClient.UserInterface.SelectFunction
         /*历史成交数据*/
         private void SelectHistoryDealOrderClick(object sender, RoutedEventArgs e)
         {
-            if (DALNOMEXUtil.IsStringValueNull(StartDate.Text))
+            if (IPRUtil.IsStringValueNull(StartDate.Text))
             {
-                DALNOMEXApp.SharedInstance.ShowAlert("开始日期不能为空!");
+                IPRApp.SharedInstance.ShowAlert("开始日期不能为空!");
                 return;
             }
             if (PELVONORUtil.IsStringValueNull(EndDate.Text))
             {
-                DALNOMEXApp.SharedInstance.ShowAlert("结束日期不能为空!");
+                IPRApp.SharedInstance.ShowAlert("结束日期不能为空!");
                 return;
             }
             // The pickers show yyyy-MM-dd. Removing the dashes gives a yyyyMMdd number, so
@@ -251,7 +248,7 @@ namespace TradeClient.UserInterface.SelectFunction
             /*当开始日期大于结束日期时*/
             if (startDate > endDate)
             {
-                DALNOMEXApp.SharedInstance.ShowAlert("开始日期不能大于结束日期!");
+                IPRApp.SharedInstance.ShowAlert("开始日期不能大于结束日期!");
                 return;
             }
             // Each parsed row is appended to openOrdersList, and "next page" adds to it as well.
@@ -271,7 +268,7 @@ namespace TradeClient.UserInterface.SelectFunction
         {
             if (!busyCtrl.IsBusy)
             {
-                DALNOMEXUtil.RequestWaitLoading(busyCtrl, "正在加载...");
+                IPRUtil.RequestWaitLoading(busyCtrl, "正在加载...");
             }
             JsonData json = new JsonData();
             json["Deal_num"] = AppDataCenter.SharedInstance.TraderId;
@@ -285,8 +282,8 @@ namespace TradeClient.UserInterface.SelectFunction
             string msgBody = json.ToJson();
             // The JSON body is wrapped with message type 43 and the "TC" prefix, then sent as a
             // string decoded with Encoding.Default.
-            byte[] msg = DALNOMEXUtil.BuildBodyAndAddPrefixWithDataAndType(Encoding.UTF8.GetBytes(msgBody), 43, "TC");
-            PELVONORHttpManager.getHttpManager().startHttpRequest(DALNOMEXConfig.HTTP_SERVER_URL, Encoding.Default.GetString(msg));
+            byte[] msg = IPRUtil.BuildBodyAndAddPrefixWithDataAndType(Encoding.UTF8.GetBytes(msgBody), 43, "TC");
+            PELVONORHttpManager.getHttpManager().startHttpRequest(IPRConfig.HTTP_SERVER_URL, Encoding.Default.GetString(msg));
             PELVONORHttpManager.getHttpManager().OnSuccess += new PELVONORHttpManager.OnSuccessEventHandle(DidFinishedHistoryRequest);
         } 
 
@@ -294,13 +291,13 @@ namespace TradeClient.UserInterface.SelectFunction
         {
             // The busy indicator is cleared before the body is parsed, so it is hidden on every
             // path out of this handler, including the error alerts below.
-            DALNOMEXUtil.HandlerResultWaitLoading(busyCtrl);
-            dataBytes = DALNOMEXUtil.Decompress(dataBytes);
-            string strMsg = DALNOMEXUtil.ParseBodyJsonString(dataBytes);
+            IPRUtil.HandlerResultWaitLoading(busyCtrl);
+            dataBytes = IPRUtil.Decompress(dataBytes);
+            string strMsg = IPRUtil.ParseBodyJsonString(dataBytes);
             // A body that is empty or the literal text "null" counts as a failed request.
             if (PELVONORUtil.IsStringValueNull(strMsg) || strMsg == "null")
             {
-                DALNOMEXApp.SharedInstance.ShowAlert("请求失败:[" + strMsg + "]");
+                IPRApp.SharedInstance.ShowAlert("请求失败:[" + strMsg + "]");
                 return;
             }
             JsonData jsonData = JsonMapper.ToObject(strMsg);
@@ -309,7 +306,7 @@ namespace TradeClient.UserInterface.SelectFunction
             if (strMsg.Contains("ErrMsg"))
             {
                 string errorMessage = string.Format("{0}", jsonData["ErrMsg"]);
-                DALNOMEXApp.SharedInstance.ShowAlert("请求失败:[" + errorMessage + "]");
+                IPRApp.SharedInstance.ShowAlert("请求失败:[" + errorMessage + "]");
                 return;
             }
             IList items = jsonData["OpenOrders"];
@@ -321,7 +318,7 @@ namespace TradeClient.UserInterface.SelectFunction
                     JsonData item = (JsonData)items[i];
                     OpenOrderResult historyModel = new OpenOrderResult();
                     historyModel.M_cWareID = string.Format("{0}", item["M_cWareID"]);/*合约ID*/
-                    historyModel.M_nDate = DALNOMEXUtil.UInt32StrDateToYYYYMMDDFromUInt32Str(string.Format("{0}", item["M_nDate"]));/*开仓日期*/
+                    historyModel.M_nDate = IPRUtil.UInt32StrDateToYYYYMMDDFromUInt32Str(string.Format("{0}", item["M_nDate"]));/*开仓日期*/
                     historyModel.M_nContNo = uint.Parse(string.Format("{0}", item["M_nContNo"]));/*合同号*/
                     historyModel.M_nOrderDate = uint.Parse(string.Format("{0}", item["M_nOrderDate"]));
                     historyModel.M_nOrderNo = uint.Parse(string.Format("{0}", item["M_nOrderNo"]));/*委托号*/
@@ -332,11 +329,11 @@ namespace TradeClient.UserInterface.SelectFunction
                     historyModel.M_nProfitPrice = int.Parse(string.Format("{0}", item["M_nProfitPrice"]));/*止盈点位*/
                     historyModel.M_nLossPrice = int.Parse(string.Format("{0}", item["M_nLossPrice"]));/*止损点位*/
                     historyModel.M_nBailMoney = uint.Parse(string.Format("{0}", item["M_nBailMoney"]));/*保证金*/
-                    historyModel.M_nBrokerage = DALNOMEXUtil.GetShowPriceString(string.Format("{0}", item["M_nBrokerage"]));/*手续费*/
+                    historyModel.M_nBrokerage = IPRUtil.GetShowPriceString(string.Format("{0}", item["M_nBrokerage"]));/*手续费*/
                     historyModel.M_cBuyOrSal = char.Parse(string.Format("{0}", item["M_cBuyOrSal"]));/*买卖标志*/
                     historyModel.m_cOpenOrFlat = char.Parse(string.Format("{0}", item["M_cOpenFlat"]));/*开平标志*/
                     historyModel.M_nFlatCount = (ushort)(int)item["M_nFlatNum"];
-                    historyModel.M_nTime = DALNOMEXUtil.StringTimeHHMMSSFromInt((int)item["M_nTime"]);
+                    historyModel.M_nTime = IPRUtil.StringTimeHHMMSSFromInt((int)item["M_nTime"]);
                     openOrdersList.Add(historyModel);
                 }
                 catch
